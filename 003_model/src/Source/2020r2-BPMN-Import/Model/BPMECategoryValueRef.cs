@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+
+using SOLNONEX.Innovator.API.icw2elem;
+using SOLNONEX.Innovator.Plugins.BPMNImport.Extensions;
+
+
+namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
+{
+    internal class BPMECategoryValueRef : BPMNModelElement
+    {
+        public BPMECategoryValueRef(List<XmlProperty> lProperties) : base(lProperties)
+        {
+            LProperties = lProperties;
+        }
+
+    }
+}
