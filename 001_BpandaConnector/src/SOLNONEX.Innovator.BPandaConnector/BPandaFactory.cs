@@ -134,7 +134,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model
             LoadProperty(dictCw2Element, null);
         }
 
-        public void LoadProperty(Dictionary<K_CW2, List<ELElement>> dictCw2, Dictionary<K_CW2, Dictionary<ELElement, List<ELElement>>> dictCw2Ref)
+        public void LoadProperty(Dictionary<K_CW2, List<ELElement>> dictCw2, Dictionary<K_CW2, Dictionary<ELElement, List<ELElement>>> dictCw2Ref = null)
         {
             var listInfoBulkIn = new List<ARG_InfoBulkIn>();
             if (dictCw2 != null)

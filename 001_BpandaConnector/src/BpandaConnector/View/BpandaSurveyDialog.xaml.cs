@@ -1,5 +1,4 @@
 using SOLNONEX.Innovator.ApplicationFramework.Public;
-using SOLNONEX.Innovator.Plugins.BpandaConnector.Plugin;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Services;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Configuration;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.ViewModel;

@@ -1,6 +1,7 @@
 using SOLNONEX.Innovator.API.icw2bp;
 using SOLNONEX.Innovator.API.icw2elem;
-using SOLNONEX.Innovator.ApplicationFramework.Public.Ino;
+using static SOLNONEX.Innovator.ApplicationFramework.Public.Ino;
+using SOLNONEX.Innovator.Plugins.BpandaConnector.Model;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Model.Risk;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Configuration;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Dependency;
@@ -12,7 +13,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using static SOLNONEX.Innovator.Plugins.BpandaConnector.ConnectorSettings;
 
 namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Exchange.Export
 {
@@ -53,7 +53,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Exchange.Export
                 if (configService != null)
                 {
                     config = configService?.Risk;
-                    Dep.RegisterSingleton(configService);
+                    Dep.RegisterSingleton<IConfigService>(configService);
                 }
             }
             if (config == null)

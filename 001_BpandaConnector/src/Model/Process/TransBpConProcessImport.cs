@@ -31,7 +31,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model.Process
         {
             _showResultCb = cb;
             _factory = factory;
-            _importFactory = new BPMNImportModelElementFactory(factory.Model);
+            _importFactory = new BPMNImportModelElementFactory(factory.Model, null, null, ApplicationFramework.Public.Ino.Site.Login);
             _dep = dependencyService;
         }
 
@@ -76,11 +76,11 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model.Process
                         if (result.Value)
                         {
                             importViewModel.ImportProgressCommand(NlsBpandaConnector.BtnBpandaTT2);
-                            _showResultCb(new ImportResult(ImportStatus.SUCCESS));
+                            _showResultCb(new ImportResult(ImportStatus.SUCCESS, null, null, null));
                         }
                         else
                         {
-                            _showResultCb(new ImportResult(ImportStatus.CANCEL));
+                            _showResultCb(new ImportResult(ImportStatus.CANCEL, null, null, null));
                         }
                     }
                 }
@@ -125,7 +125,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model.Process
                 var id = _factory.GetPropertyString(process, K_CW2.P_UNIQUE);
                 var documentation = _factory.GetPropertyString(process, K_CW2.P_DOCUMENTATION);
 
-                var proc = new SelectedElement(id, nameProcess, "PROCESS", documentation, useUuid);
+                var proc = new SelectedElement(nameProcess, id, "PROCESS", documentation, useUuid);
 
                 idByProcess[process] = proc.Id;
                 _factory.AddElement(proc.Id, process);

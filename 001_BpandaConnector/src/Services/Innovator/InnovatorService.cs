@@ -7,8 +7,6 @@ using SOLNONEX.Innovator.API.icw2model;
 using SOLNONEX.Innovator.API.srv;
 using SOLNONEX.Innovator.ApplicationFramework.Public;
 using SOLNONEX.Innovator.ApplicationFramework.Util;
-using SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Innovator.Impl;
-using SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Log;
 
 namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Innovator;
 
@@ -36,7 +34,7 @@ internal class InnovatorService : IInnovatorService
         _srvCtx = srvCtx;
         _cache = new InnovatorCache(_srvCtx);
 
-        if (_srvCtx is Model model)
+        if (_srvCtx is API.srv.Model model)
             _adModel = model.AsExcellenceModel?.ModelRoot;
 
         _listStereotype = new List<MMStereotype>();
@@ -358,7 +356,7 @@ internal class InnovatorService : IInnovatorService
     private bool Check(bool logError = true)
     {
         if (_cache != null && _srvCtx != null && _adModel != null && _listStereotype != null &&
-            _listStereotype.Any() && _srvCtx is Model)
+            _listStereotype.Any() && _srvCtx is API.srv.Model)
             return true;
         if (logError)
             BpandaConnectorLogger.Instance.LogError(NlsBpandaConnector.ErrNotDefined);

@@ -120,7 +120,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Configuration
         [System.Runtime.Serialization.DataMember(Name = "trim", IsRequired = false)]
         public bool Trim { get; set; }
 
-        public string GetProperty(ELElement element, IFactory factory, string localeName)
+        public string GetProperty(ELElement element, IFactory factory, string localeName = null)
         {
             string value = string.Empty;
             if (Relationship != null)
@@ -143,7 +143,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Configuration
             return value;
         }
 
-        public List<string> GetMultipleProperty(ELElement element, IFactory factory, string localeName)
+        public List<string> GetMultipleProperty(ELElement element, IFactory factory, string localeName = null)
         {
             var listValue = new List<string>();
             if (Relationship != null)

@@ -37,7 +37,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model.Competence
                 if (service != null)
                 {
                     config = service?.Competence;
-                    Dep.RegisterSingleton(service);
+                    Dep.RegisterSingleton<IConfigService>(service);
                 }
             }
 

@@ -3,8 +3,6 @@ using System.IO;
 using System.Linq;
 using SOLNONEX.Innovator.API.icw2elem;
 using SOLNONEX.Innovator.API.icw2meta;
-using SOLNONEX.Innovator.Plugins.BpandaConnector.Models.Exception;
-using SOLNONEX.Innovator.Plugins.BpandaConnector.Models.Export;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Configuration;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Dependency;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Util;
@@ -43,7 +41,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model.OrgStructure
 				if (configService != null)
 				{
 					config = configService.Org;
-					Dep.RegisterSingleton(configService);
+					Dep.RegisterSingleton<IConfigService>(configService);
 				}
 			}
 			if (config == null)

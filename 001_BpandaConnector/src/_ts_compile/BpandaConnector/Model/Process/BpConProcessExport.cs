@@ -16,6 +16,7 @@ using SOLNONEX.Innovator.Plugins.BpandaConnector.Model.Competence;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Model.Risk;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Configuration;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Dependency;
+using SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Exchange.Export;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Util;
 using SOLNONEX.Innovator.Util;
 using SOLNONEX.Innovator.Util.Public;
@@ -226,7 +227,7 @@ internal class BpConProcessExport
                 extsV2 = [.. extsV2.OrderBy(x => x switch
                             {
                                 InoBpmn => 0,
-                                BpandaBpmn => 1,
+                                bpandaBpmn => 1,
                                 SignavioBpmn => 2,
                                 _ => 3
                             })];
@@ -346,9 +347,9 @@ internal class BpConProcessExport
                 if (!configService.IgnoreProcess && withSvg)
                 {
                     // get bpanda extension
-                    if (def.ExtensionsV2.Any(x => x is BpandaBpmn))
+                    if (def.ExtensionsV2.Any(x => x is bpandaBpmn))
                     {
-                        var bpandaBpmn = def.ExtensionsV2.OfType<BpandaBpmn>().First();
+                        var bpandaBpmn = def.ExtensionsV2.OfType<bpandaBpmn>().First();
                         if (bpandaBpmn.ListDiagram != null)
                         {
                             listPresContext.AddRange(bpandaBpmn.ListDiagram);

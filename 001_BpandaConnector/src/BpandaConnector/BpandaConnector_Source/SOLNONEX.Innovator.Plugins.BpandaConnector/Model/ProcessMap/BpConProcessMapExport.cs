@@ -1,7 +1,6 @@
 using System.IO;
 using SOLNONEX.Innovator.API.icw2elem;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Util;
-using SOLNONEX.Innovator.Plugins.BpandaConnector.Nls;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Configuration;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Dependency;
 using SOLNONEX.Innovator.Util;

@@ -20,9 +20,9 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
-using API = SOLNONEX.Innovator.API.icw2bp;
 
 namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model.ArchiMate;
+using API = SOLNONEX.Innovator.API.icw2bp;
 
 class BpConArchiMateExport : BpConExport
 {
@@ -64,7 +64,7 @@ class BpConArchiMateExport : BpConExport
         if (configService != null)
         {
           configArchiMate = configService.ArchiMate;
-          Dep.RegisterSingleton(configService);
+          Dep.RegisterSingleton<IConfigService>(configService);
         }
       }
 
@@ -152,7 +152,7 @@ class BpConArchiMateExport : BpConExport
       {
         var base64 = IOHelper.EncodeToByteArray(fileName);
         _showResultCb(base64 != null
-          ? new ImportResult(ImportStatus.SUCCESS, content: base64, contentType: "text/xml")
+          ? new ImportResult(ImportStatus.SUCCESS, null, file: base64, mimeType: "text/xml")
           : new ImportResult(ImportStatus.ERROR, "An error occurred while encoding!"));
 
         return;
@@ -183,7 +183,7 @@ class BpConArchiMateExport : BpConExport
       if (configService != null)
       {
         configArchiMate = configService?.ArchiMate;
-        Dep.RegisterSingleton(configService);
+        Dep.RegisterSingleton<IConfigService>(configService);
       }
     }
 
