@@ -1,0 +1,11 @@
+// Stand-in for the host types of namespace SOLNONEX.Innovator.API.icw2bpdia that the plug-ins name (members: see the other files).
+
+namespace SOLNONEX.Innovator.API.icw2bpdia
+{
+    public partial interface BPDia : SOLNONEX.Innovator.API.icw2pres.PRPresElement { }
+    public partial interface BPDiaLaneNode : SOLNONEX.Innovator.API.icw2pres.PRPresElement { }
+    public partial interface BPDiaParticipantNode : SOLNONEX.Innovator.API.icw2pres.PRPresElement { }
+    public partial interface BPDiaProcessViewNode : SOLNONEX.Innovator.API.icw2pres.PRPresElement { }
+    public partial interface BPDiaSubProcessNode : SOLNONEX.Innovator.API.icw2pres.PRPresElement { }
+    public partial interface BPDiaViewNode : SOLNONEX.Innovator.API.icw2pres.PRPresElement { }
+}
