@@ -6,10 +6,6 @@ using SOLNONEX.Innovator.API.icw2meta;
 using SOLNONEX.Innovator.API.impl;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Model;
 using SOLNONEX.Innovator.Plugins.BpandaConnector.Util;
-using Activity = SOLNONEX.Innovator.API.icw2bp.Activity;
-using Class = SOLNONEX.Innovator.API.icw2meta.Class;
-using Diagram = SOLNONEX.Innovator.API.icw2bp.Diagram;
-using OperationValueType = SOLNONEX.Innovator.API.icw2meta.OperationValueType;
 
 namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Configuration
 {
