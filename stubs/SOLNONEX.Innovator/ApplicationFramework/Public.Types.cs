@@ -5,7 +5,9 @@ namespace SOLNONEX.Innovator.ApplicationFramework.Public
     public partial class ComponentDescription { }
     public partial interface IApplicationComponent { }
     public partial interface ICommandDispatchable { }
+    public partial interface IElemWorkArea { }
     public partial class Ino { }
     public partial class ModelDockSite { }
     public partial class Request { }
+    public partial class ZipStorer { }
 }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Input;
 using SOLNONEX.Innovator.API.srv;
+using SOLNONEX.Innovator.Util;
 using SOLNONEX.Innovator.Util.Public;
 
 namespace SOLNONEX.Innovator.ApplicationFramework.Public
@@ -70,7 +71,7 @@ namespace SOLNONEX.Innovator.ApplicationFramework.Public
     }
 }
 
-namespace SOLNONEX.Innovator.Util.Public
+namespace SOLNONEX.Innovator.Util
 {
     public partial class ModelLogin
     {

@@ -4,5 +4,6 @@ namespace SOLNONEX.Innovator.Util.Public
 {
     public partial class ElementSet { }
     public partial class ExtCommand { }
-    public partial class ModelLogin { }
+    public partial class InoProgram { }
+    public partial class Logger { }
 }

@@ -2,5 +2,8 @@
 
 namespace SOLNONEX.Innovator.Util
 {
+    public partial class ExtUri { }
+    public partial class FileHelper { }
+    public partial class ModelLogin { }
     public partial class NotifyPropertyChanged { }
 }
