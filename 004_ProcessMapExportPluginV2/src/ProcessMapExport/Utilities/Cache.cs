@@ -662,6 +662,14 @@ namespace SOLNONEX.Innovator.Plugins.ProcessMapExport.Utilities
 		}
 
 		/// <summary>
+		/// Gets the elements of the requested cache view that are of type T.
+		/// </summary>
+		public List<T> GetList<T>(ELElement elElement, K_VW2 vw2) where T : ELElement
+		{
+			return GetList(elElement, vw2).OfType<T>().ToList();
+		}
+
+		/// <summary>
 		/// <para>Gets the content of the requested cache view.</para>
 		/// Returns an empty list if elElement is null.
 		/// </summary>
