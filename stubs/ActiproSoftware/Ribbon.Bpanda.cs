@@ -33,3 +33,11 @@ namespace ActiproSoftware.Windows.Controls.Docking
     {
     }
 }
+
+namespace ActiproSoftware.Windows.Controls.Ribbon.Controls
+{
+    public partial class Button : System.Windows.Controls.Button
+    {
+        public string KeyTipAccessText { get; set; }
+    }
+}

@@ -462,7 +462,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model
                             GC.Collect();
                         }
                     },
-                    arg => NextLanguage(), ConfigurationFile.GlobalOptions.ColourDisplayMode);
+                    arg => NextLanguage(), GlobalOptions.ColourDisplayMode);
             }
 
             void NextLanguage()

@@ -98,7 +98,7 @@ namespace SOLNONEX.Innovator.API.icw2elem
                 foreach (var element in arg.SeqElem)
                 {
                     var map = new ARG_InfoBulkResultMap { OhElem = element };
-                    switch (element.GetValue(arg.ValInfoIn.CWhat))
+                    switch (arg.ValInfoIn.OhRef == null ? element.GetValue(arg.ValInfoIn.CWhat) : element.GetValue(arg.ValInfoIn.CWhat, arg.ValInfoIn.OhRef))
                     {
                         case string s: map.ValResult.SeqString.Add(s); break;
                         case bool b: map.ValResult.SeqBoolean.Add(b); break;

@@ -59,7 +59,7 @@ namespace SOLNONEX.Innovator.Util.Document
         public static bool IsFlowDocument(string text) => text != null && text.TrimStart().StartsWith("<FlowDocument", StringComparison.Ordinal);
 
         /// <summary>The parsed document (the host returns a FlowDocument; callers only hand it on).</summary>
-        public static object ParseXML(string text) => XElement.Parse(text);
+        public static FlowDocumentXml ParseXML(string text) => new FlowDocumentXml(XElement.Parse(text));
     }
 }
 

@@ -149,9 +149,9 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Util
 
         private void LoadView()
         {
-            foreach (var view in (K_VW2[])Enum.GetValues(typeof(K_VW2)))
+            foreach (var key in Enum.GetNames(typeof(K_VW2)))
             {
-                var key = view.ToString();
+                var view = Enum.Parse<K_VW2>(key);
                 var ignored = ApplicationFramework.Util.InoServerUtil.GetEnumName(K_ENUM.VEW, (int)view, (SrvContext)Ino.Model);
                 _dictView.Add(key, view);
             }
@@ -159,9 +159,9 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Util
 
         private void LoadProperty()
         {
-            foreach (var property in (K_CW2[])Enum.GetValues(typeof(K_CW2)))
+            foreach (var key in Enum.GetNames(typeof(K_CW2)))
             {
-                var key = property.ToString();
+                var property = Enum.Parse<K_CW2>(key);
                 var ignored = ApplicationFramework.Util.InoServerUtil.GetEnumName(K_ENUM.CAT, (int)property, (SrvContext)Ino.Model);
                 _dictProperty.Add(key, property);
             }

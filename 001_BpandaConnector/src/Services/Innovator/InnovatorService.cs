@@ -328,12 +328,12 @@ internal class InnovatorService : IInnovatorService
     {
         if (!Check()) return false;
         if (_adModel is null) return false;
-        var canImport = _cache.GetView<MMProfile>(_adModel)
+        var canImport = _cache.GetView<MMProfile>(_adModel, K_VW2.OWNEDELEMENT, 0)
             .Select(profile => _cache.GetString(profile, K_CW2.NAME))
             .Any(name => string.Equals(name, "Bpanda Connector Import"));
         if (canImport) return true;
         _cache.IsEnabled = false;
-        var canForceImport = _cache.GetView<MMProfile>(_adModel)
+        var canForceImport = _cache.GetView<MMProfile>(_adModel, K_VW2.OWNEDELEMENT, 0)
             .Select(profile => _cache.GetString(profile, K_CW2.NAME))
             .Any(name => string.Equals(name, "Bpanda Connector Import"));
         _cache.IsEnabled = true;

@@ -1,0 +1,1 @@
+// Stand-in placeholder: grows with the host API that the plug-ins use.

@@ -1,0 +1,80 @@
+// Stand-in for the host's rich-text helpers the Bpanda connector uses: a parsed flow document (its XAML as XML, and the
+// WPF document it describes where WPF runs), plain text of a flow document, repair of flow-document XAML, and BBCode
+// to flow-document conversion.
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+
+namespace SOLNONEX.Innovator.Util.Document
+{
+    /// <summary>A parsed flow document: its XAML as XML.</summary>
+    public partial class FlowDocumentXml : XElement
+    {
+        public FlowDocumentXml(XElement document) : base(document)
+        {
+        }
+
+        /// <summary>The WPF document (where WPF runs).</summary>
+        public System.Windows.Documents.FlowDocument Document => (System.Windows.Documents.FlowDocument)System.Windows.Markup.XamlReader.Parse(ToString());
+
+        public System.Windows.Documents.TextPointer ContentStart => Document.ContentStart;
+
+        public System.Windows.Documents.TextPointer ContentEnd => Document.ContentEnd;
+    }
+
+    public partial class FlowDocXML
+    {
+        /// <summary>The XAML with the WPF namespace on its root (what XamlReader needs).</summary>
+        public static string Repair(string xaml, bool b)
+        {
+            var document = XElement.Parse(xaml);
+            XNamespace wpf = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+            if (document.Name.Namespace == XNamespace.None)
+            {
+                foreach (var element in document.DescendantsAndSelf())
+                {
+                    element.Name = wpf + element.Name.LocalName;
+                }
+            }
+            return document.ToString();
+        }
+    }
+
+    public partial class RichTextPropertyGetter
+    {
+        private readonly System.Windows.Documents.FlowDocument _document;
+
+        public RichTextPropertyGetter(System.Windows.Documents.FlowDocument document)
+        {
+            _document = document;
+        }
+
+        public string GetPlainText(bool trim)
+        {
+            var text = new System.Windows.Documents.TextRange(_document.ContentStart, _document.ContentEnd).Text;
+            return trim ? text.Trim() : text;
+        }
+    }
+}
+
+namespace SOLNONEX.Innovator.Util.Document.BBCodeImport
+{
+    public partial class BBCodeImporter
+    {
+        /// <summary>A flow document (XAML) of the BBCode text: one paragraph per line, [b] runs bold, other tags dropped.</summary>
+        public static string Convert(string bbcode, string fontFamily, string fontSize, out string error)
+        {
+            error = null;
+            XNamespace wpf = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+            var document = new XElement(wpf + "FlowDocument",
+                bbcode.Replace("\r", "").Split('\n').Select(line => new XElement(wpf + "Paragraph",
+                    new XAttribute("FontFamily", fontFamily), new XAttribute("FontSize", fontSize),
+                    Regex.Split(line, @"(\[b\].*?\[/b\])").Where(x => x.Length > 0).Select(part => part.StartsWith("[b]")
+                        ? new XElement(wpf + "Run", new XAttribute("FontWeight", "Bold"), Strip(part))
+                        : new XElement(wpf + "Run", Strip(part))))));
+            return document.ToString(SaveOptions.DisableFormatting);
+        }
+
+        private static string Strip(string text) => Regex.Replace(text, @"\[/?[a-zA-Z*]+[^\]]*\]", "");
+    }
+}
