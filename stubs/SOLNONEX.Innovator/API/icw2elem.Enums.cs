@@ -815,6 +815,9 @@ namespace SOLNONEX.Innovator.API.icw2elem
         PRPresContent = 143,
         PRPresContext = 144,
         PRPresElement = 145,
+        BPProcessResource = 146,
+        BRResourceNamedRel = 147,
+        BPResourceRoleAble = 148,
     }
 
     public enum K_VW2

@@ -101,8 +101,26 @@ namespace SOLNONEX.Innovator.API.icw2meta
 
     public partial class ARG_M2LocaleDetails
     {
-        /// <summary>The locale element of the model (ADTranslationAble owned by the model root) or of the model's own language.</summary>
-        public MM2Locale OhLocale { get; set; }
+        /// <summary>The host's locales (metamodel elements shared by every model), one per K_LOCALE.</summary>
+        private static readonly srv.SrvContext LOCALES = new srv.SrvContext();
+
+        /// <summary>The locale element of <see cref="KLocale"/> (its name is the K_LOCALE name, e.g. "de_DE").</summary>
+        public MM2Locale OhLocale
+        {
+            get
+            {
+                lock (LOCALES)
+                {
+                    var locale = LOCALES.Elements.OfType<MM2Locale>().FirstOrDefault(x => x.Name == KLocale.ToString());
+                    if (locale == null)
+                    {
+                        locale = LOCALES.CreateElement<MM2Locale>(null);
+                        locale.Name = KLocale.ToString();
+                    }
+                    return locale;
+                }
+            }
+        }
     }
 
     public partial class ARG_TranslationFilter
@@ -262,5 +280,26 @@ namespace SOLNONEX.Innovator.Util.Extensions
                 set.Add(item);
             }
         }
+    }
+}
+
+namespace SOLNONEX.Innovator.API.icw2bp
+{
+    /// <summary>A resource role of a process (owner, collaborator, competence).</summary>
+    public partial interface BPProcessResource : ADClientAble
+    {
+    }
+
+    /// <summary>An element that resource roles can be assigned to.</summary>
+    public partial interface BPResourceRoleAble : ADClientAble
+    {
+    }
+}
+
+namespace SOLNONEX.Innovator.API.icw2br
+{
+    /// <summary>A named relation between resources (e.g. an org unit transition).</summary>
+    public partial interface BRResourceNamedRel : ADClientAble
+    {
     }
 }

@@ -54,7 +54,8 @@ namespace SOLNONEX.Innovator.ApplicationFramework.Public
             Docked[toolWindow] = position;
         }
 
-        public Dictionary<ToolWindow, WindowPosition> Docked { get; } = new Dictionary<ToolWindow, WindowPosition>();
+        /// <summary>The docked tool windows and where they are docked.</summary>
+        public Dictionary<object, WindowPosition> Docked { get; } = new Dictionary<object, WindowPosition>();
     }
 
     public partial class WorkArea
