@@ -18,6 +18,9 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Model
             }
         }
 
+        internal override string ElementTag =>
+            _direction == K_BP_DATA_IOASSOC_DIRECTION.K_BP_DATA_IOA_SOURCE2TARGET ? "dataInputAssociation" : "dataOutputAssociation";
+
         internal override void AddAttributes(XmlDocument document, XmlElement elemSelf)
         {
             var mIoAssoc = MOh as BPDataIOAssociation;

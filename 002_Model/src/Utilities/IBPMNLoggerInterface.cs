@@ -1,7 +1,6 @@
 using SOLNONEX.Innovator.API.srv;
 using SOLNONEX.Innovator.ApplicationFramework;
 using SOLNONEX.Innovator.Windows.Util;
-using SOLNONEX.Innovator.Plugins.BPMNExport.ImportWizard;
 
 namespace SOLNONEX.Innovator.Plugins.BPMNExport.Utilities
 {

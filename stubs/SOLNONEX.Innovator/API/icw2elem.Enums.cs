@@ -510,6 +510,31 @@ namespace SOLNONEX.Innovator.API.icw2elem
         ReverseName = 2159,
         DisplayTypeForIA = 2160,
         DESCRIPTION = 2161,
+        // the typed members that 002 reads
+        BPActivityResource_ResourceType = 2162,
+        BPDataStore_Capacity = 2163,
+        BPDataStore_IsUnlimited = 2164,
+        BPError_ErrorCode = 2165,
+        BPEscalation_EscalationCode = 2166,
+        BPEventDefinition_IsConditionReused = 2167,
+        BPEventDefinition_IsWaitForCompletion = 2168,
+        BPEventNode_IsInterrupting = 2169,
+        BPGlobalTask_GlobalTaskType = 2170,
+        BPLoopCharx_CompletionCondition = 2171,
+        BPLoopCharx_IsSequential = 2172,
+        BPLoopCharx_TestBefore = 2173,
+        BPSubProcess_AdHocCancelRemainingInstances = 2174,
+        BPSubProcess_AdHocCompletionCondition = 2175,
+        BPSubProcess_AdHocOrdering = 2176,
+        BPSubProcess_IsTriggeredByEvent = 2177,
+        BPSubProcess_SubProcessType = 2178,
+        BPSubProcess_TransactionMethod = 2179,
+        BPTaskNode_IsInstantiate = 2180,
+        BPTaskNode_Script = 2181,
+        BPTaskNode_ScriptLanguage = 2182,
+        BPTaskNode_TaskImplementation = 2183,
+        MEComment_Body = 2184,
+        MMText_IsReadOnly = 2185,
     }
 
     public enum K_CWT
@@ -1095,5 +1120,12 @@ namespace SOLNONEX.Innovator.API.icw2elem
         SourceNode = 253,
         TargetNode = 254,
         OWNEDELEMENT = 255,
+        // the typed members that 002 reads
+        BPActivityNode_LoopCharacteristics = 256,
+        BPArtifact_RepresentedElement = 257,
+        BPOperation_InMessageRef = 258,
+        BPOperation_OutMessageRef = 259,
+        MEReferenceContainerAble_ReferenceAble = 260,
+        SupportedInterfaceRef = 261,
     }
 }

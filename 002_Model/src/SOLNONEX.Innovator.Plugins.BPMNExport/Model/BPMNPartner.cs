@@ -11,6 +11,13 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Model
         private readonly bool _isEntity;
         private readonly BPParticipant _bpParticipant;
 
+        public BPMNPartner(ELElement ohElem)
+            : base(ohElem)
+        {
+            _isEntity = ohElem is BPParticipantEntity;
+            _bpParticipant = Cache.Instance.Get(ohElem, K_VW2.vParticipantConstraint) as BPParticipant;
+        }
+
         internal override string ElementTag
         {
             get

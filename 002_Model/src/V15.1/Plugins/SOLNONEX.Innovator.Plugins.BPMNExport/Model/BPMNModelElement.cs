@@ -19,6 +19,8 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Model
     internal abstract class BPMNModelElement : IComparable
     {
         private const string TEXT = "BPMN EXTENSION";
+        protected static string Prefix => Namespace.BPMN.Prefix;
+        protected static string URI => Namespace.BPMN.URI;
         private readonly string _id;
         protected readonly List<BPMNModelElement> LChildren;
         

@@ -1,0 +1,149 @@
+// Stand-in for the host utilities that the BPMN export calls: list filter, enum names, flow documents and their BBCode,
+// logger, texts (Nls), configuration paths, busy cursor, translation mode, and the site's open document.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
+using System.Windows.Documents;
+using System.Windows.Markup;
+using SOLNONEX.Innovator.API.icw2elem;
+using SOLNONEX.Innovator.API.srv;
+
+namespace SOLNONEX.Innovator.Util.Server
+{
+    public static partial class ListUtil
+    {
+        public static List<T> Filter<T>(this IEnumerable list) => list?.OfType<T>().ToList() ?? new List<T>();
+    }
+
+    public partial class ServerUtil
+    {
+        /// <summary>The name of an enum value of the host.</summary>
+        public static string GetEnumName(K_ENUM kEnum, int value, SrvContext context) =>
+            kEnum == K_ENUM.E_K_VATTR ? ((K_VATTR)value).ToString() : value.ToString();
+    }
+}
+
+namespace SOLNONEX.Innovator.Util.Document
+{
+    public partial class FlowDocUtils
+    {
+        public static bool IsFlowDocument(string text) => text != null && text.TrimStart().StartsWith("<FlowDocument", StringComparison.Ordinal);
+
+        public static FlowDocument ParseXML(string text) => (FlowDocument)XamlReader.Parse(text);
+    }
+}
+
+namespace SOLNONEX.Innovator.Util.Document.BBCodeExport
+{
+    /// <summary>Plain stand-in: the BBCode of a flow document is its text.</summary>
+    public partial class BBCodeExporter
+    {
+        private readonly FlowDocument _document;
+
+        public BBCodeExporter(FlowDocument document)
+        {
+            _document = document;
+        }
+
+        public string GetBBCode() => new TextRange(_document.ContentStart, _document.ContentEnd).Text;
+    }
+}
+
+namespace SOLNONEX.Innovator.Util.Public
+{
+    public partial class Logger
+    {
+        public static void ExceptionOut(string message, Exception exception, bool show = true) => Trace.WriteLine(message + ": " + exception);
+    }
+
+    public partial class ExtCommand
+    {
+        public string LabelTitle => Text;
+    }
+}
+
+namespace SOLNONEX.Innovator.Util
+{
+    public partial class ModelLogin
+    {
+        /// <summary>Whether the host works in translation mode.</summary>
+        public static bool InTranslation { get; set; }
+    }
+}
+
+namespace SOLNONEX.Innovator.Util.ConfigurationFile
+{
+    /// <summary>The host's configuration of last used paths (kept in memory).</summary>
+    public static partial class ConfigFile
+    {
+        private static readonly Dictionary<string, string> Paths = new Dictionary<string, string>();
+
+        public static string LoadPath(string key, string defaultPath) => Paths.TryGetValue(key, out var path) ? path : defaultPath;
+
+        public static void SavePath(string key, string path) => Paths[key] = path;
+    }
+}
+
+namespace SOLNONEX.Innovator.Util.Windows
+{
+    /// <summary>The host's busy cursor: busy while any object is registered.</summary>
+    public static partial class MouseCursor
+    {
+        private static readonly HashSet<object> Busy = new HashSet<object>();
+
+        public static bool IsBusy => Busy.Count > 0;
+
+        public static object RegisterUntimedBusyObject(object owner)
+        {
+            var cookie = new object();
+            Busy.Add(cookie);
+            return cookie;
+        }
+
+        public static void UnregisterUntimedBusyObject(object cookie) => Busy.Remove(cookie);
+    }
+}
+
+namespace SOLNONEX.Innovator.Nls
+{
+    public partial class NlsErr
+    {
+        public static string ErrorReadingFileMsg => "The file {0} could not be read.";
+        public static string NoGuestPlugin => "The plug-in cannot be used by a guest.";
+        public static string NoReadOnlyPlugin => "The plug-in cannot be used with a read-only login.";
+        public static string NothingSelected => "Nothing is selected.";
+    }
+
+    public partial class NlsName
+    {
+        public static string DummyElementName => "<unnamed>";
+    }
+}
+
+namespace SOLNONEX.Innovator.ApplicationFramework.Public
+{
+    public partial class ModelDockSite
+    {
+        /// <summary>The document open in front (a diagram: an IElemWorkArea).</summary>
+        public IElemWorkArea PrimaryDocument { get; set; }
+
+        /// <summary>The work area that has the focus.</summary>
+        public object ActiveWorkArea { get; set; }
+    }
+
+    public partial interface IElemWorkArea
+    {
+        ELElement Element { get; }
+    }
+}
+
+namespace SOLNONEX.Innovator.WorkAreaContent.Diagram.Content
+{
+    /// <summary>The host's diagram work area.</summary>
+    public partial class DiagramControl : ApplicationFramework.Public.IElemWorkArea
+    {
+        public ELElement Element { get; set; }
+    }
+}
