@@ -113,6 +113,10 @@ namespace SOLNONEX.Innovator.API.icw2elem
     {
         MIXED = 1,
         split_join = 2,
+        // the BPMN names that 002 writes with ToString()
+        Unspecified = 3,
+        Converging = 4,
+        Diverging = 5,
     }
 
     public enum K_BP_GATEWAY_TYPE
