@@ -113,6 +113,10 @@ namespace SOLNONEX.Innovator.API.icw2elem
     {
         MIXED = 1,
         split_join = 2,
+        // the BPMN names that 002 writes with ToString()
+        Unspecified = 3,
+        Converging = 4,
+        Diverging = 5,
     }
 
     public enum K_BP_GATEWAY_TYPE
@@ -516,6 +520,31 @@ namespace SOLNONEX.Innovator.API.icw2elem
         ReverseName = 2165,
         DisplayTypeForIA = 2166,
         DESCRIPTION = 2167,
+        // the typed members that 002 reads
+        BPActivityResource_ResourceType = 2168,
+        BPDataStore_Capacity = 2169,
+        BPDataStore_IsUnlimited = 2170,
+        BPError_ErrorCode = 2171,
+        BPEscalation_EscalationCode = 2172,
+        BPEventDefinition_IsConditionReused = 2173,
+        BPEventDefinition_IsWaitForCompletion = 2174,
+        BPEventNode_IsInterrupting = 2175,
+        BPGlobalTask_GlobalTaskType = 2176,
+        BPLoopCharx_CompletionCondition = 2177,
+        BPLoopCharx_IsSequential = 2178,
+        BPLoopCharx_TestBefore = 2179,
+        BPSubProcess_AdHocCancelRemainingInstances = 2180,
+        BPSubProcess_AdHocCompletionCondition = 2181,
+        BPSubProcess_AdHocOrdering = 2182,
+        BPSubProcess_IsTriggeredByEvent = 2183,
+        BPSubProcess_SubProcessType = 2184,
+        BPSubProcess_TransactionMethod = 2185,
+        BPTaskNode_IsInstantiate = 2186,
+        BPTaskNode_Script = 2187,
+        BPTaskNode_ScriptLanguage = 2188,
+        BPTaskNode_TaskImplementation = 2189,
+        MEComment_Body = 2190,
+        MMText_IsReadOnly = 2191,
     }
 
     public enum K_CWT
@@ -1104,5 +1133,12 @@ namespace SOLNONEX.Innovator.API.icw2elem
         SourceNode = 253,
         TargetNode = 254,
         OWNEDELEMENT = 255,
+        // the typed members that 002 reads
+        BPActivityNode_LoopCharacteristics = 256,
+        BPArtifact_RepresentedElement = 257,
+        BPOperation_InMessageRef = 258,
+        BPOperation_OutMessageRef = 259,
+        MEReferenceContainerAble_ReferenceAble = 260,
+        SupportedInterfaceRef = 261,
     }
 }
