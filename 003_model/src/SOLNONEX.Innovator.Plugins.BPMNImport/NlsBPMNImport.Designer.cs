@@ -940,6 +940,12 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport {
             }
         }
         
+        public static string ExporterBizagi {
+            get {
+                return ResourceManager.GetString("ExporterBizagi", resourceCulture);
+            }
+        }
+        
         public static string ErrFileNotFound {
             get {
                 return ResourceManager.GetString("ErrFileNotFound", resourceCulture);

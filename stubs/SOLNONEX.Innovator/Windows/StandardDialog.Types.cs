@@ -3,5 +3,5 @@
 namespace SOLNONEX.Innovator.Windows.StandardDialog
 {
     public partial class AskBox { }
-    public enum AskBoxButtons { }
+    public enum AskBoxButtons { YesNo = 1 }
 }

@@ -720,12 +720,12 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
 
         #region Unsorted Legacy
 
-        internal string LookupAttribute(string name)
+        internal string LookupAttribute(string name, string defaultValue = null)
         {
             return LProperties
                 .Where(property => property.Name.Equals(name))
                 .Select(property => property.Value)
-                .FirstOrDefault();
+                .FirstOrDefault() ?? defaultValue;
         }
 
         protected bool LookupBooleanAttribute(string attribute, ref bool boolVal)

@@ -81,7 +81,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Extensions
             return pExtension;
         }
 
-        internal void Create(BPMNModelElement parent, ELContainerAble ohParent, bool isChild)
+        internal void Create(BPMNModelElement parent, ELContainerAble ohParent, bool isChild = false)
         {
             if (ohParent == null)
                 return;

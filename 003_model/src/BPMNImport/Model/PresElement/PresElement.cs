@@ -79,6 +79,15 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model.PresElement
 		/// </summary>
 		protected internal Container Owner { get; set; }
 		/// <summary>
+		/// Moves the presentation element from its container into the given one (null: detaches it)
+		/// </summary>
+		internal void SetOwner(PresElement owner)
+		{
+			Owner?.Children.Remove(this);
+			Owner = owner as Container;
+			Owner?.Children.Add(this);
+		}
+		/// <summary>
 		/// Gets or sets the own size of the presentation element
 		/// </summary>
 		internal Size? OwnSize { get; set; }

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SOLNONEX.Innovator.API.icw2bp;
 using SOLNONEX.Innovator.API.icw2bpdia;
+using SOLNONEX.Innovator.API.icw2elem;
 using SOLNONEX.Innovator.API.icw2meta;
 using SOLNONEX.Innovator.API.icw2pres;
 using SOLNONEX.Innovator.API.util;

@@ -9,7 +9,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
         internal string SourceOrTarget;
         internal bool IsSource;
 
-        public BPMESourceOrTarget(List<XmlProperty> lProperties, bool isSource)
+        public BPMESourceOrTarget(List<XmlProperty> lProperties, bool isSource = false)
             : base(lProperties)
         {
             LProperties = lProperties;
@@ -27,7 +27,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
         internal string SourceOrTarget;
         internal bool IsSource;
 
-        public BPMESourceOrTargetRef(List<XmlProperty> lProperties, bool isSource)
+        public BPMESourceOrTargetRef(List<XmlProperty> lProperties, bool isSource = false)
             : base(lProperties)
         {
             LProperties = lProperties;

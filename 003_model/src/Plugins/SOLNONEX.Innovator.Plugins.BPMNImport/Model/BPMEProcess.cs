@@ -73,7 +73,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
 
 			SetName(_ohProcess, bpmeFactory);
 
-			bpmeFactory.LogInfo((ELElement)_ohProcess, string.Format(NlsBPMNImport.BPMNProcessCreated, _ohProcess.DisplayName));
+			bpmeFactory.LogInfo(_ohProcess, string.Format(NlsBPMNImport.BPMNProcessCreated, _ohProcess.DisplayName));
 
 			if (OhParticipant != null)
 				OhParticipant.Process = _ohProcess;

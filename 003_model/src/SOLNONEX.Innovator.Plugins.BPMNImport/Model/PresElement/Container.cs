@@ -7,7 +7,6 @@ using SOLNONEX.Innovator.API.icw2elem;
 using SOLNONEX.Innovator.API.icw2model;
 using SOLNONEX.Innovator.API.icw2pres;
 using SOLNONEX.Innovator.API.util;
-using SOLNONEX.Innovator.Plugins.BPMNImport.Model.PresElement.ParticipantAssociation;
 
 namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model.PresElement
 {

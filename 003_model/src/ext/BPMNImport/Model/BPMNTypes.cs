@@ -1,5 +1,3 @@
-using SOLNONEX.Innovator.Plugins.BPMNImport.Enum;
-
 namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
 {
     public class BPMNSchema

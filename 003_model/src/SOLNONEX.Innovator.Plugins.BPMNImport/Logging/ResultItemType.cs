@@ -1,0 +1,9 @@
+namespace SOLNONEX.Innovator.Plugins.BPMNImport.Logging
+{
+    public enum ResultItemType
+    {
+        Info,
+        Warning,
+        Error
+    }
+}
