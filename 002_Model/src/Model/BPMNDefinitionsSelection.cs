@@ -50,10 +50,25 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Model
             foreach (var process in definitions.GetProcess(selection))
             {
                 var term = new ARG_XFindVOCLTerm(false, typeof(BPTaskNode), true);
-                result.UnionWith(ELElementHelper.GetXFind(process.Context, process, false, false, false, term).OfType<BPTaskNode>());
+                result.UnionWith(ELElementHelper.GetXFind(process.Context, null, false, false, false, term)
+                    .OfType<BPTaskNode>()
+                    .Where(task => IsIn(task, process)));
             }
 
             return result;
+        }
+
+        private static bool IsIn(ELElement element, BPProcess process)
+        {
+            for (var owner = element.Owner; owner != null; owner = owner.Owner)
+            {
+                if (Equals(owner, process))
+                {
+                    return true;
+                }
+            }
+
+            return false;
         }
     }
 }

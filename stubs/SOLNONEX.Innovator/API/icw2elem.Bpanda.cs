@@ -1,5 +1,4 @@
-// Stand-in for the host's element queries that the Bpanda connector uses: bulk calls with their argument forms, element search
-// (XFind), elements by UUID, views and values of element lists, and the .NET type of a K_VOCL; all answer from the elements' stores.
+// Stand-in for the host's element queries that the Bpanda connector uses: bulk calls with their argument forms, elements by UUID, views and values of element lists, and the .NET type of a K_VOCL; all answer from the elements' stores.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -55,83 +54,6 @@ namespace SOLNONEX.Innovator.API.icw2elem
         {
             SeqElem = seqElem;
             ValView = valView;
-        }
-    }
-
-    public partial class ARG_XFindTerm
-    {
-        public bool Not { get; set; }
-
-        public virtual bool Matches(ELElement element) => true;
-    }
-
-    public partial class ARG_XFindPropertyTerm : ARG_XFindTerm
-    {
-        public ARG_XFindPropertyTerm(bool not, K_VATTR attribute, K_OPERATOR op, bool ignoreCase, string value)
-        {
-            Not = not;
-            Attribute = attribute;
-            Operator = op;
-            IgnoreCase = ignoreCase;
-            Value = value;
-        }
-
-        public K_VATTR Attribute { get; }
-        public K_OPERATOR Operator { get; }
-        public bool IgnoreCase { get; }
-        public string Value { get; }
-
-        public override bool Matches(ELElement element)
-        {
-            var text = Enum.TryParse(Attribute.ToString(), out K_CW2 cw2) ? element.GetValue(cw2)?.ToString() : null;
-            var comparison = IgnoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
-            var found = text != null && (Operator == K_OPERATOR.CP_CONTAINS ? text.IndexOf(Value, comparison) >= 0 : string.Equals(text, Value, comparison));
-            return found != Not;
-        }
-    }
-
-    public partial class ARG_XFindVOCLTerm : ARG_XFindTerm
-    {
-        public ARG_XFindVOCLTerm(bool not, Type type, bool withSubTypes)
-        {
-            Not = not;
-            Type = type;
-        }
-
-        public Type Type { get; }
-
-        public override bool Matches(ELElement element) => Type.IsInstanceOfType(element) != Not;
-    }
-
-    public partial class ARG_XFindAndTerm : ARG_XFindTerm
-    {
-        public ARG_XFindAndTerm(bool not, List<ARG_XFindTerm> terms)
-        {
-            Not = not;
-            Terms = terms;
-        }
-
-        public List<ARG_XFindTerm> Terms { get; }
-
-        public override bool Matches(ELElement element) => Terms.All(x => x.Matches(element)) != Not;
-    }
-
-    public partial class ELElementHelper
-    {
-        /// <summary>The elements of the model (or below the given one) that the search term finds.</summary>
-        public static List<ELElement> GetXFind(SrvContext context, ELElement root, bool a, bool b, bool c, ARG_XFindTerm term) =>
-            context.Elements.Where(x => root == null || IsBelow(x, root)).Where(term.Matches).ToList();
-
-        private static bool IsBelow(ELElement element, ELElement root)
-        {
-            for (var owner = element.Owner; owner != null; owner = owner.Owner)
-            {
-                if (Equals(owner, root))
-                {
-                    return true;
-                }
-            }
-            return false;
         }
     }
 

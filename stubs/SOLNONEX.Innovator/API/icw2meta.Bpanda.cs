@@ -46,9 +46,6 @@ namespace SOLNONEX.Innovator.API.icw2meta
             Context.Elements.OfType<PRPresElement>().Where(n => n.GetView(K_VW2.AD_CLIENTS).Contains(this))
                 .Select(n => Diagram(n)).OfType<T>().Distinct().ToList();
 
-        /// <summary>The model elements that this presentation element shows.</summary>
-        List<T> GetLogic<T>() => this.GetView(K_VW2.AD_CLIENTS).OfType<T>().ToList();
-
         /// <summary>The diagram that shows this element first.</summary>
         PRPresContext PresentationContext => GetPresContext<PRPresContext>().FirstOrDefault();
 
@@ -61,13 +58,6 @@ namespace SOLNONEX.Innovator.API.icw2meta
             }
             return owner;
         }
-    }
-
-    public partial class ARG_StereotypeInfo
-    {
-        public Type VoclM2Class { get; set; }
-        public string NameStereo { get; set; }
-        public MMStereotype OhStereo { get; set; }
     }
 
     public partial interface ADModel
@@ -87,39 +77,6 @@ namespace SOLNONEX.Innovator.API.icw2meta
                 element.GetView(K_VW2.OWNEDELEMENT).ForEach(todo.Enqueue);
             }
             return result;
-        }
-
-        /// <summary>The stereotypes of the model's profiles with the element type each applies to (K_CW2.STEREOTYPE: a K_VOCL name).</summary>
-        List<ARG_StereotypeInfo> GetAllStereotype() =>
-            GetOwnedElementTransitiveDownOfProfiles<MMStereotype>().Select(x => new ARG_StereotypeInfo
-            {
-                OhStereo = x,
-                NameStereo = x.Name,
-                VoclM2Class = Enum.TryParse(x.GetValue<string>(K_CW2.STEREOTYPE), out K_VOCL vocl) ? M2TypeHelper.GetTypeOf(vocl) : typeof(ADClientAble)
-            }).ToList();
-    }
-
-    public partial class ARG_M2LocaleDetails
-    {
-        /// <summary>The host's locales (metamodel elements shared by every model), one per K_LOCALE.</summary>
-        private static readonly srv.SrvContext LOCALES = new srv.SrvContext();
-
-        /// <summary>The locale element of <see cref="KLocale"/> (its name is the K_LOCALE name, e.g. "de_DE").</summary>
-        public MM2Locale OhLocale
-        {
-            get
-            {
-                lock (LOCALES)
-                {
-                    var locale = LOCALES.Elements.OfType<MM2Locale>().FirstOrDefault(x => x.Name == KLocale.ToString());
-                    if (locale == null)
-                    {
-                        locale = LOCALES.CreateElement<MM2Locale>(null);
-                        locale.Name = KLocale.ToString();
-                    }
-                    return locale;
-                }
-            }
         }
     }
 
@@ -186,11 +143,6 @@ namespace SOLNONEX.Innovator.API.icw2model
         ELElement Constraint => this.GetView(K_VW2.AD_CLIENTS).FirstOrDefault();
     }
 
-    public partial interface MECommentAssign
-    {
-        ELElement Comment => this.GetView(K_VW2.AD_CLIENTS).FirstOrDefault();
-    }
-
     public partial interface MEAttachmentAssign : ADClientAble
     {
         ELElement OwningAttachment => this.GetView(K_VW2.AD_CLIENTS).FirstOrDefault();
@@ -204,47 +156,18 @@ namespace SOLNONEX.Innovator.API.icw2bp
         /// <summary>The node that shows the participant (in the collaboration's diagram).</summary>
         PRPresElement PresentationInMasterView => Context.Elements.OfType<BPDiaParticipantNode>().FirstOrDefault(n => n.GetView(K_VW2.AD_CLIENTS).Contains(this));
     }
-
-    public partial interface BPFlowElement
-    {
-        /// <summary>The process that holds the element, at any depth.</summary>
-        ELElement TopFlowElementContainer
-        {
-            get
-            {
-                var owner = Owner;
-                while (owner != null && owner is not BPProcess)
-                {
-                    owner = owner.Owner;
-                }
-                return owner;
-            }
-        }
-    }
 }
 
 namespace SOLNONEX.Innovator.API.icw2bpdia
 {
-    public partial interface BPDia
-    {
-        List<T> GetOwnedViewNode<T>() => this.GetView(K_VW2.OWNEDELEMENT).OfType<T>().ToList();
-    }
-
     public partial interface BPDiaParticipantNode
     {
         bool IsExpanded { get => this.GetValue<bool>(K_CW2.PRDiaCollapsableVisualNode_Expanded); set => this.SetValue(K_CW2.PRDiaCollapsableVisualNode_Expanded, value); }
-
-        BPDiaProcessViewNode OwnedProcessNode => this.GetView(K_VW2.OWNEDELEMENT).OfType<BPDiaProcessViewNode>().FirstOrDefault();
     }
 
     public partial interface BPDiaCollaborationViewNode
     {
         List<BPDiaParticipantNode> OwnedParticipantNode => this.GetView(K_VW2.OWNEDELEMENT).OfType<BPDiaParticipantNode>().ToList();
-    }
-
-    public partial interface BPDiaProcessViewNode
-    {
-        BPProcess Process => this.GetView(K_VW2.AD_CLIENTS).OfType<BPProcess>().FirstOrDefault();
     }
 }
 

@@ -15,9 +15,6 @@ namespace SOLNONEX.Innovator.ApplicationFramework.Public
 
     public partial class Ino
     {
-        /// <summary>The host's main window (none where the host has no UI).</summary>
-        public static System.Windows.Window Window { get; set; }
-
         public static DockingManager DockingManager { get; } = new DockingManager();
 
         public static Ribbon Ribbon { get; } = new Ribbon();

@@ -1,6 +1,5 @@
 // Stand-in for the host's rich-text helpers the Bpanda connector uses: a parsed flow document (its XAML as XML, and the
-// WPF document it describes where WPF runs), plain text of a flow document, repair of flow-document XAML, and BBCode
-// to flow-document conversion.
+// WPF document it describes where WPF runs), and BBCode to flow-document conversion.
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
@@ -20,40 +19,6 @@ namespace SOLNONEX.Innovator.Util.Document
         public System.Windows.Documents.TextPointer ContentStart => Document.ContentStart;
 
         public System.Windows.Documents.TextPointer ContentEnd => Document.ContentEnd;
-    }
-
-    public partial class FlowDocXML
-    {
-        /// <summary>The XAML with the WPF namespace on its root (what XamlReader needs).</summary>
-        public static string Repair(string xaml, bool b)
-        {
-            var document = XElement.Parse(xaml);
-            XNamespace wpf = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
-            if (document.Name.Namespace == XNamespace.None)
-            {
-                foreach (var element in document.DescendantsAndSelf())
-                {
-                    element.Name = wpf + element.Name.LocalName;
-                }
-            }
-            return document.ToString();
-        }
-    }
-
-    public partial class RichTextPropertyGetter
-    {
-        private readonly System.Windows.Documents.FlowDocument _document;
-
-        public RichTextPropertyGetter(System.Windows.Documents.FlowDocument document)
-        {
-            _document = document;
-        }
-
-        public string GetPlainText(bool trim)
-        {
-            var text = new System.Windows.Documents.TextRange(_document.ContentStart, _document.ContentEnd).Text;
-            return trim ? text.Trim() : text;
-        }
     }
 }
 

@@ -17,9 +17,6 @@ namespace SOLNONEX.Innovator.Util
 {
     public partial class ModelLogin
     {
-        /// <summary>The user works in a display language other than the model's (translation mode).</summary>
-        public static bool InTranslation { get; set; }
-
         public string UserName { get; set; }
 
         public string RoleName { get; set; }
@@ -30,16 +27,6 @@ namespace SOLNONEX.Innovator.Util
         public static bool Exists(string path) => File.Exists(path);
 
         public static void Write(string content, string path) => File.WriteAllText(path, content, new UTF8Encoding(false));
-    }
-
-    public partial class XmlHelper
-    {
-        public static XmlElement CreateXmlElement(XmlElement parent, string name)
-        {
-            var element = parent.OwnerDocument.CreateElement(name);
-            parent.AppendChild(element);
-            return element;
-        }
     }
 
     public static partial class XmlElementExtensions
@@ -78,35 +65,9 @@ namespace SOLNONEX.Innovator.Util.ConfigurationFile
         public static int ColourDisplayMode { get; set; }
     }
 
-    /// <summary>An XML options file in the user's configuration folder.</summary>
     public partial class ConfigFile
     {
-        private readonly XmlDocument _document = new XmlDocument();
-
-        public static string Folder { get; set; } = Path.Combine(Path.GetTempPath(), "InnovatorConfig");
-
         public static string GetPath(string fileName) => Path.Combine(Folder, fileName);
-
-        public ConfigFile()
-        {
-            _document.AppendChild(_document.CreateElement("Configuration"));
-        }
-
-        public ConfigFile(string path)
-        {
-            if (File.Exists(path))
-            {
-                _document.Load(path);
-            }
-        }
-
-        public XmlElement Root => _document.DocumentElement;
-
-        public void Write(string path)
-        {
-            Directory.CreateDirectory(Path.GetDirectoryName(path));
-            _document.Save(path);
-        }
     }
 }
 
@@ -315,7 +276,6 @@ namespace SOLNONEX.Innovator.Nls
     {
         public static string FileNotFound => "The file {0} was not found.";
         public static string TimeoutExceptionText => "The server did not answer in time.";
-        public static string NoReadOnlyPlugin => "The plug-in cannot work with a read-only login.";
     }
 
     public partial class NlsDlg
