@@ -31,7 +31,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
 
         internal BpandaConnectorModel()
         {
-            Model.ModelRoot.ModelLocaleCode = K_LOCALE.de_DE;
+            Add<MM2Locale>(Model.ModelRoot, "de_DE").SetValue(K_CW2.IS_MASTER, true);
             Ino.Site = new InternalModelDockSite { Model = Model };
             Ino.Site.Login.UserName = "modeller";
             Converter.Instance.Clean();
@@ -39,11 +39,11 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Dep.RegisterSingleton<IInnovatorService>(new InnovatorService(Model));
         }
 
-        /// <summary>A stereotype of the profile for elements of the given K_VOCL type.</summary>
-        internal MMStereotype Stereotype(string name, K_VOCL type)
+        /// <summary>A stereotype of the profile for elements of the given type.</summary>
+        internal MMStereotype Stereotype<T>(string name) where T : ELElement
         {
             var stereotype = Add<MMStereotype>(Profile, name);
-            stereotype.SetValue(K_CW2.STEREOTYPE, type.ToString());
+            stereotype.M2Class = typeof(T);
             return stereotype;
         }
 

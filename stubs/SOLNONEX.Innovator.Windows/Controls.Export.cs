@@ -14,20 +14,6 @@ namespace SOLNONEX.Innovator.Windows.Public.Controls
 
 namespace SOLNONEX.Innovator.Windows.Controls.Ribbon
 {
-    public static partial class RibbonManager
-    {
-        private static readonly Dictionary<string, RibbonGroup> Groups = new Dictionary<string, RibbonGroup>();
-
-        public static RibbonGroup GetRibbonGroup(string name)
-        {
-            if (!Groups.TryGetValue(name, out var group))
-            {
-                Groups[name] = group = new RibbonGroup { Name = name };
-            }
-            return group;
-        }
-    }
-
     public partial class RibbonButton
     {
         public object Command { get; set; }
@@ -72,17 +58,5 @@ namespace SOLNONEX.Innovator.Windows.StandardDialog
             Result = string.IsNullOrEmpty(FilePath) ? null : Path.Combine(Directory ?? string.Empty, FilePath);
             return Result != null;
         }
-    }
-
-    public partial class ResultDlg
-    {
-        /// <summary>What the dialog showed last: its type, text, file and details.</summary>
-        public static (ResultType Type, string Text, string File, string Details) LastResult { get; private set; }
-
-        public static void ShowExportSuccess(object command, ResultType type, string text, string file, string details) =>
-            LastResult = (type, text, file, details);
-
-        public static void ShowExportError(object command, string text, string file, string details) =>
-            LastResult = (ResultType.Error, text, file, details);
     }
 }

@@ -27,7 +27,7 @@ using System.Xml.Schema;
 
 namespace SOLNONEX.Innovator.Plugins.BPMNExport.Model
 {
-    public class BPMNDefinitions
+    public partial class BPMNDefinitions
     {
         private class XmlAttributePrivate
         {

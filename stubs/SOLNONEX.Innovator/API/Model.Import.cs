@@ -149,7 +149,6 @@ namespace SOLNONEX.Innovator.API.icw2elem
 
     public partial interface ELNamedElement
     {
-        K_NAME NameKind { get => this.Prop<K_NAME>(); set => this.Prop(value); }
     }
 
     public partial interface ELNamespaceAsgnAble
@@ -218,7 +217,6 @@ namespace SOLNONEX.Innovator.API.icw2model
 
     public partial interface MEComment
     {
-        string Body { get => this.Prop<string>(); set => this.Prop(value); }
 
         List<MECommentAssign> GetOwnedCommentAssign() => GetOwnedElement<MECommentAssign>();
 
@@ -226,7 +224,7 @@ namespace SOLNONEX.Innovator.API.icw2model
         List<MECommentAssign> AssignComment<T>(List<T> elements) where T : ELElement => elements.Select(x =>
         {
             var assign = Context.CreateElement<MECommentAssign>(this);
-            assign.CommentAble = x;
+            assign.CommentAble = (MECommentAble)(ELElement)x;
             return assign;
         }).ToList();
 
@@ -239,7 +237,6 @@ namespace SOLNONEX.Innovator.API.icw2model
 
     public partial interface MECommentAssign
     {
-        ELElement CommentAble { get => this.Prop<ELElement>(); set => this.Prop(value); }
     }
 
     public partial class MEAttachmentHelper

@@ -106,7 +106,7 @@ namespace SOLNONEX.Innovator.API.icw2br
     public partial interface BRPerson : BRResource { }
     public partial interface BRRole : BRResource { }
     public partial interface BRTechnical : BRResource { }
-    public partial interface BRResourceCL : BRResource { }
+    public partial interface BRResourceCL : SOLNONEX.Innovator.API.icw2model.MEModelElement { }
 }
 
 namespace SOLNONEX.Innovator.API.icw2bs

@@ -28,22 +28,22 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPTaskNode : BPActivityNode
     {
-        BPMessage Message => this.GetView(K_VW2.kVW2_MESSAGE_REF).OfType<BPMessage>().FirstOrDefault();
-        BPOperation Operation => this.GetView(K_VW2.BPTaskNodeToImplementationRef).OfType<BPOperation>().FirstOrDefault();
-        string Script => this.GetValue<string>(K_CW2.BPTaskNode_Script);
-        string ScriptLanguage => this.GetValue<string>(K_CW2.BPTaskNode_ScriptLanguage);
-        K_BP_TASK_IMPLEMENTATION TaskImplementation => (K_BP_TASK_IMPLEMENTATION)this.GetValue<int>(K_CW2.BPTaskNode_TaskImplementation);
-        bool IsInstantiateReceiveTask => this.GetValue<bool>(K_CW2.BPTaskNode_IsInstantiate);
+        BPMessage Message { get => this.GetView(K_VW2.kVW2_MESSAGE_REF).OfType<BPMessage>().FirstOrDefault(); set => this.SetView(K_VW2.kVW2_MESSAGE_REF, value == null ? new ELElement[0] : new ELElement[] { value }); }
+        BPOperation Operation { get => this.GetView(K_VW2.BPTaskNodeToImplementationRef).OfType<BPOperation>().FirstOrDefault(); set => this.SetView(K_VW2.BPTaskNodeToImplementationRef, value == null ? new ELElement[0] : new ELElement[] { value }); }
+        string Script { get => this.GetValue<string>(K_CW2.BPTaskNode_Script); set => this.SetValue(K_CW2.BPTaskNode_Script, value); }
+        string ScriptLanguage { get => this.GetValue<string>(K_CW2.BPTaskNode_ScriptLanguage); set => this.SetValue(K_CW2.BPTaskNode_ScriptLanguage, value); }
+        K_BP_TASK_IMPLEMENTATION TaskImplementation { get => (K_BP_TASK_IMPLEMENTATION)this.GetValue<int>(K_CW2.BPTaskNode_TaskImplementation); set => this.SetValue(K_CW2.BPTaskNode_TaskImplementation, (int)value); }
+        bool IsInstantiateReceiveTask { get => this.GetValue<bool>(K_CW2.BPTaskNode_IsInstantiate); set => this.SetValue(K_CW2.BPTaskNode_IsInstantiate, value); }
     }
 
     public partial interface BPSubProcess : BPActivityNode
     {
-        K_BP_SUBPROCESS_TYPE SubProcessType => (K_BP_SUBPROCESS_TYPE)this.GetValue<int>(K_CW2.BPSubProcess_SubProcessType);
-        K_BP_SUBPROCESS_ADHOC_ORDERING AdHocOrdering => (K_BP_SUBPROCESS_ADHOC_ORDERING)this.GetValue<int>(K_CW2.BPSubProcess_AdHocOrdering);
-        string AdHocCompletionCondition => this.GetValue<string>(K_CW2.BPSubProcess_AdHocCompletionCondition);
-        bool AdHocCancelRemainingInstances => this.GetValue<bool>(K_CW2.BPSubProcess_AdHocCancelRemainingInstances);
-        K_BP_SUBPROCESS_TRANSACTION_METHOD TransactionMethod => (K_BP_SUBPROCESS_TRANSACTION_METHOD)this.GetValue<int>(K_CW2.BPSubProcess_TransactionMethod);
-        bool IsTriggeredByEvent => this.GetValue<bool>(K_CW2.BPSubProcess_IsTriggeredByEvent);
+        K_BP_SUBPROCESS_TYPE SubProcessType { get => (K_BP_SUBPROCESS_TYPE)this.GetValue<int>(K_CW2.BPSubProcess_SubProcessType); set => this.SetValue(K_CW2.BPSubProcess_SubProcessType, (int)value); }
+        K_BP_SUBPROCESS_ADHOC_ORDERING AdHocOrdering { get => (K_BP_SUBPROCESS_ADHOC_ORDERING)this.GetValue<int>(K_CW2.BPSubProcess_AdHocOrdering); set => this.SetValue(K_CW2.BPSubProcess_AdHocOrdering, (int)value); }
+        string AdHocCompletionCondition { get => this.GetValue<string>(K_CW2.BPSubProcess_AdHocCompletionCondition); set => this.SetValue(K_CW2.BPSubProcess_AdHocCompletionCondition, value); }
+        bool AdHocCancelRemainingInstances { get => this.GetValue<bool>(K_CW2.BPSubProcess_AdHocCancelRemainingInstances); set => this.SetValue(K_CW2.BPSubProcess_AdHocCancelRemainingInstances, value); }
+        K_BP_SUBPROCESS_TRANSACTION_METHOD TransactionMethod { get => (K_BP_SUBPROCESS_TRANSACTION_METHOD)this.GetValue<int>(K_CW2.BPSubProcess_TransactionMethod); set => this.SetValue(K_CW2.BPSubProcess_TransactionMethod, (int)value); }
+        bool IsTriggeredByEvent { get => this.GetValue<bool>(K_CW2.BPSubProcess_IsTriggeredByEvent); set => this.SetValue(K_CW2.BPSubProcess_IsTriggeredByEvent, value); }
 
         List<T> GetOwnedArtifact<T>() => this.GetView(K_VW2.OWNEDELEMENT).OfType<T>().ToList();
         List<T> GetSequenceFlowElement<T>() => this.GetView(K_VW2.BpFlowElementContainerFlowElementRef).OfType<T>().ToList();
@@ -54,25 +54,25 @@ namespace SOLNONEX.Innovator.API.icw2bp
     {
         bool TestBefore => this.GetValue<bool>(K_CW2.BPLoopCharx_TestBefore);
         string LoopMaximum => this.GetValue<string>(K_CW2.aLoopCharacteristicsLoopMaximum);
-        string LoopCondition => this.GetValue<string>(K_CW2.aBPActivityNodeLoopCharacteristicsLoopCondition);
+        string LoopCondition { get => this.GetValue<string>(K_CW2.aBPActivityNodeLoopCharacteristicsLoopCondition); set => this.SetValue(K_CW2.aBPActivityNodeLoopCharacteristicsLoopCondition, value); }
     }
 
     public partial interface BPMultiInstLoopCharx : ELElement
     {
         bool IsSequential => this.GetValue<bool>(K_CW2.BPLoopCharx_IsSequential);
-        string LoopCardinality => this.GetValue<string>(K_CW2.aBPMultiInstanceLoopCharacteristicsLoopCardinality);
-        string CompletionCondition => this.GetValue<string>(K_CW2.BPLoopCharx_CompletionCondition);
+        string LoopCardinality { get => this.GetValue<string>(K_CW2.aBPMultiInstanceLoopCharacteristicsLoopCardinality); set => this.SetValue(K_CW2.aBPMultiInstanceLoopCharacteristicsLoopCardinality, value); }
+        string CompletionCondition { get => this.GetValue<string>(K_CW2.BPLoopCharx_CompletionCondition); set => this.SetValue(K_CW2.BPLoopCharx_CompletionCondition, value); }
     }
 
     public partial interface BPEventNode : BPSequenceFlowNode
     {
-        BPActivityNode ActivityNode => this.GetView(K_VW2.kVW2_BP_ACTIVITY).OfType<BPActivityNode>().FirstOrDefault();
-        bool IsInterrupting => this.GetValue<bool>(K_CW2.BPEventNode_IsInterrupting);
+        BPActivityNode ActivityNode { get => this.GetView(K_VW2.kVW2_BP_ACTIVITY).OfType<BPActivityNode>().FirstOrDefault(); set => this.SetView(K_VW2.kVW2_BP_ACTIVITY, new ELElement[] { value }); }
+        bool IsInterrupting { get => this.GetValue<bool>(K_CW2.BPEventNode_IsInterrupting); set => this.SetValue(K_CW2.BPEventNode_IsInterrupting, value); }
     }
 
     public partial interface BPGateway : BPSequenceFlowNode
     {
-        bool IsInstantiateEventBasedGateway => this.GetValue<bool>(K_CW2.aBPGatewayInstantiate);
+        bool IsInstantiateEventBasedGateway { get => this.GetValue<bool>(K_CW2.aBPGatewayInstantiate); set => this.SetValue(K_CW2.aBPGatewayInstantiate, value); }
     }
 
     public partial interface BPSequenceFlow : BPFlowElement { }
@@ -89,8 +89,8 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPDataObject : BPItemAwareElement
     {
-        K_BP_DATA_OBJECT_TYPE DataObjectType => (K_BP_DATA_OBJECT_TYPE)this.GetValue<int>(K_CW2.BP_DATA_OBJECT_TYPE);
-        BPDataStore DataStore => this.GetView(K_VW2.DataStore).OfType<BPDataStore>().FirstOrDefault();
+        K_BP_DATA_OBJECT_TYPE DataObjectType { get => (K_BP_DATA_OBJECT_TYPE)this.GetValue<int>(K_CW2.BP_DATA_OBJECT_TYPE); set => this.SetValue(K_CW2.BP_DATA_OBJECT_TYPE, (int)value); }
+        BPDataStore DataStore { get => this.GetView(K_VW2.DataStore).OfType<BPDataStore>().FirstOrDefault(); set => this.SetView(K_VW2.DataStore, value == null ? new ELElement[0] : new ELElement[] { value }); }
     }
 
     public partial interface BPDataStore : BPItemAwareElement
@@ -103,7 +103,7 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPEventDefinition : ELObject, ELContAsgnAble, MMTextAble, MMStereotypeAble
     {
-        K_BP_EVENTDEFINITION_TYPE EventDefinitionType => (K_BP_EVENTDEFINITION_TYPE)this.GetValue<int>(K_CW2.BP_EVENT_DEFINITION_TYPE);
+        K_BP_EVENTDEFINITION_TYPE EventDefinitionType { get => (K_BP_EVENTDEFINITION_TYPE)this.GetValue<int>(K_CW2.BP_EVENT_DEFINITION_TYPE); set => this.SetValue(K_CW2.BP_EVENT_DEFINITION_TYPE, (int)value); }
         string EventExpression => this.GetValue<string>(K_CW2.EndToGenericExpression);
         bool IsWaitForCompletion => this.GetValue<bool>(K_CW2.BPEventDefinition_IsWaitForCompletion);
 
@@ -128,21 +128,21 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPTimerEventDefinition : BPEventDefinition
     {
-        string TimeExpression => this.GetValue<string>(K_CW2.aBPTimerEventDefinitionTimeCycle);
+        string TimeExpression { get => this.GetValue<string>(K_CW2.aBPTimerEventDefinitionTimeCycle); set => this.SetValue(K_CW2.aBPTimerEventDefinitionTimeCycle, value); }
     }
 
     public partial interface BPLinkEventDefinition : BPEventDefinition { }
 
     public partial interface BPError : ELObject
     {
-        string ErrorCode => this.GetValue<string>(K_CW2.BPError_ErrorCode);
-        ELElement ItemRef => this.GetView(K_VW2.ItemSubjectRef).FirstOrDefault();
+        string ErrorCode { get => this.GetValue<string>(K_CW2.BPError_ErrorCode); set => this.SetValue(K_CW2.BPError_ErrorCode, value); }
+        ELElement ItemRef { get => this.GetView(K_VW2.ItemSubjectRef).FirstOrDefault(); set => this.SetView(K_VW2.ItemSubjectRef, value == null ? new ELElement[0] : new ELElement[] { value }); }
     }
 
     public partial interface BPEscalation : ELObject
     {
-        string EscalationCode => this.GetValue<string>(K_CW2.BPEscalation_EscalationCode);
-        ELElement ItemRef => this.GetView(K_VW2.ItemSubjectRef).FirstOrDefault();
+        string EscalationCode { get => this.GetValue<string>(K_CW2.BPEscalation_EscalationCode); set => this.SetValue(K_CW2.BPEscalation_EscalationCode, value); }
+        ELElement ItemRef { get => this.GetView(K_VW2.ItemSubjectRef).FirstOrDefault(); set => this.SetView(K_VW2.ItemSubjectRef, value == null ? new ELElement[0] : new ELElement[] { value }); }
     }
 
     public partial interface BPProcess : BCRootReuseAbleElement, BPInputOutputSpecifyAble, BPFlowElementContainer
@@ -196,18 +196,18 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPActivityResource : ELObject, ELContAsgnAble
     {
-        K_BP_ACTIVITYRESOURCE_TYPE ResourceType => (K_BP_ACTIVITYRESOURCE_TYPE)this.GetValue<int>(K_CW2.BPActivityResource_ResourceType);
-        MERefAbleAsResource Resource => this.GetView(K_VW2.Resource).OfType<MERefAbleAsResource>().FirstOrDefault();
+        K_BP_ACTIVITYRESOURCE_TYPE ResourceType { get => (K_BP_ACTIVITYRESOURCE_TYPE)this.GetValue<int>(K_CW2.BPActivityResource_ResourceType); set => this.SetValue(K_CW2.BPActivityResource_ResourceType, (int)value); }
+        MERefAbleAsResource Resource { get => this.GetView(K_VW2.Resource).OfType<MERefAbleAsResource>().FirstOrDefault(); set => this.SetView(K_VW2.Resource, value == null ? new ELElement[0] : new ELElement[] { value }); }
     }
 
     public partial interface BPGlobalTaskResource : ELObject, ELContAsgnAble
     {
-        MERefAbleAsResource Resource => this.GetView(K_VW2.Resource).OfType<MERefAbleAsResource>().FirstOrDefault();
+        MERefAbleAsResource Resource { get => this.GetView(K_VW2.Resource).OfType<MERefAbleAsResource>().FirstOrDefault(); set => this.SetView(K_VW2.Resource, value == null ? new ELElement[0] : new ELElement[] { value }); }
     }
 
     public partial interface BPGlobalTask : BCRootReuseAbleElement, BPInputOutputSpecifyAble, ELContainerAble
     {
-        K_BP_GLOBAL_TASK_TYPE GlobalTaskType => (K_BP_GLOBAL_TASK_TYPE)this.GetValue<int>(K_CW2.BPGlobalTask_GlobalTaskType);
+        K_BP_GLOBAL_TASK_TYPE GlobalTaskType { get => (K_BP_GLOBAL_TASK_TYPE)this.GetValue<int>(K_CW2.BPGlobalTask_GlobalTaskType); set => this.SetValue(K_CW2.BPGlobalTask_GlobalTaskType, (int)value); }
         K_BP_TASK_IMPLEMENTATION TaskImplementation => (K_BP_TASK_IMPLEMENTATION)this.GetValue<int>(K_CW2.BPTaskNode_TaskImplementation);
         List<BPInterface> SupportedInterfaceRef => this.GetView(K_VW2.SupportedInterfaceRef).OfType<BPInterface>().ToList();
         List<BPGlobalTaskResource> GetResource() => this.GetView(K_VW2.BP_ACTIVITY_RESOURCE).OfType<BPGlobalTaskResource>().ToList();
@@ -231,16 +231,16 @@ namespace SOLNONEX.Innovator.API.icw2bp
     public partial interface BPOperation : ELObject, ELContAsgnAble
     {
         BPInterface OwningBPInterface => Owner as BPInterface;
-        BPMessage InMessageRef => this.GetView(K_VW2.BPOperation_InMessageRef).OfType<BPMessage>().FirstOrDefault();
-        BPMessage OutMessageRef => this.GetView(K_VW2.BPOperation_OutMessageRef).OfType<BPMessage>().FirstOrDefault();
-        List<BPError> ErrorRef => this.GetView(K_VW2.BP_EVENT_DEFINITION_CALLS_BP_ERROR).OfType<BPError>().ToList();
+        BPMessage InMessageRef { get => this.GetView(K_VW2.BPOperation_InMessageRef).OfType<BPMessage>().FirstOrDefault(); set => this.SetView(K_VW2.BPOperation_InMessageRef, value == null ? new ELElement[0] : new ELElement[] { value }); }
+        BPMessage OutMessageRef { get => this.GetView(K_VW2.BPOperation_OutMessageRef).OfType<BPMessage>().FirstOrDefault(); set => this.SetView(K_VW2.BPOperation_OutMessageRef, value == null ? new ELElement[0] : new ELElement[] { value }); }
+        List<BPError> ErrorRef { get => this.GetView(K_VW2.BP_EVENT_DEFINITION_CALLS_BP_ERROR).OfType<BPError>().ToList(); set => this.SetView(K_VW2.BP_EVENT_DEFINITION_CALLS_BP_ERROR, value.OfType<ELElement>()); }
     }
 
     public partial interface BPMessage : ELObject { }
 
     public partial interface BPArtifact : ELObject, ELContAsgnAble, MMTextAble, MMStereotypeAble, MECommentAble
     {
-        MEStereotypeAble RepresentedElement => this.GetView(K_VW2.BPArtifact_RepresentedElement).OfType<MEStereotypeAble>().FirstOrDefault();
+        MEStereotypeAble RepresentedElement { get => this.GetView(K_VW2.BPArtifact_RepresentedElement).OfType<MEStereotypeAble>().FirstOrDefault(); set => this.SetView(K_VW2.BPArtifact_RepresentedElement, value == null ? new ELElement[0] : new ELElement[] { value }); }
         List<T> GetOutgoingAssociationArtifact<T>() => this.GetView(K_VW2.OutgoingConnection).OfType<T>().ToList();
         List<T> GetIncomingAssociationArtifact<T>() => this.GetView(K_VW2.IncomingConnection).OfType<T>().ToList();
     }

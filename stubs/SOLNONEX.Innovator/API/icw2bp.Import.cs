@@ -51,7 +51,6 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPSequenceFlowNode
     {
-        List<BPSequenceFlow> GetOutgoingSequenceFlow() => Context.Elements.OfType<BPSequenceFlow>().Where(x => Equals(x.Source, this)).ToList();
 
         List<BPSequenceFlow> GetIncomingSequenceFlow() => Context.Elements.OfType<BPSequenceFlow>().Where(x => Equals(x.Target, this)).ToList();
     }
@@ -66,7 +65,6 @@ namespace SOLNONEX.Innovator.API.icw2bp
         int CostsPerExecution { get => this.Prop<int>(); set => this.Prop(value); }
         int MeanLoopNumber { get => this.Prop<int>(); set => this.Prop(value); }
         K_BP_ACTIVITY_LOOPCHARX_TYPE LoopCharxType { get => this.Prop<K_BP_ACTIVITY_LOOPCHARX_TYPE>(); set => this.Prop(value); }
-        ELContainerAble LoopCharacteristics { get => this.Prop<ELContainerAble>(); set => this.Prop(value); }
         bool MultiLoopIsSequential { get => this.Prop<bool>(); set => this.Prop(value); }
         string StdLoopMaximum { get => this.Prop<string>(); set => this.Prop(value); }
         bool StdLoopTestBefore { get => this.Prop<bool>(); set => this.Prop(value); }
@@ -78,26 +76,13 @@ namespace SOLNONEX.Innovator.API.icw2bp
         K_BP_TASKNODE_TYPE TaskType { get => this.Prop<K_BP_TASKNODE_TYPE>(); set => this.Prop(value); }
         BPCallAbleProcessElement CallAbleProcessElement { get => this.Prop<BPCallAbleProcessElement>(); set => this.Prop(value); }
         BPDiaProcessViewNode CalledMasterProcessViewNode => (CallAbleProcessElement as BPProcess)?.MasterProcessViewNode;
-        bool IsInstantiateReceiveTask { get => this.Prop<bool>(); set => this.Prop(value); }
-        BPMessage Message { get => this.Prop<BPMessage>(); set => this.Prop(value); }
-        BPOperation Operation { get => this.Prop<BPOperation>(); set => this.Prop(value); }
-        string Script { get => this.Prop<string>(); set => this.Prop(value); }
-        string ScriptLanguage { get => this.Prop<string>(); set => this.Prop(value); }
-        K_BP_TASK_IMPLEMENTATION TaskImplementation { get => this.Prop<K_BP_TASK_IMPLEMENTATION>(); set => this.Prop(value); }
         List<BPDataObject> GetDataInput() => GetOwnedElement<BPDataObject>().Where(x => x.DataObjectType == K_BP_DATA_OBJECT_TYPE.DATA_INPUT).ToList();
         List<BPDataObject> GetDataOutput() => GetOwnedElement<BPDataObject>().Where(x => x.DataObjectType == K_BP_DATA_OBJECT_TYPE.DATA_OUTPUT).ToList();
     }
 
     public partial interface BPSubProcess
     {
-        bool AdHocCancelRemainingInstances { get => this.Prop<bool>(); set => this.Prop(value); }
-        string AdHocCompletionCondition { get => this.Prop<string>(); set => this.Prop(value); }
-        K_BP_SUBPROCESS_ADHOC_ORDERING AdHocOrdering { get => this.Prop<K_BP_SUBPROCESS_ADHOC_ORDERING>(); set => this.Prop(value); }
-        bool IsTriggeredByEvent { get => this.Prop<bool>(); set => this.Prop(value); }
-        K_BP_SUBPROCESS_TYPE SubProcessType { get => this.Prop<K_BP_SUBPROCESS_TYPE>(); set => this.Prop(value); }
-        K_BP_SUBPROCESS_TRANSACTION_METHOD TransactionMethod { get => this.Prop<K_BP_SUBPROCESS_TRANSACTION_METHOD>(); set => this.Prop(value); }
         List<BPDataObject> GetDataObject() => GetOwnedElement<BPDataObject>();
-        List<T> GetSequenceFlowElement<T>() => GetOwnedElement<T>();
     }
 
     public partial interface BPFlowElementContainer
@@ -116,9 +101,7 @@ namespace SOLNONEX.Innovator.API.icw2bp
     {
         K_BP_EVENT_TYPE EventType { get => this.Prop<K_BP_EVENT_TYPE>(); set => this.Prop(value); }
         K_BP_EVENTDEFINITION_TYPE EventDefinitionType { get => this.Prop<K_BP_EVENTDEFINITION_TYPE>(); set => this.Prop(value); }
-        bool IsInterrupting { get => this.Prop<bool>(); set => this.Prop(value); }
         bool IsParallelMultiple { get => this.Prop<bool>(); set => this.Prop(value); }
-        BPActivityNode ActivityNode { get => this.Prop<BPActivityNode>(); set => this.Prop(value); }
         BPDataObject EventDataObject { get => this.Prop<BPDataObject>(); set => this.Prop(value); }
         int ExecutionTime { get => this.Prop<int>(); set => this.Prop(value); }
         int FrequencyPerYear { get => this.Prop<int>(); set => this.Prop(value); }
@@ -135,7 +118,6 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPEventDefinition
     {
-        K_BP_EVENTDEFINITION_TYPE EventDefinitionType { get => this.Prop<K_BP_EVENTDEFINITION_TYPE>(); set => this.Prop(value); }
         BPActivityNode ActivityNode { get => this.Prop<BPActivityNode>(); set => this.Prop(value); }
         BPError ErrorRef { get => this.Prop<BPError>(); set => this.Prop(value); }
         BPEscalation Escalation { get => this.Prop<BPEscalation>(); set => this.Prop(value); }
@@ -147,7 +129,6 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPTimerEventDefinition
     {
-        string TimeExpression { get => this.Prop<string>(); set => this.Prop(value); }
         K_BP_TIME_EXPRESSION_TYPE TimeExpressionType { get => this.Prop<K_BP_TIME_EXPRESSION_TYPE>(); set => this.Prop(value); }
     }
 
@@ -166,7 +147,6 @@ namespace SOLNONEX.Innovator.API.icw2bp
         K_BP_GATEWAY_TYPE GatewayType { get => this.Prop<K_BP_GATEWAY_TYPE>(); set => this.Prop(value); }
         K_BP_GATEWAY_DIRECTION GatewayDirection { get => this.Prop<K_BP_GATEWAY_DIRECTION>(); set => this.Prop(value); }
         bool IsGatewayDirectionDynamic { get => this.Prop<bool>(); set => this.Prop(value); }
-        bool IsInstantiateEventBasedGateway { get => this.Prop<bool>(); set => this.Prop(value); }
     }
 
     public partial interface BPSequenceFlow
@@ -196,14 +176,10 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPAssociationArtifact
     {
-        ELElement Source => this.GetView(K_VW2.FROM).FirstOrDefault();
-        ELElement Target => this.GetView(K_VW2.TO).FirstOrDefault();
-        K_BP_ASSOCIATION_DIRECTION AssociationDirection { get => this.Prop<K_BP_ASSOCIATION_DIRECTION>(); set => this.Prop(value); }
     }
 
     public partial interface BPArtifact
     {
-        ELElement RepresentedElement { get => this.Prop<ELElement>(); set => this.Prop(value); }
     }
 
     public partial interface BPItemAwareElement
@@ -216,10 +192,8 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPDataObject
     {
-        K_BP_DATA_OBJECT_TYPE DataObjectType { get => this.GetValue<K_BP_DATA_OBJECT_TYPE>(K_CW2.BP_DATA_OBJECT_TYPE); set => this.SetValue(K_CW2.BP_DATA_OBJECT_TYPE, value); }
         bool IsCollection { get => this.GetValue<bool>(K_CW2.K_CW2_USE_COLLECTIONS); set => this.SetValue(K_CW2.K_CW2_USE_COLLECTIONS, value); }
         string DataStateDefinition { get => this.Prop<string>(); set => this.Prop(value); }
-        BPDataStore DataStore { get => this.Prop<BPDataStore>(); set => this.Prop(value); }
         BPItemDefinition ItemSubjectRef { get => this.Prop<BPItemDefinition>(); set => this.Prop(value); }
         List<BPDataIOAssociation> DataIOAssociationAtSrc => GetDataIOAssocAtSrc();
         List<BPDataIOAssociation> DataIOAssociationAtTrg => GetDataIOAssocAtTrg();
@@ -271,7 +245,6 @@ namespace SOLNONEX.Innovator.API.icw2bp
         BPCollaboration Collaboration => Participant.Select(x => x.Owner).OfType<BPCollaboration>().FirstOrDefault();
         BPDia DefinitionDiagram => Context.Elements.OfType<BPDia>().FirstOrDefault(x => Equals(x.Owner, this));
         BPDia DiagramOfStandardView => MasterProcessViewNode?.Diagram as BPDia;
-        BPDiaProcessViewNode MasterProcessViewNode => Context.Elements.OfType<BPDiaProcessViewNode>().FirstOrDefault(x => x.IsMasterView && Equals(x.Process, this));
         List<BPLaneSet> GetOwnedLaneSet() => GetOwnedElement<BPLaneSet>();
         List<BPDiaProcessViewNode> GetProcessViewNode() => Context.Elements.OfType<BPDiaProcessViewNode>().Where(x => x.GetLogic<BPProcess>().Contains(this)).ToList();
         List<T> GetTaskNode<T>() => GetOwnedElementTransitiveDown<T>();
@@ -329,21 +302,14 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPError
     {
-        BPItemDefinition ItemRef { get => this.Prop<BPItemDefinition>(); set => this.Prop(value); }
-        string ErrorCode { get => this.Prop<string>(); set => this.Prop(value); }
     }
 
     public partial interface BPEscalation
     {
-        BPItemDefinition ItemRef { get => this.Prop<BPItemDefinition>(); set => this.Prop(value); }
-        string EscalationCode { get => this.Prop<string>(); set => this.Prop(value); }
     }
 
     public partial interface BPOperation
     {
-        List<BPError> ErrorRef { get => this.PropList<BPError>(); set => this.Prop(value); }
-        BPMessage InMessageRef { get => this.Prop<BPMessage>(); set => this.Prop(value); }
-        BPMessage OutMessageRef { get => this.Prop<BPMessage>(); set => this.Prop(value); }
     }
 
     public partial interface BPItemDefinition
@@ -356,17 +322,14 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPGlobalTask : BPCallAbleProcessElement
     {
-        K_BP_GLOBAL_TASK_TYPE GlobalTaskType { get => this.Prop<K_BP_GLOBAL_TASK_TYPE>(); set => this.Prop(value); }
         List<T> GetTaskNode<T>() => Context.Elements.OfType<BPTaskNode>().Where(x => Equals(x.CallAbleProcessElement, this)).OfType<T>().ToList();
     }
 
     public partial interface BPActivityResource
     {
-        K_BP_ACTIVITYRESOURCE_TYPE ResourceType { get => this.Prop<K_BP_ACTIVITYRESOURCE_TYPE>(); set => this.Prop(value); }
         K_BP_ACTIVITYRESOURCE_RACI_TYPE AssignmentType { get => this.Prop<K_BP_ACTIVITYRESOURCE_RACI_TYPE>(); set => this.Prop(value); }
         string OperatingDemand { get => this.Prop<string>(); set => this.Prop(value); }
         int OperatingTime { get => this.Prop<int>(); set => this.Prop(value); }
-        MERefAbleAsResource Resource { get => this.Prop<MERefAbleAsResource>(); set => this.Prop(value); }
     }
 
     public partial interface BPGlobalTaskResource
@@ -374,7 +337,6 @@ namespace SOLNONEX.Innovator.API.icw2bp
         K_BP_ACTIVITYRESOURCE_RACI_TYPE AssignmentType { get => this.Prop<K_BP_ACTIVITYRESOURCE_RACI_TYPE>(); set => this.Prop(value); }
         string OperatingDemand { get => this.Prop<string>(); set => this.Prop(value); }
         int OperatingTime { get => this.Prop<int>(); set => this.Prop(value); }
-        MERefAbleAsResource Resource { get => this.Prop<MERefAbleAsResource>(); set => this.Prop(value); }
     }
 
     public partial interface BPResourceAtLane
@@ -386,13 +348,10 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPMultiInstLoopCharx
     {
-        string CompletionCondition { get => this.Prop<string>(); set => this.Prop(value); }
-        string LoopCardinality { get => this.Prop<string>(); set => this.Prop(value); }
     }
 
     public partial interface BPStdLoopCharx
     {
-        string LoopCondition { get => this.Prop<string>(); set => this.Prop(value); }
     }
 }
 

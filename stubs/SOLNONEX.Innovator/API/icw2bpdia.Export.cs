@@ -49,7 +49,7 @@ namespace SOLNONEX.Innovator.API.icw2bpdia
 
     public partial interface BPDiaViewNode : icw2pres.PRDiaNode
     {
-        bool IsMasterView => this.GetValue<bool>(K_CW2.IS_MASTER);
+        bool IsMasterView { get => this.GetValue<bool>(K_CW2.IS_MASTER); set => this.SetValue(K_CW2.IS_MASTER, value); }
 
         icw2pres.PRDia Diagram => this.GetView(K_VW2.PARENT_DIAGRAM).OfType<icw2pres.PRDia>().FirstOrDefault();
 

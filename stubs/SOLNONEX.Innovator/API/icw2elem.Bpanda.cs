@@ -1,4 +1,4 @@
-// Stand-in for the host's element queries that the Bpanda connector uses: bulk calls with their argument forms, elements by UUID, views and values of element lists, and the .NET type of a K_VOCL; all answer from the elements' stores.
+// Stand-in for the host's element queries that the Bpanda connector uses: bulk calls with their argument forms, elements by UUID, views and values of element lists; all answer from the elements' stores.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -83,12 +83,5 @@ namespace SOLNONEX.Innovator.API.icw2elem
             listElement.Distinct().ToDictionary(x => x, x => x.GetValue(cw2) is { } value
                 ? new Dictionary<long, object> { [(long)cw2] = value }
                 : new Dictionary<long, object>());
-    }
-
-    public partial class M2TypeHelper
-    {
-        /// <summary>The element interface of the host that the K_VOCL names.</summary>
-        public static Type GetTypeOf(K_VOCL vocl) =>
-            typeof(ELElement).Assembly.GetTypes().FirstOrDefault(x => x.IsInterface && x.Name == vocl.ToString() && typeof(ELElement).IsAssignableFrom(x));
     }
 }

@@ -21,7 +21,7 @@ namespace SOLNONEX.Innovator.API.icw2elem
         List<T> GetOwnerTransitive<T>()
         {
             var result = new List<T>();
-            for (var owner = Owner; owner != null; owner = owner.Owner)
+            for (ELElement owner = Owner; owner != null; owner = owner.Owner)
             {
                 if (owner is T t)
                 {
@@ -38,7 +38,7 @@ namespace SOLNONEX.Innovator.API.icw2elem
 
     public partial interface ELNamedElement
     {
-        K_NAME NameKind => (K_NAME)this.GetValue<int>(K_CW2.NameKind);
+        K_NAME NameKind { get => (K_NAME)this.GetValue<int>(K_CW2.NameKind); set => this.SetValue(K_CW2.NameKind, (int)value); }
     }
 
     public partial interface ELObject
@@ -52,6 +52,10 @@ namespace SOLNONEX.Innovator.API.icw2elem
 
     public partial class ARG_ModifyFlowDocumentsReq
     {
+        public ARG_ModifyFlowDocumentsReq()
+        {
+        }
+
         public List<MMText> SeqText { get; } = new List<MMText>();
         public List<string> SeqValue { get; } = new List<string>();
         public List<bool> SeqDefault { get; } = new List<bool>();
@@ -103,6 +107,10 @@ namespace SOLNONEX.Innovator.API.icw2meta
 
     public partial class ARG_MMTextValueList
     {
+        public ARG_MMTextValueList()
+        {
+        }
+
         public List<MMText> SeqText { get; } = new List<MMText>();
         public List<string> SeqValue { get; } = new List<string>();
         public List<bool> SeqDefault { get; } = new List<bool>();
@@ -110,6 +118,10 @@ namespace SOLNONEX.Innovator.API.icw2meta
 
     public partial class ARG_M2LocaleDetails
     {
+        public ARG_M2LocaleDetails()
+        {
+        }
+
         public string Code { get; set; }
         public bool IsModelLocale { get; set; }
         public MM2Locale OhLocale { get; set; }
@@ -179,8 +191,9 @@ namespace SOLNONEX.Innovator.API.icw2meta
     public partial interface ADModel
     {
         /// <summary>The locales of the model (MM2Locale elements); the model locale is flagged IS_MASTER, its translations hang below it.</summary>
-        List<ARG_M2LocaleDetails> GetM2LocaleDetails() =>
-            Context.Elements.OfType<MM2Locale>()
+        List<ARG_M2LocaleDetails> GetM2LocaleDetails()
+        {
+            var list = Context.Elements.OfType<MM2Locale>()
                 .Select(x => new ARG_M2LocaleDetails
                 {
                     Code = x.Name,
@@ -189,6 +202,16 @@ namespace SOLNONEX.Innovator.API.icw2meta
                     OhTrans = x.GetView(K_VW2.OWNEDELEMENT).OfType<ADTranslationAble>().FirstOrDefault()
                 })
                 .ToList();
+            if (list.Any())
+            {
+                return list;
+            }
+
+            // a model without locale elements: its language (ModelLocaleCode) and its translations
+            list.Add(new ARG_M2LocaleDetails(null, ModelLocaleCode, true));
+            list.AddRange(this.GetView(K_VW2.OWNEDELEMENT).OfType<ADTranslationAble>().Select(x => new ARG_M2LocaleDetails(x, x.Locale, false)));
+            return list;
+        }
     }
 
     /// <summary>A set of translations: its entries (K_VW2.TEXTRESOURCES) are named after the attribute they translate and
@@ -232,6 +255,12 @@ namespace SOLNONEX.Innovator.API.icw2meta
                 language.SeqTrans.AddRange(elements.SelectMany(translation.Entries).Select(ADTranslationAble.Property));
                 result.SeqLang.Add(language);
             }
+            foreach (var element in elements)
+            {
+                var item = new ARG_TranslationElement { OhElem = element };
+                item.SeqProp.Add(new ARG_TranslationProperty { OhElem = element, KVAttr = K_VATTR.NAME, StrName = "Name", StrValue = (element as ELNamedElement)?.Name });
+                result.SeqElem.Add(item);
+            }
             return result;
         }
 
@@ -259,7 +288,7 @@ namespace SOLNONEX.Innovator.API.icw2model
 
     public partial interface MEComment : MECommentAble
     {
-        string Body => this.GetValue<string>(K_CW2.MEComment_Body);
+        string Body { get => this.GetValue<string>(K_CW2.MEComment_Body); set => this.SetValue(K_CW2.MEComment_Body, value); }
 
         List<T> GetCommentAble<T>() => this.GetView(K_VW2.ANNOTATEDELEMENT).OfType<T>().ToList();
     }
@@ -267,7 +296,7 @@ namespace SOLNONEX.Innovator.API.icw2model
     public partial interface MECommentAssign : ELObject, ELContAsgnAble
     {
         MEComment Comment => this.GetView(K_VW2.BPSequenceFlow_Source).OfType<MEComment>().FirstOrDefault();
-        MECommentAble CommentAble => this.GetView(K_VW2.BPSequenceFlow_Target).OfType<MECommentAble>().FirstOrDefault();
+        MECommentAble CommentAble { get => this.GetView(K_VW2.BPSequenceFlow_Target).OfType<MECommentAble>().FirstOrDefault(); set => this.SetView(K_VW2.BPSequenceFlow_Target, new ELElement[] { value }); }
     }
 
     public partial interface MEPackage : ELContainerAble, MEReferenceContainerAble { }

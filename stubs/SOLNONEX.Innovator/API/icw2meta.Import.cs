@@ -131,18 +131,6 @@ namespace SOLNONEX.Innovator.API.icw2meta
 
     public partial class ADTranslationAbleHelper
     {
-        /// <summary>The translatable names and texts of the elements.</summary>
-        public static ARG_Translations GetTranslations(SrvContext context, List<ELUUIDAble> elements, List<ADTranslationAble> languages, bool withTexts)
-        {
-            var result = new ARG_Translations();
-            foreach (var element in elements)
-            {
-                var item = new ARG_TranslationElement { OhElem = element };
-                item.SeqProp.Add(new ARG_TranslationProperty { OhElem = element, KVAttr = K_VATTR.NAME, StrName = "Name", StrValue = (element as ELNamedElement)?.Name });
-                result.SeqElem.Add(item);
-            }
-            return result;
-        }
     }
 
     public partial interface MMStereotype
@@ -281,6 +269,12 @@ namespace SOLNONEX.Innovator.API.icw2elem
     {
         public ELElement OhElem { get; set; }
         public List<ARG_TranslationProperty> SeqProp { get; set; } = new List<ARG_TranslationProperty>();
+    }
+
+    public partial class ARG_TranslationMatrix
+    {
+        /// <summary>The translatable properties per element.</summary>
+        public List<ARG_TranslationElement> SeqElem { get; set; } = new List<ARG_TranslationElement>();
     }
 
     public partial class ARG_Translations

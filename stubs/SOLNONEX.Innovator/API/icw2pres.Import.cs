@@ -165,7 +165,6 @@ namespace SOLNONEX.Innovator.API.icw2bpdia
 
     public partial interface BPDiaViewNode
     {
-        bool IsMasterView { get => this.Prop<bool>(); set => this.Prop(value); }
         K_ORIENTATION Orientation { get => this.Prop<K_ORIENTATION>() == 0 ? K_ORIENTATION.HORIZONTAL : this.Prop<K_ORIENTATION>(); set => this.Prop(value); }
         BPDia DiagramOfView => Diagram as BPDia;
 
@@ -190,7 +189,6 @@ namespace SOLNONEX.Innovator.API.icw2bpdia
 
     public partial interface BPDiaProcessViewNode
     {
-        BPProcess Process => GetLogic<BPProcess>().FirstOrDefault();
 
         /// <summary>Whether the view shows all of its process's content.</summary>
         bool IsCorrectAndComplete => Process == null || Process.GetOwnedElement<BPFlowElement>().All(x => GetPresentationOfLogic<PRDiaNode>(x).Any() || x is BPSequenceFlow);
@@ -209,7 +207,6 @@ namespace SOLNONEX.Innovator.API.icw2bpdia
 
     public partial interface BPDiaParticipantNode
     {
-        BPDiaProcessViewNode OwnedProcessNode => GetOwnedElement<BPDiaProcessViewNode>().FirstOrDefault();
         bool IsCollapsed { get => this.Prop<bool>(); set => this.Prop(value); }
         void Collapse() => IsCollapsed = true;
     }

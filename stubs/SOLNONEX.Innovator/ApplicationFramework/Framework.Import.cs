@@ -106,20 +106,6 @@ namespace SOLNONEX.Innovator.Util
         /// <summary>Whether the model is open for translation only.</summary>
         public static bool InTranslation { get; set; }
     }
-
-    public partial class MouseCursor
-    {
-        /// <summary>The objects for which the busy cursor shows.</summary>
-        public static HashSet<object> BusyObjects { get; } = new HashSet<object>();
-
-        public static object RegisterUntimedBusyObject(object owner)
-        {
-            BusyObjects.Add(owner);
-            return owner;
-        }
-
-        public static void UnregisterUntimedBusyObject(object cookie) => BusyObjects.Remove(cookie);
-    }
 }
 
 namespace SOLNONEX.Innovator.Util.ConfigurationFile

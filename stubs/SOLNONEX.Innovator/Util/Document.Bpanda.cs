@@ -43,3 +43,11 @@ namespace SOLNONEX.Innovator.Util.Document.BBCodeImport
         private static string Strip(string text) => Regex.Replace(text, @"\[/?[a-zA-Z*]+[^\]]*\]", "");
     }
 }
+
+namespace SOLNONEX.Innovator.Util.Document
+{
+    public partial class RichTextPropertyGetter
+    {
+        public string GetPlainText(bool trim) => trim ? GetPlainText().Trim() : GetPlainText();
+    }
+}

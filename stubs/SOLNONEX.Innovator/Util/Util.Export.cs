@@ -19,9 +19,6 @@ namespace SOLNONEX.Innovator.Util.Server
 
     public partial class ServerUtil
     {
-        /// <summary>The name of an enum value of the host.</summary>
-        public static string GetEnumName(K_ENUM kEnum, int value, SrvContext context) =>
-            kEnum == K_ENUM.E_K_VATTR ? ((K_VATTR)value).ToString() : value.ToString();
     }
 }
 
@@ -30,25 +27,11 @@ namespace SOLNONEX.Innovator.Util.Document
     public partial class FlowDocUtils
     {
         public static bool IsFlowDocument(string text) => text != null && text.TrimStart().StartsWith("<FlowDocument", StringComparison.Ordinal);
-
-        public static FlowDocument ParseXML(string text) => (FlowDocument)XamlReader.Parse(text);
     }
 }
 
 namespace SOLNONEX.Innovator.Util.Document.BBCodeExport
 {
-    /// <summary>Plain stand-in: the BBCode of a flow document is its text.</summary>
-    public partial class BBCodeExporter
-    {
-        private readonly FlowDocument _document;
-
-        public BBCodeExporter(FlowDocument document)
-        {
-            _document = document;
-        }
-
-        public string GetBBCode() => new TextRange(_document.ContentStart, _document.ContentEnd).Text;
-    }
 }
 
 namespace SOLNONEX.Innovator.Util.Public
@@ -60,7 +43,6 @@ namespace SOLNONEX.Innovator.Util.Public
 
     public partial class ExtCommand
     {
-        public string LabelTitle => Text;
     }
 }
 
@@ -68,15 +50,13 @@ namespace SOLNONEX.Innovator.Util
 {
     public partial class ModelLogin
     {
-        /// <summary>Whether the host works in translation mode.</summary>
-        public static bool InTranslation { get; set; }
     }
 }
 
 namespace SOLNONEX.Innovator.Util.ConfigurationFile
 {
     /// <summary>The host's configuration of last used paths (kept in memory).</summary>
-    public static partial class ConfigFile
+    public partial class ConfigFile
     {
         private static readonly Dictionary<string, string> Paths = new Dictionary<string, string>();
 
@@ -111,8 +91,6 @@ namespace SOLNONEX.Innovator.Nls
     public partial class NlsErr
     {
         public static string ErrorReadingFileMsg => "The file {0} could not be read.";
-        public static string NoGuestPlugin => "The plug-in cannot be used by a guest.";
-        public static string NoReadOnlyPlugin => "The plug-in cannot be used with a read-only login.";
         public static string NothingSelected => "Nothing is selected.";
     }
 

@@ -40,7 +40,6 @@ namespace SOLNONEX.Innovator.Util.Public
         /// <summary>What was logged (the host writes it to its log file).</summary>
         public static List<string> Lines { get; } = new List<string>();
 
-        public static void ExceptionOut(string message, Exception exception, bool show) => Lines.Add(message + ": " + exception?.Message);
     }
 }
 
@@ -56,9 +55,7 @@ namespace SOLNONEX.Innovator.Util.Document
 {
     public partial class FlowDocUtils
     {
-        public static bool IsFlowDocument(string text) => text != null && text.TrimStart().StartsWith("<FlowDocument", StringComparison.Ordinal);
-
-        /// <summary>The parsed document (the host returns a FlowDocument; callers only hand it on).</summary>
+        /// <summary>The parsed document (its XAML as XML; the WPF document where WPF runs).</summary>
         public static FlowDocumentXml ParseXML(string text) => new FlowDocumentXml(XElement.Parse(text));
     }
 }
@@ -84,7 +81,6 @@ namespace SOLNONEX.Innovator.Nls
 {
     public partial class NlsErr
     {
-        public static string ErrorReadingFileMsg => "Error reading {0}.";
     }
 }
 

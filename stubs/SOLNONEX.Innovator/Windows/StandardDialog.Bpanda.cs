@@ -26,7 +26,6 @@ namespace SOLNONEX.Innovator.Windows.StandardDialog
     {
         public static void Show(object cmd, ResultType type, string header, string warnings, string errors) => Last = (type, header, null, errors ?? warnings);
 
-        public static void ShowImportSuccess(object cmd, ResultType type, string message, string file, string file2, string log) => Last = (type, message, file, log);
     }
 
     /// <summary>A dialog with a cancel button shown while work runs in the background.</summary>

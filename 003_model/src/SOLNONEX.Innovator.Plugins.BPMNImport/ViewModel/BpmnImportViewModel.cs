@@ -10,6 +10,7 @@ using SOLNONEX.Innovator.Plugins.BPMNImport.Model;
 using SOLNONEX.Innovator.Plugins.BPMNImport.Public;
 using SOLNONEX.Innovator.Plugins.BPMNImport.View.Wizard;
 using SOLNONEX.Innovator.Util;
+using SOLNONEX.Innovator.Util.Windows;
 
 namespace SOLNONEX.Innovator.Plugins.BPMNImport.ViewModel
 {

@@ -10,13 +10,13 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Model
     /// <summary>
     ///     The processes and tasks that an export of a selection covers (for the Bpanda connector's extra files)
     /// </summary>
-    public static class BPMNDefinitionsSelection
+    public partial class BPMNDefinitions
     {
         /// <summary>
         ///     Processes of the selection: selected processes, the processes of selected participants,
         ///     collaborations and diagrams
         /// </summary>
-        public static HashSet<BPProcess> GetProcess(this BPMNDefinitions definitions, ElementSet selection)
+        public HashSet<BPProcess> GetProcess(ElementSet selection)
         {
             var result = new HashSet<BPProcess>();
             foreach (var element in selection ?? new ElementSet())
@@ -44,10 +44,10 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Model
         /// <summary>
         ///     Tasks of the processes of the selection (at any depth)
         /// </summary>
-        public static HashSet<BPTaskNode> GetTask(this BPMNDefinitions definitions, ElementSet selection)
+        public HashSet<BPTaskNode> GetTask(ElementSet selection)
         {
             var result = new HashSet<BPTaskNode>();
-            foreach (var process in definitions.GetProcess(selection))
+            foreach (var process in GetProcess(selection))
             {
                 var term = new ARG_XFindVOCLTerm(false, typeof(BPTaskNode), true);
                 result.UnionWith(ELElementHelper.GetXFind(process.Context, null, false, false, false, term)
