@@ -331,7 +331,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model.OrgStructure
 					}
 				}
 				var stereotype = _factory.GetElement<MMStereotype>(orgUnit);
-				if (dict_orgUnitType.ContainsKey(stereotype))
+				if (stereotype != null && dict_orgUnitType.ContainsKey(stereotype))
 				{
 					newOrgUnit.Type = dict_orgUnitType[stereotype].Id;
 				}
@@ -372,7 +372,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model.OrgStructure
 					}
 				}
 				var stereotype = _factory.GetElement<MMStereotype>(role);
-				if (dict_orgUnitType.ContainsKey(stereotype))
+				if (stereotype != null && dict_orgUnitType.ContainsKey(stereotype))
 				{
 					newRole.Type = dict_orgUnitType[stereotype].Id;
 				}
