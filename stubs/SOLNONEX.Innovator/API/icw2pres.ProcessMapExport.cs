@@ -28,7 +28,7 @@ namespace SOLNONEX.Innovator.API.icw2pres
 
 namespace SOLNONEX.Innovator.API.icw2gcdia
 {
-    public partial interface GCDia : icw2pres.PRPresContext, MMTextAble, MMStereotypeAble, MMLabelAble
+    public partial interface GCDia : icw2pres.PRPresContext, MMTextAble, MMStereotypeAble, MMLabelAble, icw2bc.BCBaseElement
     {
     }
 }
@@ -42,7 +42,7 @@ namespace SOLNONEX.Innovator.API.icw2bpdia
 
 namespace SOLNONEX.Innovator.API.icw2gc
 {
-    public partial interface GCConcept : MMStereotypeAble, MMTextAble, MMLabelAble, MMCommentContainerAble
+    public partial interface GCConcept : MMStereotypeAble, MMTextAble, MMLabelAble, MMCommentContainerAble, icw2bc.BCBaseElement
     {
         /// <summary>The value of the stereotype property of the given name.</summary>
         string GetPropStringValue(object language, string propertyName) =>
