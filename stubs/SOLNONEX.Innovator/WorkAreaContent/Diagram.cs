@@ -81,7 +81,7 @@ namespace SOLNONEX.Innovator.WorkAreaContent.Diagram
             if (_imageMaps != null)
             {
                 root.Add(new XElement(Svg + "g", new XAttribute("id", "imageMapGroup"),
-                    Nodes.Select(n => new XElement(Svg + "a", new XAttribute("href", "#" + (n.GetView(K_VW2.AD_CLIENTS).FirstOrDefault() ?? n)),
+                    Nodes.Select(n => new XElement(Svg + "a", new XAttribute("href", "#" + ((n.GetView(K_VW2.AD_CLIENTS).FirstOrDefault() ?? n) as ELUUIDAble)?.UUID),
                         Rect((Point)n.GetValue(K_CW2.POSITION), n.GetValue(K_CW2.SIZE) is Point s ? s : new Point(100, 50))))));
             }
             new XDocument(root).Save(fileName);
