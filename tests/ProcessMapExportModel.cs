@@ -61,6 +61,32 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             return process;
         }
 
+        /// <summary>A text of the element (a flow document, as the host keeps descriptions).</summary>
+        internal MMText AddFlowText(MMTextAble element, string name, string flowDocument)
+        {
+            var text = Model.CreateElement<MMText>(element);
+            text.Name = name;
+            text.IsFlowDocument = true;
+            text.Value = flowDocument;
+            element.AddView(MMTextAble.RP_MTEXTMASTER, text);
+            return text;
+        }
+
+        internal ADTranslationAble AddTranslation(K_LOCALE locale)
+        {
+            var translation = Model.CreateElement<ADTranslationAble>(Model.ModelRoot);
+            translation.Locale = locale;
+            return translation;
+        }
+
+        /// <summary>The translation of an element's name, or of a text.</summary>
+        internal void Translate(ADTranslationAble translation, ELElement element, string text)
+        {
+            var translated = Model.CreateElement<MMTextValue>(element);
+            translated.SetValue(K_CW2.PLAIN_TEXT, text);
+            translation.AddView(K_VW2.K_VW2_TEXT, translated);
+        }
+
         /// <summary>A value of a stereotype property of the element.</summary>
         internal void SetStereotypeProperty(ELElement element, string property, string value)
         {

@@ -79,6 +79,10 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             model.SetStereotypeProperty(toUrl, "Link", "http://portal.example/orders");
             model.AddConcept(mapA, "", 300, 100).SetValue(ELConcept.P_OBJ_TYPE, "junction");
             model.AddConcept(mapB, "Invoice", 10, 10);
+            var german = model.AddTranslation(K_LOCALE.de_DE);
+            model.Translate(german, mapA, "Auftrag bis Zahlung");
+            var description = model.AddFlowText(mapA, "Description", "<FlowDocument><Paragraph><Run>Cash in</Run></Paragraph></FlowDocument>");
+            model.Translate(german, description, "Geld rein");
 
             bool? cancelled = null;
             string zipPath = null;
@@ -93,7 +97,8 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             var maps = xml.Root.Elements("processMap").ToList();
             Assert.Equal(new[] { "PM-A", idB }, maps.Select(m => (string)m.Attribute("uuid")));
             Assert.Equal(new[] { "PM-A.svg", idB + ".svg" }, maps.Select(m => (string)m.Attribute("diagram")));
-            Assert.Equal("Order to cash", maps[0].Elements("title").Single(t => (string)t.Attribute("lang") == "en").Value);
+            Assert.Equal(new[] { "en:Order to cash", "de:Auftrag bis Zahlung" }, maps[0].Elements("title").Select(t => t.Attribute("lang").Value + ":" + t.Value));
+            Assert.Equal(new[] { "en:Cash in", "de:Geld rein" }, maps[0].Elements("description").Select(t => t.Attribute("lang").Value + ":" + t.Value));
 
             var elements = maps[0].Elements("processMapElement").ToList();
             Assert.Equal(new[] { "Bill", "Ship", "Portal" }, elements.Select(e => e.Element("title").Value));

@@ -67,8 +67,12 @@ namespace SOLNONEX.Innovator.API.icw2meta
     {
         K_LOCALE Locale { get => this.GetValue<K_LOCALE>(K_CW2.LOCALE); set => this.SetValue(K_CW2.LOCALE, value); }
 
-        ARG_GetTextTranslation GetTextTranslation(ELElement text) =>
-            new ARG_GetTextTranslation { StrPlainTrans = text.GetValue<string>(K_CW2.PLAIN_TEXT), StrFlowTrans = null };
+        /// <summary>The translated texts of this translation (K_VW2.K_VW2_TEXT), each owned by the element or text it translates.</summary>
+        ARG_GetTextTranslation GetTextTranslation(ELElement text)
+        {
+            var translated = this.GetView(K_VW2.K_VW2_TEXT).FirstOrDefault(t => Equals(t.Owner, text));
+            return new ARG_GetTextTranslation { StrPlainTrans = translated?.GetValue<string>(K_CW2.PLAIN_TEXT), StrFlowTrans = translated?.GetValue<string>(K_CW2.Text_Text) };
+        }
     }
 
     public partial class ADTranslationAbleHelper
