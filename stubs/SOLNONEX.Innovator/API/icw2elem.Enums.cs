@@ -944,7 +944,7 @@ namespace SOLNONEX.Innovator.API.icw2elem
         Extendedproperties_Extendedsetting_Valueexpression = 73,
         FROM_EDGES = 74,
         F_DIA = 75,
-        F_LOGIC = 76,
+        F_LOGIC = AD_CLIENTS,
         F_SURROUNDINGS = 77,
         File_FileContent = 78,
         File_FileVersion = 79,
