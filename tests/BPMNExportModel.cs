@@ -113,6 +113,16 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             return element;
         }
 
+        /// <summary>Gives the element a text of the given text type (MMText) with its own value.</summary>
+        public MMTextValue Text(MMTextAble element, string type, string value)
+        {
+            var text = Create<MMTextValue>(element, type);
+            text.AddView(K_VW2.K_VW2_TYPE, Create<MMText>(null, type));
+            text.SetValue(K_CW2.Text_Text, value);
+            element.AddView(K_VW2.MMTextable_Texts, text);
+            return text;
+        }
+
         private BPLane Lane(string name)
         {
             var lane = Create<BPLane>(LaneSet, name);

@@ -4,7 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Xml;
 using SOLNONEX.Innovator.API.icw2elem;
+using SOLNONEX.Innovator.API.icw2bp;
 using SOLNONEX.Innovator.API.icw2meta;
+using SOLNONEX.Innovator.API.icw2model;
 using SOLNONEX.Innovator.Plugins.BPMNExport.Extensions;
 using SOLNONEX.Innovator.Plugins.BPMNExport.Model;
 using SOLNONEX.Innovator.Plugins.BPMNExport.Public;
@@ -166,6 +168,166 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             var bounds = (XmlElement)check.FirstChild;
             Assert.Equal(new[] { "170.0", "80.0", "100.0", "60.0" }, new[] { "x", "y", "width", "height" }.Select(bounds.GetAttribute));
             Assert.Equal("true", pool.GetAttribute("isHorizontal"));
+        }
+
+        private static XmlElement Extend(BPMNExportModel m, ELElement element, string tag, params IBpmnExtensionV2[] extensions)
+        {
+            var document = new XmlDocument();
+            var root = document.CreateElement("bpmn", "definitions", Namespace.BPMN.URI);
+            document.AppendChild(root);
+            root.SetAttribute("xmlns:ino", Namespace.INO.URI);
+            var xml = document.CreateElement("bpmn", tag, Namespace.BPMN.URI);
+            root.AppendChild(xml);
+            var handler = new ExtensionHandler { Extensions = new List<IBpmnExtension>(), ExtensionsV2 = extensions.ToList() };
+            handler.ExtendXml(document, xml, element);
+            return xml;
+        }
+
+        private static XmlElement Ino(XmlElement xml, string name) =>
+            xml["extensionElements", Namespace.BPMN.URI]?[name, Namespace.INO.URI];
+
+        [Fact]
+        public void InoBpmn_adds_stereotype_extension_text_geometry_and_lane_resources()
+        {
+            var m = new BPMNExportModel();
+            var language = m.Create<MMProfile>(null, "BPMN 2.0");
+            var stereotype = m.Create<MMStereotype>(null, "Approval");
+            stereotype.AddView(K_VW2.REF_ABLE_AS_LANGUAGE, language);
+            m.Check.AddView(K_VW2.PROFILE, stereotype);
+            m.Text(m.Check, "BPMN extension",
+                "<bpmn:userTask xmlns:bpmn='" + Namespace.BPMN.URI + "' xmlns:camunda='http://camunda.org/schema/1.0/bpmn' camunda:assignee='clerk'/>");
+            var assignment = m.Create<BPResourceAtLane>(m.Sales, "Clerk");
+            var clerk = m.Create<API.icw2br.BRRole>(null, "Clerk");
+            assignment.AddView(K_VW2.Resource, clerk);
+            assignment.SetValue(K_CW2.CREATOR, "approver");
+            Fill(Select(m.Dia), "UTF8");
+
+            var check = Extend(m, m.Check, "userTask", new InoBpmn());
+            var sales = Extend(m, m.Sales, "lane", new InoBpmn());
+            var process = Extend(m, m.Process, "process", new InoBpmn());
+
+            Assert.Equal("BPMN 2.0", Ino(check, "profilename").GetAttribute("value"));
+            Assert.Equal("Check order", Ino(check, "stereotypename").GetAttribute("value"));
+            Assert.Equal("BPTaskNode", Ino(check, "typename").GetAttribute("value"));
+            Assert.Equal("clerk", check.GetAttribute("assignee", "http://camunda.org/schema/1.0/bpmn"));
+            Assert.Equal("http://camunda.org/schema/1.0/bpmn", check.OwnerDocument.DocumentElement.GetAttribute("xmlns:camunda"));
+            var role = Ino(sales, "resourceRole");
+            Assert.Equal(Cache.Instance.GetUniqueId(clerk), role["resourceRef", Namespace.INO.URI].InnerText);
+            Assert.Contains(role.ChildNodes.OfType<XmlElement>(), x => x.LocalName == "property" && x.GetAttribute("value") == "approver");
+            var node = Ino(process, "node");
+            Assert.Equal(Wrapper(m.ProcessNode).GetId(), node.GetAttribute("bpmnid"));
+            Assert.Equal(new[] { "900", "400", "true" }, new[] { "width", "height", "isMaster" }.Select(node.GetAttribute));
+        }
+
+        [Fact]
+        public void InoBpmn_warns_of_an_extension_text_that_is_no_xml()
+        {
+            var m = new BPMNExportModel();
+            m.Text(m.Check, "BPMN extension", "<bpmn:userTask");
+            Fill(Select(m.Dia), "UTF8");
+            BPMNLogger.Instance.ClearAll();
+
+            var check = Extend(m, m.Check, "userTask", new InoBpmn());
+
+            Assert.StartsWith("The BPMN extension text of Check order is not valid XML: ", BPMNLogger.Instance.GetAllWarnings());
+            Assert.Equal(0, check.Attributes.Count);
+        }
+
+        [Fact]
+        public void SignavioBpmn_copies_the_texts_of_the_commented_process_onto_the_comment()
+        {
+            var m = new BPMNExportModel();
+            m.Text(m.Process, "Goal", "Fast delivery");
+            var comment = m.Create<MEComment>(m.Package, "Note");
+            comment.AddView(K_VW2.ANNOTATEDELEMENT, m.Process);
+            Fill(Select(m.Dia), "UTF8");
+
+            var annotation = Extend(m, comment, "textAnnotation", new SignavioBpmn());
+            var task = Extend(m, m.Check, "userTask", new SignavioBpmn());
+
+            var text = Ino(annotation, "text");
+            Assert.Equal(new[] { "Goal", "Fast delivery" }, new[] { "name", "value" }.Select(text.GetAttribute));
+            Assert.Empty(task.ChildNodes);
+        }
+
+        private const string Valid = "<bpmn:startEvent id='_s'/>";
+
+        [Theory]
+        [InlineData(Valid, null)]
+        [InlineData("<bpmn:startEvent id='1s'/>", "id")]
+        [InlineData("<bpmn:extensionElements><ino:node x='1'/></bpmn:extensionElements>", "bpmnid")]
+        [InlineData("<bpmn:extensionElements><bpanda:localization><bpanda:unknown/></bpanda:localization></bpmn:extensionElements>", "unknown")]
+        public void Validate_reports_what_breaks_the_BPMN_and_extension_schemas(string content, string reported)
+        {
+            var file = Path.GetTempFileName();
+            File.WriteAllText(file, "<?xml version='1.0' encoding='utf-8'?>"
+                + "<bpmn:definitions xmlns:bpmn='" + Namespace.BPMN.URI + "' xmlns:ino='" + Namespace.INO.URI + "' xmlns:bpanda='" + Namespace.BPANDA.URI + "'"
+                + " targetNamespace='http://sample.bpmn.vendor.example/'><bpmn:process id='_p'>" + content + "</bpmn:process></bpmn:definitions>");
+            var messages = new List<string>();
+
+            new BPMNDefinitions().Validate(file, (sender, e) => messages.Add(e.Message));
+
+            if (reported == null)
+            {
+                Assert.Empty(messages);
+            }
+            else
+            {
+                Assert.Contains(messages, x => x.Contains(reported));
+            }
+        }
+
+        [Theory]
+        [InlineData("BPMN", true, true, "windows-1252", true, true, false, false, false)]
+        [InlineData("E2E", false, false, "iso-8859-1", true, true, false, false, false)]
+        [InlineData("bpanda", true, true, "utf-8", false, false, true, true, true)]
+        [InlineData("camunda", true, true, "utf-8", false, false, true, false, false)]
+        [InlineData("UTF8", true, true, "utf-8", true, true, false, false, false)]
+        public void Export_modes_set_extensions_diagrams_encoding_and_selection_rules(string name, bool extension, bool diagram, string encoding,
+            bool calledProcesses, bool extendSelection, bool filePerDiagram, bool onlyProcess, bool innovatorId)
+        {
+            var mode = ExportMode.GetExportMode(name);
+
+            Assert.Equal(new object[] { name, extension, diagram, encoding, calledProcesses, extendSelection, filePerDiagram, onlyProcess, innovatorId },
+                new object[] { mode.Name, mode.HasInnovatorExtension, mode.HasDiagram, mode.Encoding, mode.AlsoCalledProcesses, mode.ExtendSelection,
+                    mode.OneFilePerDiagram, mode.OnlyProcess, mode.UseInnovatorId });
+        }
+
+        [Fact]
+        public void Export_modes_are_handed_out_as_copies_and_an_unknown_one_fails()
+        {
+            ExportMode.GetExportMode("bpanda").OnlyProcess = false;
+
+            Assert.True(ExportMode.GetExportMode("bpanda").OnlyProcess);
+            Assert.Throws<NullReferenceException>(() => ExportMode.GetExportMode("XPDL"));
+        }
+
+        [Fact]
+        public void Public_export_refuses_an_empty_selection()
+        {
+            var m = new BPMNExportModel();
+
+            var result = new BpmnExport().Export(m.Model, new Util.ModelLogin(), null, Path.GetTempFileName(), ExportMode.GetExportMode("BPMN"));
+
+            Assert.Equal(Nls.NlsErr.NothingSelected, result);
+        }
+
+        [Theory]
+        [InlineData(K_BP_EVENTDEFINITION_TYPE.SEND, "messageEventDefinition")]
+        [InlineData(K_BP_EVENTDEFINITION_TYPE.TIMER, "timerEventDefinition")]
+        [InlineData(K_BP_EVENTDEFINITION_TYPE.ERROR_CATCH, "errorEventDefinition")]
+        [InlineData(K_BP_EVENTDEFINITION_TYPE.Signal, "signalEventDefinition")]
+        [InlineData(K_BP_EVENTDEFINITION_TYPE.Terminate, "terminateEventDefinition")]
+        public void Event_definitions_get_the_tag_of_their_type(K_BP_EVENTDEFINITION_TYPE type, string tag)
+        {
+            var m = new BPMNExportModel();
+            var definition = m.Create<API.icw2bp.BPEventDefinition>(m.Process, null);
+            definition.SetValue(K_CW2.BP_EVENT_DEFINITION_TYPE, (int)type);
+            m.End.AddView(K_VW2.BP_EVENT_TRIGGERS_BP_EVENT_DEFINITION_RELATIONSHIP, definition);
+
+            Fill(Select(m.Dia), "UTF8");
+
+            Assert.Equal(tag, Wrapper(definition).ElementTag);
         }
     }
 }

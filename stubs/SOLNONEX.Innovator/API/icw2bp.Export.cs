@@ -184,7 +184,7 @@ namespace SOLNONEX.Innovator.API.icw2bp
         List<T> GetResourceAssigned<T>() => this.GetView(K_VW2.ResourceAssigned).OfType<T>().ToList();
     }
 
-    public partial interface BPResourceAtLane : ELObject, ELContAsgnAble, MMStereotypeAble
+    public partial interface BPResourceAtLane : ELObject, ELContAsgnAble
     {
         MERefAbleAsResource RefAbleAsResource => this.GetView(K_VW2.Resource).OfType<MERefAbleAsResource>().FirstOrDefault();
     }

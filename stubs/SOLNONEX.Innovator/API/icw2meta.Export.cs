@@ -282,3 +282,14 @@ namespace SOLNONEX.Innovator.API.icw2class
 {
     public partial interface CLComponent : icw2elem.ELContainerAble, icw2model.MEReferenceContainerAble { }
 }
+
+namespace SOLNONEX.Innovator.API.icw2br
+{
+    public partial interface BRResource : icw2model.MERefAbleAsResource, icw2elem.ELObject { }
+
+    public partial interface BRRole : BRResource { }
+
+    public partial interface BRPerson : BRResource { }
+
+    public partial interface BROrgUnit : BRResource { }
+}
