@@ -313,7 +313,8 @@ namespace SOLNONEX.Innovator.Plugins.Tests
         }
 
         [Theory]
-        [InlineData(K_BP_EVENTDEFINITION_TYPE.SEND, "messageEventDefinition")]
+        [InlineData(K_BP_EVENTDEFINITION_TYPE.BP_EVENTDEFINITION_TYPE_MESSAGE, "messageEventDefinition")]
+        [InlineData(K_BP_EVENTDEFINITION_TYPE.SEND, "compensateEventDefinition")]
         [InlineData(K_BP_EVENTDEFINITION_TYPE.TIMER, "timerEventDefinition")]
         [InlineData(K_BP_EVENTDEFINITION_TYPE.ERROR_CATCH, "errorEventDefinition")]
         [InlineData(K_BP_EVENTDEFINITION_TYPE.Signal, "signalEventDefinition")]

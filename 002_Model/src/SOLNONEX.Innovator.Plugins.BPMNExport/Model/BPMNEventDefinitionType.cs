@@ -13,7 +13,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Model
 		{
 			switch (_eventDefinitiontype)
 			{
-				case K_BP_EVENTDEFINITION_TYPE.SEND:
+				case K_BP_EVENTDEFINITION_TYPE.BP_EVENTDEFINITION_TYPE_MESSAGE:
 					return "messageEventDefinition";
 				case K_BP_EVENTDEFINITION_TYPE.CANCEL:
 					return "cancelEventDefinition";
