@@ -113,12 +113,11 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             return element;
         }
 
-        /// <summary>Gives the element a text of the given text type (MMText) with its own value.</summary>
-        public MMTextValue Text(MMTextAble element, string type, string value)
+        /// <summary>Gives the element a plain text of the given name.</summary>
+        public MMText Text(MMTextAble element, string name, string value)
         {
-            var text = Create<MMTextValue>(element, type);
-            text.AddView(K_VW2.K_VW2_TYPE, Create<MMText>(null, type));
-            text.SetValue(K_CW2.Text_Text, value);
+            var text = Create<MMText>(element, name);
+            text.Value = value;
             element.AddView(K_VW2.MMTextable_Texts, text);
             return text;
         }

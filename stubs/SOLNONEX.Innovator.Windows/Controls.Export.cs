@@ -1,5 +1,5 @@
-// Stand-in for the host's ribbon controls, file selection dialog and result dialog that the BPMN export uses: plain
-// controls that keep what they were given; the file dialog answers with the folder and file name its caller set.
+// Stand-in for the host's ribbon controls and file selection dialog that the BPMN export uses: plain controls that keep
+// what they were given; the file dialog answers with the folder and file name its caller set.
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Controls;
@@ -72,17 +72,5 @@ namespace SOLNONEX.Innovator.Windows.StandardDialog
             Result = string.IsNullOrEmpty(FilePath) ? null : Path.Combine(Directory ?? string.Empty, FilePath);
             return Result != null;
         }
-    }
-
-    public partial class ResultDlg
-    {
-        /// <summary>What the dialog showed last: its type, text, file and details.</summary>
-        public static (ResultType Type, string Text, string File, string Details) LastResult { get; private set; }
-
-        public static void ShowExportSuccess(object command, ResultType type, string text, string file, string details) =>
-            LastResult = (type, text, file, details);
-
-        public static void ShowExportError(object command, string text, string file, string details) =>
-            LastResult = (ResultType.Error, text, file, details);
     }
 }

@@ -1,12 +1,12 @@
-// Stand-in for the host utilities that the BPMN export calls: list filter, enum names, flow documents and their BBCode,
-// logger, texts (Nls), configuration paths, busy cursor, translation mode, and the site's open document.
+// Stand-in for the host utilities that the BPMN export calls: list filter, enum names, parsed flow documents, logger,
+// texts (Nls), configuration paths, busy cursor, translation mode, and the site's open document.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Windows.Documents;
 using System.Windows.Markup;
+using System.Xml.Linq;
 using SOLNONEX.Innovator.API.icw2elem;
 using SOLNONEX.Innovator.API.srv;
 
@@ -27,27 +27,20 @@ namespace SOLNONEX.Innovator.Util.Server
 
 namespace SOLNONEX.Innovator.Util.Document
 {
-    public partial class FlowDocUtils
+    /// <summary>A parsed flow document: its XML, and as a WPF document the text positions that callers read.</summary>
+    public partial class FlowDocumentXml : XElement
     {
-        public static bool IsFlowDocument(string text) => text != null && text.TrimStart().StartsWith("<FlowDocument", StringComparison.Ordinal);
+        private object _document;
 
-        public static FlowDocument ParseXML(string text) => (FlowDocument)XamlReader.Parse(text);
-    }
-}
-
-namespace SOLNONEX.Innovator.Util.Document.BBCodeExport
-{
-    /// <summary>Plain stand-in: the BBCode of a flow document is its text.</summary>
-    public partial class BBCodeExporter
-    {
-        private readonly FlowDocument _document;
-
-        public BBCodeExporter(FlowDocument document)
+        public FlowDocumentXml(XElement xml) : base(xml)
         {
-            _document = document;
         }
 
-        public string GetBBCode() => new TextRange(_document.ContentStart, _document.ContentEnd).Text;
+        public TextPointer ContentStart => Document.ContentStart;
+
+        public TextPointer ContentEnd => Document.ContentEnd;
+
+        private FlowDocument Document => (FlowDocument)(_document ??= XamlReader.Parse(ToString()));
     }
 }
 
@@ -55,7 +48,7 @@ namespace SOLNONEX.Innovator.Util.Public
 {
     public partial class Logger
     {
-        public static void ExceptionOut(string message, Exception exception, bool show = true) => Trace.WriteLine(message + ": " + exception);
+        public static void ExceptionOut(string message, Exception exception) => ExceptionOut(message, exception, true);
     }
 
     public partial class ExtCommand
@@ -110,7 +103,6 @@ namespace SOLNONEX.Innovator.Nls
 {
     public partial class NlsErr
     {
-        public static string ErrorReadingFileMsg => "The file {0} could not be read.";
         public static string NoGuestPlugin => "The plug-in cannot be used by a guest.";
         public static string NoReadOnlyPlugin => "The plug-in cannot be used with a read-only login.";
         public static string NothingSelected => "Nothing is selected.";
