@@ -69,7 +69,7 @@ namespace SOLNONEX.Innovator.Util
 namespace SOLNONEX.Innovator.Util.ConfigurationFile
 {
     /// <summary>The host's configuration of last used paths (kept in memory).</summary>
-    public static partial class ConfigFile
+    public partial class ConfigFile
     {
         private static readonly Dictionary<string, string> Paths = new Dictionary<string, string>();
 
@@ -82,7 +82,7 @@ namespace SOLNONEX.Innovator.Util.ConfigurationFile
 namespace SOLNONEX.Innovator.Util.Windows
 {
     /// <summary>The host's busy cursor: busy while any object is registered.</summary>
-    public static partial class MouseCursor
+    public partial class MouseCursor
     {
         private static readonly HashSet<object> Busy = new HashSet<object>();
 
