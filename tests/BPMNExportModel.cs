@@ -90,6 +90,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             ProcessNode.SetValue(K_CW2.PRDiaParagraph_Orientation, (int)K_ORIENTATION.HORIZONTAL);
             ProcessNode.SetValue(K_CW2.IS_MASTER, true);
             Process.AddView(K_VW2.OWNED_VIEW, ProcessNode);
+            ProcessNode.AddView(K_VW2.PresContentToBaseViewNodeRefConnection, Dia);
             PoolNode.AddView(K_VW2.BPDiaLaneNode_OwnedProcessNode, ProcessNode);
             SalesNode = Node<BPDiaLaneNode>(ProcessNode, Sales, 30, 0, 870, 200);
             ShippingNode = Node<BPDiaLaneNode>(ProcessNode, Shipping, 30, 200, 870, 200);

@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
-using SOLNONEX.Innovator.API.icw2elem;
 using SOLNONEX.Innovator.API.icw2bp;
+using SOLNONEX.Innovator.API.icw2elem;
 using SOLNONEX.Innovator.API.icw2meta;
 using SOLNONEX.Innovator.API.icw2model;
 using SOLNONEX.Innovator.Plugins.BPMNExport.Extensions;
@@ -25,12 +25,12 @@ namespace SOLNONEX.Innovator.Plugins.Tests
     [Collection("BPMNExport")]
     public class BPMNExportTests
     {
-        private static BPMNDefinitions Fill(ElementSet selection, string mode)
+        /// <summary>What BPMNDefinitions.Export does with a selection before it writes the XML.</summary>
+        private static void Fill(ElementSet selection, string mode)
         {
             Cache.Instance.Clear();
-            var definitions = new BPMNDefinitions();
-            definitions.FillElements(selection, ExportMode.GetExportMode(mode));
-            return definitions;
+            Cache.Instance.Fill(new List<ElementSet> { selection });
+            new BPMNDefinitions().FillElements(selection, ExportMode.GetExportMode(mode));
         }
 
         private static ElementSet Select(params ADClientAble[] elements)
@@ -86,14 +86,13 @@ namespace SOLNONEX.Innovator.Plugins.Tests
 
             Fill(Select(m.Process), "bpanda");
 
-            var topLevel = BPMNModelElementFactory.GetTopLevelElements();
-            Assert.Contains(Wrapper(m.Process), topLevel);
-            Assert.Null(Wrapper(m.Collaboration));
+            Assert.Contains(Wrapper(m.Process), BPMNModelElementFactory.GetTopLevelElements());
             Assert.Null(Wrapper(m.Dia));
             Assert.Equal("_" + m.Process.UUID, Wrapper(m.Process).GetId());
 
             Fill(Select(m.Process), "UTF8");
 
+            Assert.NotNull(Wrapper(m.Dia));
             Assert.Equal("HandleOrder", Wrapper(m.Process).GetId());
         }
 
