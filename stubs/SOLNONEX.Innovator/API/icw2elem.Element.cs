@@ -30,12 +30,16 @@ namespace SOLNONEX.Innovator.API.icw2elem
 
         public static ELElement Create(Type type, SrvContext model, ELElement owner)
         {
-            var impl = Impls.GetOrAdd(type, t =>
+            Type impl;
+            lock (Impls) // GetOrAdd may run the factory twice at once, and a type can be defined only once
             {
-                var tb = Module.DefineType(t.FullName + "Impl", TypeAttributes.Public | TypeAttributes.Sealed, typeof(ElementBase), new[] { t });
-                tb.DefineDefaultConstructor(MethodAttributes.Public);
-                return tb.CreateType();
-            });
+                impl = Impls.GetOrAdd(type, t =>
+                {
+                    var tb = Module.DefineType(t.FullName + "Impl", TypeAttributes.Public | TypeAttributes.Sealed, typeof(ElementBase), new[] { t });
+                    tb.DefineDefaultConstructor(MethodAttributes.Public);
+                    return tb.CreateType();
+                });
+            }
             var el = (ElementBase)Activator.CreateInstance(impl);
             el.Id = model.Elements.Count + 1;
             el.ElementType = type;
