@@ -169,6 +169,19 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Assert.Equal("true", pool.GetAttribute("isHorizontal"));
         }
 
+        [Fact]
+        public void E2E_export_writes_no_diagram()
+        {
+            var m = new BPMNExportModel();
+            Fill(Select(m.Dia), "E2E");
+            var document = new XmlDocument();
+            var root = document.CreateElement("bpmn", "definitions", Namespace.BPMN.URI);
+            var handler = new ExtensionHandler { Extensions = new List<IBpmnExtension>(), ExtensionsV2 = new List<IBpmnExtensionV2>() };
+
+            Assert.Null(Wrapper(m.Dia).ToDiaXml(document, root, handler));
+            Assert.Empty(root.ChildNodes);
+        }
+
         private static XmlElement Extend(BPMNExportModel m, ELElement element, string tag, params IBpmnExtensionV2[] extensions)
         {
             var document = new XmlDocument();
