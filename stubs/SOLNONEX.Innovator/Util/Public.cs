@@ -8,7 +8,8 @@ namespace SOLNONEX.Innovator.Util.Public
     {
     }
 
-    public partial class ExtCommand
+    /// <summary>A ribbon command; the host hands it to the component's ICommandDispatchable as the event's command.</summary>
+    public partial class ExtCommand : System.Windows.Input.ICommand
     {
         public ExtCommand(string identifier, string text)
         {
@@ -22,5 +23,15 @@ namespace SOLNONEX.Innovator.Util.Public
         public object SmallImageSource { get; set; }
         public string ToolTipText { get; set; }
         public object Tag { get; set; }
+
+        public event System.EventHandler CanExecuteChanged;
+
+        /// <summary>The host asks the component (CanExeCmd); a command on its own is always available.</summary>
+        public bool CanExecute(object parameter) => true;
+
+        /// <summary>The host routes the command to the component (ExecuteCmd); the command itself does nothing.</summary>
+        public void Execute(object parameter)
+        {
+        }
     }
 }
