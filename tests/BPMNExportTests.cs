@@ -42,6 +42,9 @@ namespace SOLNONEX.Innovator.Plugins.Tests
 
         private static BPMNModelElement Wrapper(ELElement element) => BPMNModelElementFactory.FindElement(element);
 
+        private static ExtensionHandler Handler(params IBpmnExtensionV2[] extensions) =>
+            new ExtensionHandler { Extensions = new List<IBpmnExtension>(), ExtensionsV2 = extensions.ToList() };
+
         [Fact]
         public void UTF8_export_widens_the_selected_diagram_to_its_collaboration_and_process_and_builds_their_tree()
         {
@@ -158,7 +161,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Fill(Select(m.Dia), "UTF8");
             var document = new XmlDocument();
             var plane = document.CreateElement("bpmndi", "BPMNPlane", "http://www.omg.org/spec/BPMN/20100524/DI");
-            var handler = new ExtensionHandler { Extensions = new List<IBpmnExtension>(), ExtensionsV2 = new List<IBpmnExtensionV2>() };
+            var handler = Handler();
 
             var check = Wrapper(m.CheckNode).ToDiaXml(document, plane, handler);
             var pool = Wrapper(m.PoolNode).ToDiaXml(document, plane, handler);
@@ -176,13 +179,13 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Fill(Select(m.Dia), "E2E");
             var document = new XmlDocument();
             var root = document.CreateElement("bpmn", "definitions", Namespace.BPMN.URI);
-            var handler = new ExtensionHandler { Extensions = new List<IBpmnExtension>(), ExtensionsV2 = new List<IBpmnExtensionV2>() };
+            var handler = Handler();
 
             Assert.Null(Wrapper(m.Dia).ToDiaXml(document, root, handler));
             Assert.Empty(root.ChildNodes);
         }
 
-        private static XmlElement Extend(BPMNExportModel m, ELElement element, string tag, params IBpmnExtensionV2[] extensions)
+        private static XmlElement Extend(ELElement element, string tag, params IBpmnExtensionV2[] extensions)
         {
             var document = new XmlDocument();
             var root = document.CreateElement("bpmn", "definitions", Namespace.BPMN.URI);
@@ -190,8 +193,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             root.SetAttribute("xmlns:ino", Namespace.INO.URI);
             var xml = document.CreateElement("bpmn", tag, Namespace.BPMN.URI);
             root.AppendChild(xml);
-            var handler = new ExtensionHandler { Extensions = new List<IBpmnExtension>(), ExtensionsV2 = extensions.ToList() };
-            handler.ExtendXml(document, xml, element);
+            Handler(extensions).ExtendXml(document, xml, element);
             return xml;
         }
 
@@ -214,9 +216,9 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             assignment.SetValue(K_CW2.CREATOR, "approver");
             Fill(Select(m.Dia), "UTF8");
 
-            var check = Extend(m, m.Check, "userTask", new InoBpmn());
-            var sales = Extend(m, m.Sales, "lane", new InoBpmn());
-            var process = Extend(m, m.Process, "process", new InoBpmn());
+            var check = Extend(m.Check, "userTask", new InoBpmn());
+            var sales = Extend(m.Sales, "lane", new InoBpmn());
+            var process = Extend(m.Process, "process", new InoBpmn());
 
             Assert.Equal("BPMN 2.0", Ino(check, "profilename").GetAttribute("value"));
             Assert.Equal("Check order", Ino(check, "stereotypename").GetAttribute("value"));
@@ -239,7 +241,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Fill(Select(m.Dia), "UTF8");
             BPMNLogger.Instance.ClearAll();
 
-            var check = Extend(m, m.Check, "userTask", new InoBpmn());
+            var check = Extend(m.Check, "userTask", new InoBpmn());
 
             Assert.StartsWith("The BPMN extension text of Check order is not valid XML: ", BPMNLogger.Instance.GetAllWarnings());
             Assert.Equal(0, check.Attributes.Count);
@@ -254,8 +256,8 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             comment.AddView(K_VW2.ANNOTATEDELEMENT, m.Process);
             Fill(Select(m.Dia), "UTF8");
 
-            var annotation = Extend(m, comment, "textAnnotation", new SignavioBpmn());
-            var task = Extend(m, m.Check, "userTask", new SignavioBpmn());
+            var annotation = Extend(comment, "textAnnotation", new SignavioBpmn());
+            var task = Extend(m.Check, "userTask", new SignavioBpmn());
 
             var text = Ino(annotation, "text");
             Assert.Equal(new[] { "Goal", "Fast delivery" }, new[] { "name", "value" }.Select(text.GetAttribute));
