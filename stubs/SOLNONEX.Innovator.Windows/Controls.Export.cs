@@ -1,5 +1,5 @@
-// Stand-in for the host's ribbon controls, file selection dialog and result dialog that the BPMN export uses: plain
-// controls that keep what they were given; the file dialog answers with the folder and file name its caller set.
+// Stand-in for the host's ribbon controls and file selection dialog that the BPMN export uses: plain controls that keep
+// what they were given; the file dialog answers with the folder and file name its caller set.
 using System.Collections.Generic;
 using System.IO;
 using System.Windows.Controls;

@@ -159,7 +159,6 @@ namespace SOLNONEX.Innovator.API.icw2bp
         BPDia DefinitionDiagram => this.GetView(K_VW2.F_DIA).OfType<BPDia>().FirstOrDefault();
         BPDia DiagramOfStandardView => GetPRPresContent<BPDiaCollaborationViewNode>().FirstOrDefault(x => x.IsMasterView)?.Diagram as BPDia;
 
-        List<BPParticipant> GetParticipant() => this.GetView(K_VW2.OWNEDELEMENT).OfType<BPParticipant>().ToList();
         List<T> GetOwnedArtifact<T>() => this.GetView(K_VW2.OWNEDELEMENT).OfType<T>().ToList();
         List<T> GetOwnedElementTransitiveDown<T>() => Down(this).OfType<T>().ToList();
         List<T> GetPRPresContent<T>() => this.GetView(K_VW2.OWNED_VIEW).OfType<T>().ToList();
@@ -184,7 +183,7 @@ namespace SOLNONEX.Innovator.API.icw2bp
         List<T> GetResourceAssigned<T>() => this.GetView(K_VW2.ResourceAssigned).OfType<T>().ToList();
     }
 
-    public partial interface BPResourceAtLane : ELObject, ELContAsgnAble, MMStereotypeAble
+    public partial interface BPResourceAtLane : ELObject, ELContAsgnAble
     {
         MERefAbleAsResource RefAbleAsResource => this.GetView(K_VW2.Resource).OfType<MERefAbleAsResource>().FirstOrDefault();
     }

@@ -1,12 +1,12 @@
-// Stand-in for the host utilities that the BPMN export calls: list filter, enum names, flow documents and their BBCode,
-// logger, texts (Nls), configuration paths, busy cursor, translation mode, and the site's open document.
+// Stand-in for the host utilities that the BPMN export calls: list filter, enum names, parsed flow documents, logger,
+// texts (Nls), configuration paths, busy cursor, translation mode, and the site's open document.
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.Linq;
 using System.Windows.Documents;
 using System.Windows.Markup;
+using System.Xml.Linq;
 using SOLNONEX.Innovator.API.icw2elem;
 using SOLNONEX.Innovator.API.srv;
 
@@ -19,30 +19,41 @@ namespace SOLNONEX.Innovator.Util.Server
 
     public partial class ServerUtil
     {
+        /// <summary>The name of an enum value of the host.</summary>
+        public static string GetEnumName(K_ENUM kEnum, int value, SrvContext context) =>
+            kEnum == K_ENUM.E_K_VATTR ? ((K_VATTR)value).ToString() : value.ToString();
     }
 }
 
 namespace SOLNONEX.Innovator.Util.Document
 {
-    public partial class FlowDocUtils
+    /// <summary>A parsed flow document: its XML, and as a WPF document the text positions that callers read.</summary>
+    public partial class FlowDocumentXml : XElement
     {
-        public static bool IsFlowDocument(string text) => text != null && text.TrimStart().StartsWith("<FlowDocument", StringComparison.Ordinal);
-    }
-}
+        private object _document;
 
-namespace SOLNONEX.Innovator.Util.Document.BBCodeExport
-{
+        public FlowDocumentXml(XElement xml) : base(xml)
+        {
+        }
+
+        public TextPointer ContentStart => Document.ContentStart;
+
+        public TextPointer ContentEnd => Document.ContentEnd;
+
+        private FlowDocument Document => (FlowDocument)(_document ??= XamlReader.Parse(ToString()));
+    }
 }
 
 namespace SOLNONEX.Innovator.Util.Public
 {
     public partial class Logger
     {
-        public static void ExceptionOut(string message, Exception exception, bool show = true) => Trace.WriteLine(message + ": " + exception);
+        public static void ExceptionOut(string message, Exception exception) => ExceptionOut(message, exception, true);
     }
 
     public partial class ExtCommand
     {
+        public string LabelTitle => Text;
     }
 }
 
@@ -50,6 +61,8 @@ namespace SOLNONEX.Innovator.Util
 {
     public partial class ModelLogin
     {
+        /// <summary>Whether the host works in translation mode.</summary>
+        public static bool InTranslation { get; set; }
     }
 }
 
@@ -69,7 +82,7 @@ namespace SOLNONEX.Innovator.Util.ConfigurationFile
 namespace SOLNONEX.Innovator.Util.Windows
 {
     /// <summary>The host's busy cursor: busy while any object is registered.</summary>
-    public static partial class MouseCursor
+    public partial class MouseCursor
     {
         private static readonly HashSet<object> Busy = new HashSet<object>();
 
@@ -90,7 +103,8 @@ namespace SOLNONEX.Innovator.Nls
 {
     public partial class NlsErr
     {
-        public static string ErrorReadingFileMsg => "The file {0} could not be read.";
+        public static string NoGuestPlugin => "The plug-in cannot be used by a guest.";
+        public static string NoReadOnlyPlugin => "The plug-in cannot be used with a read-only login.";
         public static string NothingSelected => "Nothing is selected.";
     }
 

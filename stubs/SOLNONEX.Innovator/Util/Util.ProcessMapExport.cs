@@ -19,7 +19,7 @@ namespace SOLNONEX.Innovator.Util
 
         public static void CreateXmlAttribute(XmlElement element, string name, string value) => element.SetAttribute(name, value);
 
-        public static void CreateXmlAttribute(XmlElement element, string name, bool value) => element.SetAttribute(name, XmlConvert.ToString(value));
+        public static void CreateXmlAttribute(XmlElement element, string name, bool value) => element.SetAttribute(name, value.ToString());
     }
 
     public partial class ExtUri
@@ -40,6 +40,7 @@ namespace SOLNONEX.Innovator.Util.Public
         /// <summary>What was logged (the host writes it to its log file).</summary>
         public static List<string> Lines { get; } = new List<string>();
 
+        public static void ExceptionOut(string message, Exception exception, bool show) => Lines.Add(message + ": " + exception?.Message);
     }
 }
 
@@ -55,7 +56,9 @@ namespace SOLNONEX.Innovator.Util.Document
 {
     public partial class FlowDocUtils
     {
-        /// <summary>The parsed document (its XAML as XML; the WPF document where WPF runs).</summary>
+        public static bool IsFlowDocument(string text) => text != null && text.TrimStart().StartsWith("<FlowDocument", StringComparison.Ordinal);
+
+        /// <summary>The parsed document (the host returns a FlowDocument; callers hand it on or read its text positions).</summary>
         public static FlowDocumentXml ParseXML(string text) => new FlowDocumentXml(XElement.Parse(text));
     }
 }
@@ -81,6 +84,7 @@ namespace SOLNONEX.Innovator.Nls
 {
     public partial class NlsErr
     {
+        public static string ErrorReadingFileMsg => "Error reading {0}.";
     }
 }
 
