@@ -211,6 +211,20 @@ namespace SOLNONEX.Innovator.API.icw2bc
 
 namespace SOLNONEX.Innovator.API.icw2model
 {
+    public partial interface MEModelElement
+    {
+        /// <summary>The element's texts with the element's values.</summary>
+        ARG_MMTextValueList MMTextAble.GetModifyTextValues()
+        {
+            var result = new ARG_MMTextValueList(this.GetView(K_VW2.MMTextable_Texts).OfType<MMText>().Where(t => !t.IsFlowDocument));
+            for (var i = 0; i < result.SeqText.Count; i++)
+            {
+                result.SeqValue[i] = GetTextValue(result.SeqText[i]) ?? "";
+            }
+            return result;
+        }
+    }
+
     public partial interface MEHierarchyAble
     {
         List<T> GetOwnedMember<T>() => GetOwnedElement<T>();

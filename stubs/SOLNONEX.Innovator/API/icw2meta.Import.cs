@@ -92,24 +92,29 @@ namespace SOLNONEX.Innovator.API.icw2meta
 
     public partial interface MMTextAble
     {
-        /// <summary>Sets the element's texts of the given names (a text of the element per text of its stereotype).</summary>
+        /// <summary>Sets the element's values of the texts (the texts its stereotype defines).</summary>
         void ModifyTextValuesDlg(List<MMText> texts, List<string> values, object dialog = null, bool ask = false)
         {
+            var store = this.PropList<KeyValuePair<MMText, string>>("TextValues");
             for (var i = 0; i < texts.Count; i++)
             {
-                var text = this.GetView(K_VW2.MMTextable_Texts).OfType<MMText>().FirstOrDefault(x => x == texts[i] || x.Name == texts[i].Name);
-                if (text == null)
+                if (!this.GetView(K_VW2.MMTextable_Texts).Contains(texts[i]))
                 {
-                    text = Context.CreateElement<MMText>(this);
-                    text.Name = texts[i].Name;
-                    text.IsFlowDocument = texts[i].IsFlowDocument;
-                    this.AddView(K_VW2.MMTextable_Texts, text);
+                    this.AddView(K_VW2.MMTextable_Texts, texts[i]);
                 }
-                text.Value = values[i];
+                store.RemoveAll(x => x.Key == texts[i]);
+                store.Add(new KeyValuePair<MMText, string>(texts[i], values[i]));
             }
         }
 
         void ModifyFlowDocuments(List<MMText> texts, List<string> flowDocuments, List<string> plainTexts) => ModifyTextValuesDlg(texts, flowDocuments);
+
+        /// <summary>The element's value of the text.</summary>
+        string GetTextValue(MMText text)
+        {
+            var store = this.PropList<KeyValuePair<MMText, string>>("TextValues");
+            return store.Any(x => x.Key == text) ? store.First(x => x.Key == text).Value : text.Value;
+        }
     }
 
     public partial interface ADTranslationAble

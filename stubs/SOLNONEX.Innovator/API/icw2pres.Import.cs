@@ -21,13 +21,19 @@ namespace SOLNONEX.Innovator.API.icw2pres
         List<T> GetPresentationOfLogic<T>(ELElement logic) =>
             logic == null ? new List<T>() : GetOwnedElementTransitiveDown<PRPresElement>().Where(x => x.GetLogic<ELElement>().Contains(logic)).OfType<T>().ToList();
 
-        /// <summary>Adds a node of the presentation type below this one for each logical element.</summary>
+        /// <summary>Adds a node of the presentation type for each logical element, below the presentation of its nearest
+        /// logical owner in this diagram (or below this one), at the position relative to that parent.</summary>
         List<PRDiaNode> AddDiaNodes(Type logicType, Type presType, List<ADClientAble> logics, Point position, Point size, Point textPosition)
         {
             var result = new List<PRDiaNode>();
             foreach (var logic in logics.Where(x => x != null && logicType.IsInstanceOfType(x)))
             {
-                result.Add(PRPresElementHelper.AddNode<PRDiaNode>(this, presType, logic, position, size));
+                PRPresElement parent = null;
+                for (var owner = logic.Owner; owner != null && parent == null; owner = owner.Owner)
+                {
+                    parent = GetPresentationOfLogic<PRDiaNode>(owner).FirstOrDefault();
+                }
+                result.Add(PRPresElementHelper.AddNode<PRDiaNode>(parent ?? this, presType, logic, position, size));
             }
             return result;
         }
@@ -105,7 +111,40 @@ namespace SOLNONEX.Innovator.API.icw2pres
             return node as T;
         }
 
-        private static void AddEdges(BPDia dia)
+        /// <summary>Shows the content of the logical container below the node: lanes, flow nodes, data and artifacts.</summary>
+        public static void AddContent(PRPresElement node, ELElement container)
+        {
+            foreach (var child in container.GetOwnedElement<ELElement>())
+            {
+                var presType = child switch
+                {
+                    BPLane _ => typeof(BPDiaLaneNode),
+                    BPSubProcess _ => typeof(BPDiaSubProcessNode),
+                    BPTaskNode _ => typeof(BPDiaTaskNode),
+                    BPEventNode _ => typeof(BPDiaEventNode),
+                    BPGateway _ => typeof(BPDiaGatewayNode),
+                    BPDataObject _ => typeof(BPDiaDataNode),
+                    BPGroupArtifact _ => typeof(BPDiaGroupNode),
+                    BPArtifact _ => typeof(BPDiaArtifactNode),
+                    _ => null
+                };
+                if (child is BPLaneSet)
+                {
+                    AddContent(node, child);
+                }
+                else if (presType != null)
+                {
+                    var childNode = ElementBase.Create(presType, node.Context, node);
+                    childNode.AddView(K_VW2.REPRESENTED_ITEM, child);
+                    if (child is BPLane)
+                    {
+                        AddContent((PRPresElement)childNode, child);
+                    }
+                }
+            }
+        }
+
+        public static void AddEdges(BPDia dia)
         {
             var nodes = dia.GetOwnedElementTransitiveDown<PRDiaNode>();
             var shown = dia.GetOwnedElementTransitiveDown<PRDiaEdge>().SelectMany(x => x.GetLogic<ELElement>()).ToList();
@@ -137,6 +176,11 @@ namespace SOLNONEX.Innovator.API.icw2bpdia
         {
             var node = PRPresElementHelper.AddNode<BPDiaProcessViewNode>(parent ?? this, typeof(BPDiaProcessViewNode), process, position, size);
             node.IsMasterView = process.MasterProcessViewNode == null;
+            if (withContent)
+            {
+                PRPresElementHelper.AddContent(node, process);
+                PRPresElementHelper.AddEdges(this);
+            }
             return node;
         }
 

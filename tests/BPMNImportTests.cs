@@ -1,0 +1,258 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using SOLNONEX.Innovator.API.icw2bp;
+using SOLNONEX.Innovator.API.icw2bpdia;
+using SOLNONEX.Innovator.API.icw2elem;
+using SOLNONEX.Innovator.API.icw2meta;
+using SOLNONEX.Innovator.API.icw2model;
+using SOLNONEX.Innovator.API.icw2pres;
+using SOLNONEX.Innovator.API.util;
+using SOLNONEX.Innovator.Plugins.BPMNImport;
+using SOLNONEX.Innovator.Plugins.BPMNImport.Extensions;
+using SOLNONEX.Innovator.Plugins.BPMNImport.Model;
+using SOLNONEX.Innovator.Plugins.BPMNImport.Public;
+using SOLNONEX.Innovator.Plugins.BPMNImport.ViewModel;
+using SOLNONEX.Innovator.Util.ConfigurationFile;
+using SOLNONEX.Innovator.Windows.StandardDialog;
+using Xunit;
+using Rect = SOLNONEX.Innovator.Plugins.BPMNImport.Utilities.Rect;
+
+namespace SOLNONEX.Innovator.Plugins.Tests
+{
+    /// <summary>
+    /// The BPMN 2.0 import (003). The wizard and the start component are WPF-bound (they cannot run on Linux): the tests
+    /// start behind them, at the import driver (BPMNImporter, which the wizard's ImportProgressCommand runs) and the
+    /// factory, with models built with the host stand-in.
+    /// </summary>
+    [CollectionDefinition("BPMNImport", DisableParallelization = true)]
+    public class BPMNImportCollection
+    {
+    }
+
+    [Collection("BPMNImport")]
+    public class BPMNImportTests
+    {
+        private static T Single<T>(BPMNImportModel model, string name) where T : ELNamedElement =>
+            model.Model.Elements.OfType<T>().Single(x => x.Name == name);
+
+        private static PRDiaNode NodeOf(BPDia dia, ELElement logic) => dia.GetPresentationOfLogic<PRDiaNode>(logic).Single();
+
+        [Fact]
+        public void ImportCreatesProcessWithLanesNodesFlowsAndDiagram()
+        {
+            var model = new BPMNImportModel();
+            var factory = model.Import("Collaboration.bpmn");
+
+            Assert.Empty(factory.Logger.GetErrors());
+            var process = Single<BPProcess>(model, "Handle order");
+            Assert.Equal(model.Package, ((ELElement)process).Owner);
+            Assert.Equal(process, model.Model.Elements.OfType<BPParticipant>().Single(x => x.Name == "Order handling").Process);
+            var sales = Single<BPLane>(model, "Sales");
+            var shipping = Single<BPLane>(model, "Shipping");
+            Assert.Equal(process, sales.TopLaneSet.Process);
+            var start = Single<BPEventNode>(model, "Order received");
+            var task = Single<BPTaskNode>(model, "Check order");
+            var gateway = Single<BPGateway>(model, "Order ok?");
+            var shipped = Single<BPEventNode>(model, "Order shipped");
+            var rejected = Single<BPEventNode>(model, "Order rejected");
+            Assert.All(new BPFlowElement[] { start, task, gateway }, x => Assert.Equal(sales, ((ELElement)x).Owner));
+            Assert.All(new BPFlowElement[] { shipped, rejected }, x => Assert.Equal(shipping, ((ELElement)x).Owner));
+            Assert.Equal(K_BP_EVENT_TYPE.BP_EVENT_TYPE_START, start.EventType);
+            Assert.Equal(K_BP_EVENT_TYPE.BP_EVENT_TYPE_END, shipped.EventType);
+            Assert.Equal(K_BP_TASKNODE_TYPE.IcwTaskNodeTypeUser, task.TaskType);
+            Assert.Equal(process, task.TopFlowElementContainer);
+
+            var flows = model.Model.Elements.OfType<BPSequenceFlow>().ToList();
+            Assert.Equal(4, flows.Count);
+            var yes = flows.Single(x => x.Name == "yes");
+            Assert.Equal(gateway, yes.Source);
+            Assert.Equal(shipped, yes.Target);
+            Assert.Equal("ok == true", yes.ConditionExpression);
+            Assert.Contains(flows, x => x.Source == start && x.Target == task);
+            var order = Single<BPDataObject>(model, "Order");
+            var association = model.Model.Elements.OfType<BPDataIOAssociation>().Single();
+            Assert.Equal(order, association.TargetItemAwareElement);
+            Assert.Equal(task, association.GetSourceItemAwareElement<ELElement>().Single());
+
+            // the diagram: its nodes sit at the DI places, relative to their lane (DI lane Sales at 130,80, Shipping at 130,230)
+            var dia = model.Model.Elements.OfType<BPDia>().Single();
+            Assert.Equal("Order diagram", dia.Name);
+            Assert.Equal(NodeOf(dia, sales), ((ELElement)NodeOf(dia, start)).Owner);
+            Assert.Equal(new Point(50, 55), NodeOf(dia, start).Position);
+            Assert.Equal(new Point(40, 40), NodeOf(dia, start).Size);
+            Assert.Equal(new Point(295, 50), NodeOf(dia, gateway).Position);
+            Assert.Equal(new Point(430, 30), NodeOf(dia, shipped).Position);
+            Assert.Equal(new Point(172, 20), NodeOf(dia, order).Position);
+            var taskNode = NodeOf(dia, task);
+            Assert.Equal(new Point(190, 75), new Point(taskNode.Position.X + taskNode.Size.X / 2, taskNode.Position.Y + taskNode.Size.Y / 2));
+            Assert.Equal(5, dia.GetOwnedElementTransitiveDown<PRDiaEdge>().Count(x => x.Points.Any()));
+
+            Assert.Equal(ResultType.Info, ResultDlg.Last.Type);
+            Assert.Contains(process, factory.Logger.AddedElements);
+        }
+
+        [Fact]
+        public void ImportKeepsUnknownExtensionXmlAsBpmnExtensionText()
+        {
+            var model = new BPMNImportModel();
+            model.Import("Collaboration.bpmn");
+
+            var task = Single<BPTaskNode>(model, "Check order");
+            var values = task.GetModifyTextValues();
+            var text = values.SeqValue[values.SeqText.FindIndex(x => x.Name == "BPMN extension")];
+            var xml = new XmlDocument();
+            xml.LoadXml(text);
+            var ns = new XmlNamespaceManager(xml.NameTable);
+            ns.AddNamespace("bpmn", Namespace.BPMN.URI);
+            ns.AddNamespace("acme", "http://acme.example/bpmn");
+            var rating = (XmlElement)xml.SelectSingleNode("/bpmn:userTask[@id='Task_Check']/bpmn:extensionElements/acme:rating", ns);
+            Assert.NotNull(rating);
+            Assert.Equal("high", rating.GetAttribute("level"));
+            Assert.Equal("checked twice", rating.InnerText);
+        }
+
+        [Theory]
+        [InlineData("NotBpmn.xml")]
+        [InlineData("Missing.bpmn")]
+        public void ImportOfAFileThatIsNotBpmnGivesAnError(string file)
+        {
+            var model = new BPMNImportModel();
+            var factory = model.Import(file);
+
+            Assert.NotEmpty(factory.Logger.GetErrors());
+            Assert.Equal(ResultType.Error, ResultDlg.Last.Type);
+            Assert.Empty(model.Model.Elements.OfType<BPProcess>());
+        }
+
+        [Fact]
+        public void ImportUsesTheCreateTemplateChosenForAnAmbiguousType()
+        {
+            var model = new BPMNImportModel();
+            var chosen = model.AddTemplate(model.Model.Elements.OfType<MEPackage>().First(), typeof(BPTaskNode), "Approval task");
+            var factory = model.Factory();
+            var configuration = new Configuration { Container = model.Package };
+            foreach (var type in factory.GetBpmnTypes().Where(x => x.ElementType == typeof(BPTaskNode)))
+            {
+                Assert.Equal(2, type.ListCreateTemplate.Count);
+                configuration.SetConfigurationTemplate(type.ElementType.Name, type.SubType.ToString(), chosen.UUID, "Approval task");
+            }
+
+            new BPMNImporter(factory).Import(configuration, new List<string> { BPMNImportModel.Data("Collaboration.bpmn") });
+
+            Assert.Equal("Approval task", Single<BPTaskNode>(model, "Check order").StereotypeName);
+        }
+
+        [Fact]
+        public void TemplateCheckRefusesAModelThatCannotCreateProcesses()
+        {
+            Assert.Equal(NlsBPMNImport.BPMNErrCannotCreateProcess, new BPMNImportModel(typeof(BPTaskNode)).Factory().TestTemplates());
+            Assert.Equal("", new BPMNImportModel().Factory().TestTemplates());
+        }
+
+        [Fact]
+        public void LastWizardSettingsAreSavedAndReadBack()
+        {
+            var model = new BPMNImportModel();
+            ConfigFile.Folder = Path.Combine(Path.GetTempPath(), "BPMNImportTests", Guid.NewGuid().ToString());
+            var taskTemplate = model.Templates[typeof(BPTaskNode)];
+            var configuration = new Configuration
+            {
+                Container = model.Package,
+                ScalingFactor = 150,
+                ReuseGlobalElements = true,
+                ContainerName = "Imported"
+            };
+            configuration.SetConfigurationTemplate(nameof(BPTaskNode), "0", taskTemplate.UUID, "BPTaskNode");
+
+            new Serialization().SaveConfig(configuration, new List<string> { "a.bpmn", "b.bpmn" });
+            var (read, files) = new Serialization().LoadConfig(model.Factory());
+
+            Assert.Equal(new[] { "a.bpmn", "b.bpmn" }, files);
+            Assert.Equal(model.Package, read.Container);
+            Assert.Equal(150, read.ScalingFactor);
+            Assert.True(read.ReuseGlobalElements);
+            Assert.False(read.OpenDiagram);
+            Assert.Equal("Imported", read.ContainerName);
+            Assert.Equal(taskTemplate.UUID, read.ListTemplate.Single().UuidCreateTemplate);
+        }
+
+        [Fact]
+        public void NamedConfigurationIsSavedInTheModelAndReadBack()
+        {
+            var model = new BPMNImportModel();
+            var factory = model.Factory();
+            var configuration = new Configuration { Name = "Signavio", Container = model.Package, ScalingFactor = 200, SubProcessAsTask = true };
+            configuration.SetConfigurationTemplate(nameof(BPTaskNode), "0", "uuid-1", "Task");
+
+            factory.CreateOrModifyConfiguration(configuration);
+            configuration.ScalingFactor = 250;
+            factory.CreateOrModifyConfiguration(configuration);
+
+            var read = Assert.Single(factory.GetConfigurations());
+            Assert.Equal("Signavio", read.Name);
+            Assert.Equal(250, read.ScalingFactor);
+            Assert.True(read.SubProcessAsTask);
+            Assert.Equal(model.Package, read.Container);
+            Assert.Equal("uuid-1", read.GetConfigurationTemplate(typeof(BPTaskNode), 0).UuidCreateTemplate);
+        }
+
+        [Theory]
+        [InlineData("task", typeof(BPMETask))]
+        [InlineData("userTask", typeof(BPMETask))]
+        [InlineData("startEvent", typeof(BPMEEvent))]
+        [InlineData("exclusiveGateway", typeof(BPMEGateway))]
+        [InlineData("sequenceFlow", typeof(BPMESequenceFlow))]
+        [InlineData("lane", typeof(BPMELane))]
+        [InlineData("dataObjectReference", typeof(BPMEDataObjectReference))]
+        [InlineData("BPMNShape", typeof(DIBPMNShape))]
+        [InlineData("somethingElse", typeof(BpmnExtension))]
+        public void FactoryBuildsTheModelClassOfEachTag(string tag, Type expected)
+        {
+            var model = new BPMNImportModel();
+            var factory = model.Factory();
+            var root = factory.BuildModelElement("ImportContainer", Namespace.BPMN.URI, "bpmn", model.Package, new List<XmlProperty>());
+            var ns = tag == "BPMNShape" ? Namespace.BPMNDI.URI : Namespace.BPMN.URI;
+
+            var element = factory.BuildModelElement(tag, ns, "", root, new List<XmlProperty> { new XmlProperty("id", ns, "", "E1") });
+
+            Assert.IsType(expected, element);
+            Assert.Contains(element, root.LChildren);
+            Assert.Equal(element, factory.Lookup("E1"));
+        }
+
+        [Fact]
+        public void XmlStructureWritesKeptXmlWithoutHandledNamespaces()
+        {
+            var extension = new XmlStructure("extensionElements", Namespace.BPMN.URI, "bpmn", new List<XmlProperty>());
+            var rating = new XmlStructure("rating", "http://acme.example/bpmn", "acme",
+                new List<XmlProperty> { new XmlProperty("level", "http://acme.example/bpmn", "", "high") }) { Text = "checked" };
+            var ino = new XmlStructure("node", Namespace.INO.URI, "ino", new List<XmlProperty>());
+            extension.Children.AddRange(new[] { rating, ino });
+
+            Assert.Equal(new[] { Namespace.BPMN.URI, "http://acme.example/bpmn", Namespace.INO.URI }, extension.GetNamespaces());
+            extension.RemoveNamespace(Namespace.INO.URI);
+            var doc = new XmlDocument();
+            extension.AddToDocument(doc, null);
+
+            Assert.Equal("<bpmn:extensionElements xmlns:bpmn=\"" + Namespace.BPMN.URI + "\"><acme:rating level=\"high\" xmlns:acme=\"http://acme.example/bpmn\">checked</acme:rating></bpmn:extensionElements>",
+                doc.OuterXml);
+        }
+
+        [Theory]
+        [InlineData(10, 10, 20, 20, true)]
+        [InlineData(-5, 0, 20, 20, true)]
+        [InlineData(-15, 0, 20, 20, false)]
+        [InlineData(90, 90, 20, 20, false)]
+        public void RectIsMostlyWithinWhenMoreThanHalfOfItsAreaIsInside(double x, double y, double width, double height, bool expected)
+        {
+            var container = new Rect(0, 0, 100, 100);
+            var rect = new Rect(new Point(x, y), new Size(width, height));
+
+            Assert.Equal(expected, rect.IsMostlyWithin(container));
+            Assert.True(container.Contains(rect.MoveInto(container)));
+        }
+    }
+}
