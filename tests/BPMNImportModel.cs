@@ -9,6 +9,7 @@ using SOLNONEX.Innovator.API.icw2meta;
 using SOLNONEX.Innovator.API.icw2model;
 using SOLNONEX.Innovator.API.srv.excellence;
 using SOLNONEX.Innovator.ApplicationFramework.Public;
+using SOLNONEX.Innovator.Plugins.BPMNImport.Extensions;
 using SOLNONEX.Innovator.Plugins.BPMNImport.Model;
 using SOLNONEX.Innovator.Plugins.BPMNImport.Public;
 
@@ -65,10 +66,13 @@ namespace SOLNONEX.Innovator.Plugins.Tests
 
         internal BPMNImportModelElementFactory Factory() => new BPMNImportModelElementFactory(Model);
 
+                internal BPMNImportModelElementFactory Import(params string[] files) => Import(new List<IBpmnExtension>(), files);
+
         /// <summary>Imports the files (data files below tests/BPMNImport) into the package and returns the factory.</summary>
-        internal BPMNImportModelElementFactory Import(params string[] files)
+        internal BPMNImportModelElementFactory Import(List<IBpmnExtension> extensions, params string[] files)
         {
             var factory = Factory();
+            factory.Extensions = extensions;
             var configuration = new Configuration { Container = Package };
             new BPMNImporter(factory).Import(configuration, new List<string>(Array.ConvertAll(files, Data)));
             return factory;

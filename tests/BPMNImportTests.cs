@@ -98,7 +98,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
         public void ImportKeepsUnknownExtensionXmlAsBpmnExtensionText()
         {
             var model = new BPMNImportModel();
-            model.Import("Collaboration.bpmn");
+            model.Import(new List<IBpmnExtension> { new InoBpmn() }, "Collaboration.bpmn");
 
             var task = Single<BPTaskNode>(model, "Check order");
             var values = task.GetModifyTextValues();
@@ -112,6 +112,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Assert.NotNull(rating);
             Assert.Equal("high", rating.GetAttribute("level"));
             Assert.Equal("checked twice", rating.InnerText);
+            Assert.DoesNotContain(Namespace.INO.URI, text); // handled by its extension
         }
 
         [Theory]

@@ -253,8 +253,6 @@ namespace SOLNONEX.Innovator.API.icw2bp
     public partial class BPDataIOAssociationHelper
     {
         /// <summary>Creates the association of owner and object: from the third element to the fourth, owned as the first.</summary>
-        public static BPDataIOAssociation CreateByOwnerAndObject(icw2elem.ELElement[] elements) => CreateByOwnerAndObject(null, elements.ToList());
-
         public static BPDataIOAssociation CreateByOwnerAndObject(srv.SrvContext context, List<ELElement> elements)
         {
             var association = CreateHelper.Create<BPDataIOAssociation>(context ?? elements[0].Context, null, elements[2], elements[3]);

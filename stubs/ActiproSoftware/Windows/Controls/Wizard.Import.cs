@@ -62,6 +62,26 @@ namespace ActiproSoftware.Windows.Controls.Wizard
         public event EventHandler<WizardSelectedPageChangeEventArgs> SelectedPageChanging;
         public event RoutedEventHandler Finish;
 
+        /// <summary>The next-page command goes to the page named by its parameter, else to the next page, and finishes after the last.</summary>
+        public AeroWizard()
+        {
+            CommandBindings.Add(new CommandBinding(WizardCommands.NextPage, (sender, e) =>
+            {
+                var pages = Items.OfType<WizardPage>().ToList();
+                var next = e.Parameter is string name
+                    ? pages.FirstOrDefault(x => x.Name == name)
+                    : SelectedPage?.NextPage ?? pages.ElementAtOrDefault(pages.IndexOf(SelectedPage) + 1);
+                if (next == null)
+                {
+                    Finish?.Invoke(this, new RoutedEventArgs());
+                }
+                else
+                {
+                    SelectedPage = next;
+                }
+            }));
+        }
+
         public WizardPage SelectedPage
         {
             get => _selectedPage ?? Items.OfType<WizardPage>().FirstOrDefault();
@@ -73,20 +93,6 @@ namespace ActiproSoftware.Windows.Controls.Wizard
                 {
                     _selectedPage = value;
                 }
-            }
-        }
-
-        public void GoToNextPage()
-        {
-            var pages = Items.OfType<WizardPage>().ToList();
-            var next = SelectedPage?.NextPage ?? pages.ElementAtOrDefault(pages.IndexOf(SelectedPage) + 1);
-            if (next == null)
-            {
-                Finish?.Invoke(this, new RoutedEventArgs());
-            }
-            else
-            {
-                SelectedPage = next;
             }
         }
     }
