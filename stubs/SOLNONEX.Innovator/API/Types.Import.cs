@@ -32,7 +32,7 @@ namespace SOLNONEX.Innovator.API.icw2meta
 
 namespace SOLNONEX.Innovator.API.icw2model
 {
-    public partial interface MEModelElement : ADClientAble, ELContainerAble, ELContAsgnAble, ELNamespaceAsgnAble, ELDeleteAble, MMStereotypeAble, MMTextAble, MMLabelAble, MMAttachmentAble, ADM2AttrModifyAble, ADTranslationAble, MECommentAble, MEStereotypeAble { }
+    public partial interface MEModelElement : ADClientAble, ELContainerAble, ELContAsgnAble, ELNamespaceAsgnAble, ELDeleteAble, MMStereotypeAble, MMTextAble, MMLabelAble, MMAttachmentAble, ADM2AttrModifyAble, MECommentAble, MEStereotypeAble { }
     public partial interface MECommentAble : ELElement { }
     public partial interface MEStereotypeAble : MMStereotypeAble { }
     public partial interface MEHierarchyAble : MEModelElement { }
