@@ -1,4 +1,4 @@
-// Stand-in for the host's wizard dialog window (the frame of the BPMN import wizard).
+// Stand-in for the host's wizard dialog window (the frame of the BPMN import wizard) and its help-topic helper.
 using System.Windows;
 
 namespace SOLNONEX.Innovator.Windows.Controls

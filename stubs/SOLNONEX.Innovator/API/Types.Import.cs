@@ -15,7 +15,7 @@ namespace SOLNONEX.Innovator.API.icw2elem
 
 namespace SOLNONEX.Innovator.API.icw2meta
 {
-    public partial interface ADM2AttrModifyAble : ADClientAble { }
+    public partial interface ADClientAble : ADM2AttrModifyAble { }
     public partial interface ADTranslationAble : ELElement { }
     public partial interface MMStereotypeAble : ELElement { }
     public partial interface MMTextAble : ELElement { }
