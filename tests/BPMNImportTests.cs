@@ -94,6 +94,27 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Assert.Contains(process, factory.Logger.AddedElements);
         }
 
+        // "Order rejected" is listed in lane Sales but drawn in lane Shipping: by default the drawing decides its lane,
+        // else the logic does and the diagram moves its node into the lane.
+        [Theory]
+        [InlineData(false, "Shipping")]
+        [InlineData(true, "Sales")]
+        public void GraphicOrLogicDecidesTheLaneOfANode(bool logicOverwritesGraphic, string lane)
+        {
+            var model = new BPMNImportModel();
+            var factory = model.Factory();
+            var configuration = new Configuration { Container = model.Package, LogicOverwritesGraphic = logicOverwritesGraphic };
+
+            new BPMNImporter(factory).Import(configuration, new List<string> { BPMNImportModel.Data("Collaboration.bpmn") });
+
+            var rejected = Single<BPEventNode>(model, "Order rejected");
+            var dia = model.Model.Elements.OfType<BPDia>().Single();
+            var node = NodeOf(dia, rejected);
+            Assert.Equal(NodeOf(dia, Single<BPLane>(model, lane)), ((ELElement)node).Owner);
+            var laneNode = (PRDiaNode)((ELElement)node).Owner;
+            Assert.InRange(node.Position.Y + node.Size.Y, 0, laneNode.Size.Y);
+        }
+
         [Fact]
         public void ImportKeepsUnknownExtensionXmlAsBpmnExtensionText()
         {

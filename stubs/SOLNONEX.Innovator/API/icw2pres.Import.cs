@@ -111,10 +111,17 @@ namespace SOLNONEX.Innovator.API.icw2pres
             return node as T;
         }
 
-        /// <summary>Shows the content of the logical container below the node: lanes, flow nodes, data and artifacts.</summary>
+        /// <summary>Shows the content of the logical container below the node: lanes, flow nodes, data and artifacts; a flow
+        /// element that a lane does not own but is assigned to shows in that lane.</summary>
         public static void AddContent(PRPresElement node, ELElement container)
         {
-            foreach (var child in container.GetOwnedElement<ELElement>())
+            var process = container as BPProcess ?? container.GetOwnerTransitive<BPProcess>().FirstOrDefault();
+            var content = container.GetOwnedElement<ELElement>().Where(x => !(container is BPProcess && x is BPFlowElement f && f.Lane.Any())).ToList();
+            if (container is BPLane lane && process != null)
+            {
+                content.AddRange(process.GetOwnedElement<BPFlowElement>().Where(x => x.Lane.Contains(lane)));
+            }
+            foreach (var child in content)
             {
                 var presType = child switch
                 {
