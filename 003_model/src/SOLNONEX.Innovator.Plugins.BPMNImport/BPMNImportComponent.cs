@@ -168,7 +168,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport
                     }
                     catch (Exception exception)
                     {
-                        FrameworkManager.HandleException(exception, string.Format(NlsErr.ErrorReadingFileMsg, ass.FullName));
+                        Logger.ExceptionOut(string.Format(NlsErr.ErrorReadingFileMsg, ass.FullName), exception, false);
                     }
                 }
 
