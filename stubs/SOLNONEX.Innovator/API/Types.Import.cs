@@ -15,7 +15,7 @@ namespace SOLNONEX.Innovator.API.icw2elem
 
 namespace SOLNONEX.Innovator.API.icw2meta
 {
-    public partial interface ADM2AttrModifyAble : ADClientAble { }
+    public partial interface ADClientAble : ADM2AttrModifyAble { }
     public partial interface ADTranslationAble : ELElement { }
     public partial interface MMStereotypeAble : ELElement { }
     public partial interface MMTextAble : ELElement { }
@@ -32,7 +32,7 @@ namespace SOLNONEX.Innovator.API.icw2meta
 
 namespace SOLNONEX.Innovator.API.icw2model
 {
-    public partial interface MEModelElement : ADClientAble, ELContainerAble, ELContAsgnAble, ELNamespaceAsgnAble, ELDeleteAble, MMStereotypeAble, MMTextAble, MMLabelAble, MMAttachmentAble, ADM2AttrModifyAble, ADTranslationAble, MECommentAble, MEStereotypeAble { }
+    public partial interface MEModelElement : ADClientAble, ELContainerAble, ELContAsgnAble, ELNamespaceAsgnAble, ELDeleteAble, MMStereotypeAble, MMTextAble, MMLabelAble, MMAttachmentAble, ADM2AttrModifyAble, MECommentAble, MEStereotypeAble { }
     public partial interface MECommentAble : ELElement { }
     public partial interface MEStereotypeAble : MMStereotypeAble { }
     public partial interface MEHierarchyAble : MEModelElement { }
