@@ -31,7 +31,8 @@ namespace SOLNONEX.Innovator.Plugins.Tests
 
         internal BpandaConnectorModel()
         {
-            Add<MM2Locale>(Model.ModelRoot, "de_DE").SetValue(K_CW2.IS_MASTER, true);
+            Model.ModelRoot.ModelLocaleCode = K_LOCALE.de_DE;
+            Add<MM2Locale>(Model.ModelRoot, "de_DE");
             Ino.Site = new InternalModelDockSite { Model = Model };
             Ino.Site.Login.UserName = "modeller";
             Converter.Instance.Clean();

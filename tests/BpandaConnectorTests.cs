@@ -103,8 +103,14 @@ namespace SOLNONEX.Innovator.Plugins.Tests
         {
             var m = new BpandaConnectorModel();
             var department = m.Stereotype<BROrgUnit>("department");
+            department.SetValue(K_CW2.DisplayTypeForIA, "Department");
             var sales = m.Add<BROrgUnit>(null, "Sales", department);
             var europe = m.Add<BROrgUnit>(null, "Sales Europe", department);
+            foreach (var unit in new[] { sales, europe })
+            {
+                unit.SetValue(K_CW2.IsExternal, "isFalse");
+                unit.SetValue(K_CW2.DisplayTypeForIA, "Department");
+            }
             europe.AddView(K_VW2.DirectParentsInHierarchy, sales);
 
             var json = Compact(m.Bridge().ExportOrgStructure(Ids(sales, europe)));

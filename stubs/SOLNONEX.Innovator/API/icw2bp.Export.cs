@@ -149,7 +149,8 @@ namespace SOLNONEX.Innovator.API.icw2bp
     {
         List<BPInterface> SupportedInterfaceRef => this.GetView(K_VW2.SupportedInterfaceRef).OfType<BPInterface>().ToList();
         BPResourceAtProcess OwnedResourceAssignment => this.GetView(K_VW2.OWNEDELEMENT).OfType<BPResourceAtProcess>().FirstOrDefault();
-        BPDiaProcessViewNode MasterProcessViewNode => this.GetView(K_VW2.OWNED_VIEW).OfType<BPDiaProcessViewNode>().FirstOrDefault(x => x.IsMasterView);
+        BPDiaProcessViewNode MasterProcessViewNode => this.GetView(K_VW2.OWNED_VIEW).OfType<BPDiaProcessViewNode>().FirstOrDefault(x => x.IsMasterView)
+            ?? Context.Elements.OfType<BPDiaProcessViewNode>().FirstOrDefault(x => x.IsMasterView && Equals(x.Process, this));
     }
 
     public partial interface BPFlowElementContainer : ELObject, ELContainerAble, ELContAsgnAble, MMTextAble, MMStereotypeAble, MMLabelAble { }

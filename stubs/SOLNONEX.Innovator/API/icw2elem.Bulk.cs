@@ -104,7 +104,7 @@ namespace SOLNONEX.Innovator.API.icw2elem
                         case bool b: map.ValResult.SeqBoolean.Add(b); break;
                         case Point p: map.ValResult.SeqPoint.Add(p); break;
                         case IEnumerable<Point> points: map.ValResult.SeqPoint.AddRange(points); break;
-                        case null: map.ValResult.SeqString.Add(string.Empty); break;
+                        case null: break;
                         case var v: map.ValResult.SeqLong.Add(Convert.ToInt32(v)); break;
                     }
                     result.SeqResultMap.Add(map);

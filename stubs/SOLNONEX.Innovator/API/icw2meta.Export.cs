@@ -19,7 +19,7 @@ namespace SOLNONEX.Innovator.API.icw2elem
         List<T> GetOwnerTransitive<T>()
         {
             var result = new List<T>();
-            for (var owner = Owner; owner != null; owner = owner.Owner)
+            for (ELElement owner = Owner; owner != null; owner = owner.Owner)
             {
                 if (owner is T t)
                 {
@@ -36,7 +36,7 @@ namespace SOLNONEX.Innovator.API.icw2elem
 
     public partial interface ELNamedElement
     {
-        K_NAME NameKind => (K_NAME)this.GetValue<int>(K_CW2.NameKind);
+        K_NAME NameKind { get => (K_NAME)this.GetValue<int>(K_CW2.NameKind); set => this.SetValue(K_CW2.NameKind, (int)value); }
     }
 
     public partial interface ELObject
@@ -78,8 +78,8 @@ namespace SOLNONEX.Innovator.API.icw2meta
 
     public partial class ARG_M2LocaleDetails
     {
-        /// <summary>The locale element (MM2Locale) of the model that the code names.</summary>
-        public MM2Locale OhLocale => OhTrans?.Context.Elements.OfType<MM2Locale>().FirstOrDefault(x => x.Name == Code);
+        /// <summary>The locale element (MM2Locale) of the model that the code names (the open model's for the model locale).</summary>
+        public MM2Locale OhLocale => (OhTrans?.Context ?? ApplicationFramework.Public.Ino.Model)?.Elements.OfType<MM2Locale>().FirstOrDefault(x => x.Name == Code);
     }
 
     public partial class ADTranslationAbleHelper
@@ -117,7 +117,7 @@ namespace SOLNONEX.Innovator.API.icw2model
 
     public partial interface MEComment : MECommentAble
     {
-        string Body => this.GetValue<string>(K_CW2.MEComment_Body);
+        string Body { get => this.GetValue<string>(K_CW2.MEComment_Body); set => this.SetValue(K_CW2.MEComment_Body, value); }
 
         List<T> GetCommentAble<T>() => this.GetView(K_VW2.ANNOTATEDELEMENT).OfType<T>().ToList();
     }
@@ -125,7 +125,7 @@ namespace SOLNONEX.Innovator.API.icw2model
     public partial interface MECommentAssign : ELObject, ELContAsgnAble
     {
         MEComment Comment => this.GetView(K_VW2.BPSequenceFlow_Source).OfType<MEComment>().FirstOrDefault();
-        MECommentAble CommentAble => this.GetView(K_VW2.BPSequenceFlow_Target).OfType<MECommentAble>().FirstOrDefault();
+        MECommentAble CommentAble { get => this.GetView(K_VW2.BPSequenceFlow_Target).OfType<MECommentAble>().FirstOrDefault(); set => this.SetView(K_VW2.BPSequenceFlow_Target, new ELElement[] { value }); }
     }
 
     public partial interface MEPackage : ELContainerAble, MEReferenceContainerAble { }

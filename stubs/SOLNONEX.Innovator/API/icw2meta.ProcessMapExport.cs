@@ -19,6 +19,12 @@ namespace SOLNONEX.Innovator.API.icw2meta
         List<ADApplicationConfiguration> GetApplicationConfigurationByPurpose(string purpose) =>
             this.GetView(K_VW2.OWNEDELEMENT).OfType<ADApplicationConfiguration>().Where(x => x.Purpose == purpose).ToList();
 
+        List<ARG_M2LocaleDetails> GetM2LocaleDetails()
+        {
+            var list = new List<ARG_M2LocaleDetails> { new ARG_M2LocaleDetails(null, ModelLocaleCode, true) };
+            list.AddRange(this.GetView(K_VW2.OWNEDELEMENT).OfType<ADTranslationAble>().Select(x => new ARG_M2LocaleDetails(x, x.Locale, false)));
+            return list;
+        }
     }
 
     public partial interface ADApplicationConfiguration
@@ -47,11 +53,13 @@ namespace SOLNONEX.Innovator.API.icw2meta
             OhTrans = ohTrans;
             KLocale = kLocale;
             IsModelLocale = isModelLocale;
-            Code = kLocale.ToString();
         }
 
+        public ADTranslationAble OhTrans { get; }
         public K_LOCALE KLocale { get; }
+        public bool IsModelLocale { get; }
         public string Name => KLocale.ToString();
+        public string Code => KLocale.ToString();
     }
 
     /// <summary>A translation of the model into one locale: it holds translated texts of elements.</summary>
@@ -94,7 +102,9 @@ namespace SOLNONEX.Innovator.API.icw2meta
     {
         static K_VW2 RP_MTEXTMASTER => K_VW2.MMTextable_Texts;
 
+        ARG_MMTextValueList GetModifyTextValues() => new ARG_MMTextValueList(this.GetView(K_VW2.MMTextable_Texts).OfType<MMText>().Where(t => !t.IsFlowDocument));
 
+        ARG_ModifyFlowDocumentsReq GetModifyFlowDocuments() => new ARG_ModifyFlowDocumentsReq(this.GetView(K_VW2.MMTextable_Texts).OfType<MMText>().Where(t => t.IsFlowDocument));
 
         string GetTextStringValue(MMText text, string name)
         {
@@ -118,6 +128,9 @@ namespace SOLNONEX.Innovator.API.icw2meta
             SeqDefault = SeqText.Select(t => t.Value == null).ToList();
         }
 
+        public List<MMText> SeqText { get; }
+        public List<string> SeqValue { get; }
+        public List<bool> SeqDefault { get; }
     }
 
     public partial interface MMStereotypeAble
@@ -126,6 +139,10 @@ namespace SOLNONEX.Innovator.API.icw2meta
 
         string StereotypeName => Stereotype?.Name;
 
+        /// <summary>The stereotype's properties (owned by the stereotype) with this element's values (K_CW2.VAPP_STEREO_PROPERTY_VALUE of an owned value element of the same name).</summary>
+        List<ARG_NameValueDefault> GetStereotypePropertyNameValue() =>
+            this.GetView(K_VW2.STEREOTYPE_PROPERTY_VALUE_MM2STEREOTYPEABLE).OfType<ELNamedElement>()
+                .Select(v => new ARG_NameValueDefault { StrName = v.Name, StrValue = v.GetValue<string>(K_CW2.VAPP_STEREO_PROPERTY_VALUE), IsDefault = false }).ToList();
     }
 
     public partial interface MMStereotype : ELNamedElement
@@ -135,6 +152,8 @@ namespace SOLNONEX.Innovator.API.icw2meta
 
     public partial interface MMLabelAble
     {
+        List<ARG_NameValueDefault> GetLabelNameValue() =>
+            this.GetView(K_VW2.vLabelOfElement).OfType<MMLabel>().Select(l => new ARG_NameValueDefault { StrName = l.Name, StrValue = l.GetValue<string>(K_CW2.kCW2_LABEL), IsDefault = false }).ToList();
     }
 
     public partial interface MMLabel : ELNamedElement
@@ -146,6 +165,8 @@ namespace SOLNONEX.Innovator.API.icw2elem
 {
     public partial class ARG_NameValueDefault
     {
+        public string StrName { get; set; }
+        public string StrValue { get; set; }
         public bool IsDefault { get; set; }
     }
 
@@ -158,23 +179,31 @@ namespace SOLNONEX.Innovator.API.icw2elem
 
     public partial class ARG_TranslationMatrix
     {
+        public List<ARG_TranslationLanguage> SeqLang { get; } = new List<ARG_TranslationLanguage>();
     }
 
     public partial class ARG_TranslationLanguage
     {
+        public string StrLocale { get; set; }
+        public List<ARG_TranslationProperty> SeqTrans { get; } = new List<ARG_TranslationProperty>();
     }
 
     public partial class ARG_TranslationProperty
     {
+        public ARG_PropVal ValProp { get; set; }
+        public string StrTranslation { get; set; }
     }
 
     public partial class ARG_GetTextTranslation
     {
+        public string StrPlainTrans { get; set; }
+        public string StrFlowTrans { get; set; }
     }
 
     public partial class ARG_PropVal
     {
         public ARG_ElemVal ValElem { get; set; }
+        public K_VATTR KVAttr { get; set; }
     }
 
     public partial class ARG_ElemVal

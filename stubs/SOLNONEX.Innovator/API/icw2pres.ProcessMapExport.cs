@@ -54,6 +54,7 @@ namespace SOLNONEX.Innovator.API.icw2bp
 {
     public partial interface BPCollaboration
     {
+        List<BPParticipant> GetParticipant() => this.GetView(K_VW2.OWNEDELEMENT).OfType<BPParticipant>().ToList();
     }
 
     public partial interface BPParticipant

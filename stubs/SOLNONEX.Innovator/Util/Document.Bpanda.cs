@@ -1,26 +1,8 @@
-// Stand-in for the host's rich-text helpers the Bpanda connector uses: a parsed flow document (its XAML as XML, and the
-// WPF document it describes where WPF runs), and BBCode to flow-document conversion.
+// Stand-in for the host's rich-text helpers the Bpanda connector uses: plain text of a flow document, and BBCode to
+// flow-document conversion.
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
-
-namespace SOLNONEX.Innovator.Util.Document
-{
-    /// <summary>A parsed flow document: its XAML as XML.</summary>
-    public partial class FlowDocumentXml : XElement
-    {
-        public FlowDocumentXml(XElement document) : base(document)
-        {
-        }
-
-        /// <summary>The WPF document (where WPF runs).</summary>
-        public System.Windows.Documents.FlowDocument Document => (System.Windows.Documents.FlowDocument)System.Windows.Markup.XamlReader.Parse(ToString());
-
-        public System.Windows.Documents.TextPointer ContentStart => Document.ContentStart;
-
-        public System.Windows.Documents.TextPointer ContentEnd => Document.ContentEnd;
-    }
-}
 
 namespace SOLNONEX.Innovator.Util.Document.BBCodeImport
 {

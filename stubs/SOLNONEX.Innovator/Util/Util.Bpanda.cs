@@ -79,7 +79,6 @@ namespace SOLNONEX.Innovator.Util.Public
 
         public static void ExceptionOut(Exception exception) => Lines.Add(exception?.Message);
 
-        public static void ExceptionOut(string message, Exception exception) => Lines.Add(message + ": " + exception?.Message);
     }
 
     public partial class ElementSet

@@ -19,9 +19,6 @@ namespace SOLNONEX.Innovator.Util.Server
 
     public partial class ServerUtil
     {
-        /// <summary>The name of an enum value of the host.</summary>
-        public static string GetEnumName(K_ENUM kEnum, int value, SrvContext context) =>
-            kEnum == K_ENUM.E_K_VATTR ? ((K_VATTR)value).ToString() : value.ToString();
     }
 }
 
@@ -53,7 +50,6 @@ namespace SOLNONEX.Innovator.Util.Public
 
     public partial class ExtCommand
     {
-        public string LabelTitle => Text;
     }
 }
 
@@ -61,8 +57,6 @@ namespace SOLNONEX.Innovator.Util
 {
     public partial class ModelLogin
     {
-        /// <summary>Whether the host works in translation mode.</summary>
-        public static bool InTranslation { get; set; }
     }
 }
 
@@ -103,8 +97,6 @@ namespace SOLNONEX.Innovator.Nls
 {
     public partial class NlsErr
     {
-        public static string NoGuestPlugin => "The plug-in cannot be used by a guest.";
-        public static string NoReadOnlyPlugin => "The plug-in cannot be used with a read-only login.";
         public static string NothingSelected => "Nothing is selected.";
     }
 
