@@ -183,6 +183,25 @@ namespace SOLNONEX.Innovator.Plugins.Tests
         }
 
         [Fact]
+        public void ProcessMaps_ZipOfTheExportGoesToThePage()
+        {
+            var m = new BpandaConnectorModel();
+            ADApplicationConfigurationHelper.Create(m.Model, "Default", "SOLNONEX.Innovator.ProcessMapExport", "{\"ExternUrlStereoProp\":\"Link\"}", 16384);
+            var map = m.Add<API.icw2gcdia.GCDia>(null, "Order to cash");
+            Ino.Site.Selection.Add(map);
+            var bridge = m.Bridge();
+            bridge.GetSelection();
+
+            bridge.ExportProcessMaps(Ids(map));
+
+            var result = System.Text.Json.JsonDocument.Parse(m.Results().Single()).RootElement;
+            Assert.Equal("SUCCESS", result.GetProperty("status").GetString());
+            var zip = new System.IO.Compression.ZipArchive(new MemoryStream(result.GetProperty("file").EnumerateArray().Select(x => (byte)x.GetInt32()).ToArray()));
+            Assert.Contains(zip.Entries, x => x.FullName == "processMaps.xml");
+            Assert.False(bridge.IsProcessMapExportBusy());
+        }
+
+        [Fact]
         public void ProcessInfos_AreReadFromThePagesAnswer()
         {
             var m = new BpandaConnectorModel();
