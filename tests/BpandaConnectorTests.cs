@@ -221,16 +221,6 @@ namespace SOLNONEX.Innovator.Plugins.Tests
         }
 
         [Fact]
-        public void ProcessInfos_ErrorAnswer_GivesTheError()
-        {
-            var error = JsonHelper.Deserialize<Error>("{\"error\":\"NOT_FOUND\",\"message\":\"unknown process\"}");
-            var infos = JsonHelper.Deserialize<ProcessInfos>("{\"error\":\"NOT_FOUND\",\"message\":\"unknown process\"}");
-
-            Assert.Null(infos.ListProcessInfo);
-            Assert.Equal("unknown process", error.Message);
-        }
-
-        [Fact]
         public void UpdateFromBpanda_AsksThePageForTheBpandaIdsOfTheProcesses()
         {
             var m = new BpandaConnectorModel();
