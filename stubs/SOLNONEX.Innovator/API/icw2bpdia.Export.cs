@@ -51,7 +51,18 @@ namespace SOLNONEX.Innovator.API.icw2bpdia
     {
         bool IsMasterView { get => this.GetValue<bool>(K_CW2.IS_MASTER); set => this.SetValue(K_CW2.IS_MASTER, value); }
 
-        icw2pres.PRDia Diagram => this.GetView(K_VW2.PARENT_DIAGRAM).OfType<icw2pres.PRDia>().FirstOrDefault();
+        icw2pres.PRDia Diagram => this.GetView(K_VW2.PARENT_DIAGRAM).OfType<icw2pres.PRDia>().FirstOrDefault() ?? OwningDiagram(this);
+
+        /// <summary>The diagram that owns the node (where no diagram view is set).</summary>
+        private static icw2pres.PRDia OwningDiagram(ELElement node)
+        {
+            var owner = node.Owner;
+            while (owner != null && owner is not icw2pres.PRDia)
+            {
+                owner = owner.Owner;
+            }
+            return owner as icw2pres.PRDia;
+        }
 
         /// <summary>The elements below the view node, each before its own children, in the order they were added.</summary>
         List<T> GetOwnedViewElementTransitiveDownByOrder<T>() => Down(this).OfType<T>().ToList();

@@ -19,7 +19,7 @@ namespace SOLNONEX.Innovator.Util
 
         public static void CreateXmlAttribute(XmlElement element, string name, string value) => element.SetAttribute(name, value);
 
-        public static void CreateXmlAttribute(XmlElement element, string name, bool value) => element.SetAttribute(name, value.ToString());
+        public static void CreateXmlAttribute(XmlElement element, string name, bool value) => element.SetAttribute(name, XmlConvert.ToString(value));
     }
 
     public partial class ExtUri
