@@ -78,7 +78,6 @@ namespace SOLNONEX.Innovator.Util.Public
         public static void Info(string message) => Lines.Add(message);
 
         public static void ExceptionOut(Exception exception) => Lines.Add(exception?.Message);
-
     }
 
     public partial class ElementSet
@@ -197,10 +196,6 @@ namespace SOLNONEX.Innovator.ApplicationFramework.Public
             _archive.CreateEntryFromFile(path, nameInZip.Replace('\\', '/'), method == Compression.Store ? CompressionLevel.NoCompression : CompressionLevel.Optimal);
 
         public void Dispose() => _archive?.Dispose();
-    }
-
-    public partial class ModelDockSite
-    {
     }
 }
 
