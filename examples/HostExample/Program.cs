@@ -4,23 +4,19 @@
 // ICommandDispatchable. The stand-in's licence answer stays "not licensed", so here every plug-in is refused.
 // It runs where WPF runs (the commands' event arguments are WPF types).
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Input;
-using SOLNONEX.Innovator.API.icw2bp;
-using SOLNONEX.Innovator.API.icw2bpdia;
 using SOLNONEX.Innovator.API.icw2elem;
 using SOLNONEX.Innovator.API.icw2gc;
 using SOLNONEX.Innovator.API.icw2gcdia;
-using SOLNONEX.Innovator.API.icw2meta;
-using SOLNONEX.Innovator.API.icw2model;
 using SOLNONEX.Innovator.API.icw2pres;
 using SOLNONEX.Innovator.API.srv.excellence;
 using SOLNONEX.Innovator.API.util;
 using SOLNONEX.Innovator.ApplicationFramework.ContentManager.Intern;
 using SOLNONEX.Innovator.ApplicationFramework.Public;
+using SOLNONEX.Innovator.Plugins.Tests;
 using SOLNONEX.Innovator.Util.Public;
 
 namespace SOLNONEX.Innovator.Examples
@@ -38,8 +34,7 @@ namespace SOLNONEX.Innovator.Examples
         [STAThread]
         private static void Main()
         {
-            var model = new ExcellenceModel();
-            var selection = BuildModel(model);
+            var selection = BuildModel(out var model);
             var site = new InternalModelDockSite { Model = model };
             Ino.Site = site;
 
@@ -102,15 +97,23 @@ namespace SOLNONEX.Innovator.Examples
                 .Invoke(new object[] { command, null });
 
         /// <summary>
-        /// A package with a collaboration of one pool, two lanes, a start event, two tasks, an exclusive gateway, two end
-        /// events, the sequence flows and its diagram; and a process map with a concept leading to the process.
-        /// Returns the selection: the package, the process, the diagrams.
+        /// A package with a collaboration of one pool, two lanes, a start event, two tasks, an exclusive gateway, an end
+        /// event, the sequence flows, a data object and the collaboration diagram (the model of the export tests); and a
+        /// process map with a concept leading to the process. Returns the selection: the diagram, the process, the map.
         /// </summary>
-        private static ElementSet BuildModel(ExcellenceModel model)
+        private static ElementSet BuildModel(out ExcellenceModel model)
         {
-            var package = model.CreateElement<MEPackage>(model.ModelRoot);
-            package.Name = "Order handling";
-            return new ElementSet { package };
+            var bpmn = new BPMNExportModel();
+            model = bpmn.Model;
+            var map = bpmn.Create<GCDia>(bpmn.Package, "Process landscape");
+            var concept = bpmn.Create<GCConcept>(bpmn.Package, "Order handling");
+            map.AddView(K_VW2.SLANGUAGETOCONCEPT, concept);
+            concept.AddView(K_VW2.BPPROCESSS, bpmn.Process);
+            var node = model.CreateElement<PRDiaNode>(map);
+            node.SetValue(K_CW2.POSITION, new Point(40, 40));
+            node.SetValue(K_CW2.SIZE, new Point(160, 80));
+            node.AddView(K_VW2.AD_CLIENTS, concept);
+            return new ElementSet { bpmn.Dia, bpmn.Process, map };
         }
     }
 }
