@@ -203,7 +203,7 @@ namespace SOLNONEX.Innovator.API.icw2bc
 
     public partial interface BCExpression
     {
-        string TermDefinition { get => this.Prop<string>(); set => this.Prop(value); }
+        string TermDefinition { get => this.GetValue<string>(K_CW2.BCExpression_ExpressionText); set => this.SetValue(K_CW2.BCExpression_ExpressionText, value); }
         string TermDefinitionLanguage { get => this.Prop<string>(); set => this.Prop(value); }
     }
 }

@@ -35,14 +35,14 @@ namespace SOLNONEX.Innovator.API.icw2bp
             }
         }
 
-        List<BPLane> Lane => this.PropList<BPLane>("Lane").ToList();
+        /// <summary>The lanes whose grouped elements (K_VW2.kVW2_ITERATE_GROUPING_ELEMENT_RES_LANE) hold the element.</summary>
+        List<BPLane> Lane => Context.Elements.OfType<BPLane>().Where(x => x.GetView(K_VW2.kVW2_ITERATE_GROUPING_ELEMENT_RES_LANE).Contains(this)).ToList();
 
         void AssignToLane(BPLane lane)
         {
-            var lanes = this.PropList<BPLane>("Lane");
-            if (lane != null && !lanes.Contains(lane))
+            if (lane != null && !Lane.Contains(lane))
             {
-                lanes.Add(lane);
+                lane.AddView(K_VW2.kVW2_ITERATE_GROUPING_ELEMENT_RES_LANE, this);
             }
         }
 
@@ -57,14 +57,14 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPActivityNode
     {
-        bool IsForCompensation { get => this.Prop<bool>(); set => this.Prop(value); }
-        string CompletionQuantity { get => this.Prop<string>(); set => this.Prop(value); }
-        string StartQuantity { get => this.Prop<string>(); set => this.Prop(value); }
+        bool IsForCompensation { get => this.GetValue<bool>(K_CW2.BP_ACTIVITYNODE_FORCOMPENSATION); set => this.SetValue(K_CW2.BP_ACTIVITYNODE_FORCOMPENSATION, value); }
+        string CompletionQuantity { get => this.GetValue<string>(K_CW2.BP_ACTIVITYNODE_COMPLETIONQUANTITY); set => this.SetValue(K_CW2.BP_ACTIVITYNODE_COMPLETIONQUANTITY, value); }
+        string StartQuantity { get => this.GetValue<string>(K_CW2.BP_ACTIVITYNODE_STARTQUANTITY); set => this.SetValue(K_CW2.BP_ACTIVITYNODE_STARTQUANTITY, value); }
         int ExecutionTime { get => this.Prop<int>(); set => this.Prop(value); }
         int FrequencyPerYear { get => this.Prop<int>(); set => this.Prop(value); }
         int CostsPerExecution { get => this.Prop<int>(); set => this.Prop(value); }
         int MeanLoopNumber { get => this.Prop<int>(); set => this.Prop(value); }
-        K_BP_ACTIVITY_LOOPCHARX_TYPE LoopCharxType { get => this.Prop<K_BP_ACTIVITY_LOOPCHARX_TYPE>(); set => this.Prop(value); }
+        K_BP_ACTIVITY_LOOPCHARX_TYPE LoopCharxType { get => (K_BP_ACTIVITY_LOOPCHARX_TYPE)this.GetValue<int>(K_CW2.BP_ACTIVITY_LOOPCHARX_TYPE); set => this.SetValue(K_CW2.BP_ACTIVITY_LOOPCHARX_TYPE, (int)value); }
         bool MultiLoopIsSequential { get => this.Prop<bool>(); set => this.Prop(value); }
         string StdLoopMaximum { get => this.Prop<string>(); set => this.Prop(value); }
         bool StdLoopTestBefore { get => this.Prop<bool>(); set => this.Prop(value); }
@@ -73,7 +73,7 @@ namespace SOLNONEX.Innovator.API.icw2bp
     public partial interface BPTaskNode
     {
         List<DRDecision> UsedDecision { get => this.PropList<DRDecision>(); set => this.Prop(value); }
-        K_BP_TASKNODE_TYPE TaskType { get => this.Prop<K_BP_TASKNODE_TYPE>(); set => this.Prop(value); }
+        K_BP_TASKNODE_TYPE TaskType { get => (K_BP_TASKNODE_TYPE)this.GetValue<int>(K_CW2.CA_P_BP_TASK_TYPE); set => this.SetValue(K_CW2.CA_P_BP_TASK_TYPE, (int)value); }
         BPCallAbleProcessElement CallAbleProcessElement { get => this.Prop<BPCallAbleProcessElement>(); set => this.Prop(value); }
         BPDiaProcessViewNode CalledMasterProcessViewNode => (CallAbleProcessElement as BPProcess)?.MasterProcessViewNode;
         List<BPDataObject> GetDataInput() => GetOwnedElement<BPDataObject>().Where(x => x.DataObjectType == K_BP_DATA_OBJECT_TYPE.DATA_INPUT).ToList();
@@ -99,37 +99,32 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPEventNode
     {
-        K_BP_EVENT_TYPE EventType { get => this.Prop<K_BP_EVENT_TYPE>(); set => this.Prop(value); }
-        K_BP_EVENTDEFINITION_TYPE EventDefinitionType { get => this.Prop<K_BP_EVENTDEFINITION_TYPE>(); set => this.Prop(value); }
-        bool IsParallelMultiple { get => this.Prop<bool>(); set => this.Prop(value); }
+        K_BP_EVENT_TYPE EventType { get => (K_BP_EVENT_TYPE)this.GetValue<int>(K_CW2.BP_EVENT_TYPE); set => this.SetValue(K_CW2.BP_EVENT_TYPE, (int)value); }
+        K_BP_EVENTDEFINITION_TYPE EventDefinitionType { get => (K_BP_EVENTDEFINITION_TYPE)this.GetValue<int>(K_CW2.BP_EVENT_DEFINITION_TYPE); set => this.SetValue(K_CW2.BP_EVENT_DEFINITION_TYPE, (int)value); }
+        bool IsParallelMultiple { get => this.GetValue<bool>(K_CW2.BP_PARALLEL_MULTIPLE); set => this.SetValue(K_CW2.BP_PARALLEL_MULTIPLE, value); }
         BPDataObject EventDataObject { get => this.Prop<BPDataObject>(); set => this.Prop(value); }
         int ExecutionTime { get => this.Prop<int>(); set => this.Prop(value); }
         int FrequencyPerYear { get => this.Prop<int>(); set => this.Prop(value); }
         int CostsPerExecution { get => this.Prop<int>(); set => this.Prop(value); }
-        List<T> GetEventDefinition<T>() => this.PropList<BPEventDefinition>("EventDefinition").OfType<T>().ToList();
-        void SetEventDefinition(List<BPEventDefinition> definitions)
-        {
-            var list = this.PropList<BPEventDefinition>("EventDefinition");
-            list.Clear();
-            list.AddRange(definitions);
-        }
+        List<T> GetEventDefinition<T>() => this.GetView(K_VW2.BP_EVENT_TRIGGERS_BP_EVENT_DEFINITION_RELATIONSHIP).OfType<T>().ToList();
+        void SetEventDefinition(List<BPEventDefinition> definitions) => this.SetView(K_VW2.BP_EVENT_TRIGGERS_BP_EVENT_DEFINITION_RELATIONSHIP, definitions);
         string GetTranslatedName(K_CW2 kind) => EventDefinitionType.ToString();
     }
 
     public partial interface BPEventDefinition
     {
-        BPActivityNode ActivityNode { get => this.Prop<BPActivityNode>(); set => this.Prop(value); }
-        BPError ErrorRef { get => this.Prop<BPError>(); set => this.Prop(value); }
-        BPEscalation Escalation { get => this.Prop<BPEscalation>(); set => this.Prop(value); }
-        BPMessage Message { get => this.Prop<BPMessage>(); set => this.Prop(value); }
-        BPOperation Operation { get => this.Prop<BPOperation>(); set => this.Prop(value); }
-        BPSignal Signal { get => this.Prop<BPSignal>(); set => this.Prop(value); }
+        BPActivityNode ActivityNode { get => this.GetView(K_VW2.BP_EVENT_DEFINITION_HAS_BP_ACTIVITY).OfType<BPActivityNode>().FirstOrDefault(); set => this.SetView(K_VW2.BP_EVENT_DEFINITION_HAS_BP_ACTIVITY, value == null ? new ELElement[0] : new ELElement[] { value }); }
+        BPError ErrorRef { get => this.GetView(K_VW2.BP_EVENT_DEFINITION_CALLS_BP_ERROR).OfType<BPError>().FirstOrDefault(); set => this.SetView(K_VW2.BP_EVENT_DEFINITION_CALLS_BP_ERROR, value == null ? new ELElement[0] : new ELElement[] { value }); }
+        BPEscalation Escalation { get => this.GetView(K_VW2.BP_EVENT_DEFINITION_CALLS_BP_ESCALATION).OfType<BPEscalation>().FirstOrDefault(); set => this.SetView(K_VW2.BP_EVENT_DEFINITION_CALLS_BP_ESCALATION, value == null ? new ELElement[0] : new ELElement[] { value }); }
+        BPMessage Message { get => this.GetView(K_VW2.BP_EVENT_DEFINITION_CALLS_BP_MESSAGE).OfType<BPMessage>().FirstOrDefault(); set => this.SetView(K_VW2.BP_EVENT_DEFINITION_CALLS_BP_MESSAGE, value == null ? new ELElement[0] : new ELElement[] { value }); }
+        BPOperation Operation { get => this.GetView(K_VW2.BP_EVENT_DEFINITION_CALLS_BP_OPERATION).OfType<BPOperation>().FirstOrDefault(); set => this.SetView(K_VW2.BP_EVENT_DEFINITION_CALLS_BP_OPERATION, value == null ? new ELElement[0] : new ELElement[] { value }); }
+        BPSignal Signal { get => this.GetView(K_VW2.BP_EVENT_DEFINITION_CALLS_SIGNAL).OfType<BPSignal>().FirstOrDefault(); set => this.SetView(K_VW2.BP_EVENT_DEFINITION_CALLS_SIGNAL, value == null ? new ELElement[0] : new ELElement[] { value }); }
         List<BPEventNode> EventNode => Context.Elements.OfType<BPEventNode>().Where(x => x.GetEventDefinition<BPEventDefinition>().Contains(this)).ToList();
     }
 
     public partial interface BPTimerEventDefinition
     {
-        K_BP_TIME_EXPRESSION_TYPE TimeExpressionType { get => this.Prop<K_BP_TIME_EXPRESSION_TYPE>(); set => this.Prop(value); }
+        K_BP_TIME_EXPRESSION_TYPE TimeExpressionType { get => (K_BP_TIME_EXPRESSION_TYPE)this.GetValue<int>(K_CW2.BP_TIME_EXPRESSION_TYPE); set => this.SetValue(K_CW2.BP_TIME_EXPRESSION_TYPE, (int)value); }
     }
 
     public partial interface BPConditionalEventDefinition
@@ -144,8 +139,8 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPGateway
     {
-        K_BP_GATEWAY_TYPE GatewayType { get => this.Prop<K_BP_GATEWAY_TYPE>(); set => this.Prop(value); }
-        K_BP_GATEWAY_DIRECTION GatewayDirection { get => this.Prop<K_BP_GATEWAY_DIRECTION>(); set => this.Prop(value); }
+        K_BP_GATEWAY_TYPE GatewayType { get => (K_BP_GATEWAY_TYPE)this.GetValue<int>(K_CW2.BP_GATEWAY_TYPE); set => this.SetValue(K_CW2.BP_GATEWAY_TYPE, (int)value); }
+        K_BP_GATEWAY_DIRECTION GatewayDirection { get => (K_BP_GATEWAY_DIRECTION)this.GetValue<int>(K_CW2.BP_GATEWAY_DIRECTION); set => this.SetValue(K_CW2.BP_GATEWAY_DIRECTION, (int)value); }
         bool IsGatewayDirectionDynamic { get => this.Prop<bool>(); set => this.Prop(value); }
     }
 
@@ -156,7 +151,7 @@ namespace SOLNONEX.Innovator.API.icw2bp
         BPSequenceFlowNode SourceNode => Source;
         BPSequenceFlowNode TargetNode => Target;
         string ConditionExpression { get => this.GetValue<string>(K_CW2.BPSequenceFlow_Condition); set => this.SetValue(K_CW2.BPSequenceFlow_Condition, value); }
-        BCExpression ConditionalExpression { get => this.Prop<BCExpression>(); set => this.Prop(value); }
+        BCExpression ConditionalExpression { get => this.GetView(K_VW2.BPSequenceFlow_Condition).OfType<BCExpression>().FirstOrDefault(); set => this.SetView(K_VW2.BPSequenceFlow_Condition, value == null ? new ELElement[0] : new ELElement[] { value }); }
         bool IsConditionReused { get => this.Prop<bool>(); set => this.Prop(value); }
         bool IsDefault { get => this.GetValue<bool>(K_CW2.BP_DEFAULT_SEQUENCE_FLOW); set => this.SetValue(K_CW2.BP_DEFAULT_SEQUENCE_FLOW, value); }
         bool IsImmediate { get => this.GetValue<bool>(K_CW2.BPSequenceFlow_IsImmediate); set => this.SetValue(K_CW2.BPSequenceFlow_IsImmediate, value); }
@@ -170,7 +165,7 @@ namespace SOLNONEX.Innovator.API.icw2bp
     {
         ELElement Source => this.GetView(K_VW2.FROM).FirstOrDefault();
         ELElement Target => this.GetView(K_VW2.TO).FirstOrDefault();
-        BPMessage Message { get => this.Prop<BPMessage>(); set => this.Prop(value); }
+        BPMessage Message { get => this.GetView(K_VW2.kVW2_MESSAGE_REF).OfType<BPMessage>().FirstOrDefault(); set => this.SetView(K_VW2.kVW2_MESSAGE_REF, value == null ? new ELElement[0] : new ELElement[] { value }); }
         BPMessageSequenceFlowNode SourceInSequenceFlow { get => this.Prop<BPMessageSequenceFlowNode>(); set => this.Prop(value); }
     }
 
@@ -194,23 +189,17 @@ namespace SOLNONEX.Innovator.API.icw2bp
     {
         bool IsCollection { get => this.GetValue<bool>(K_CW2.K_CW2_USE_COLLECTIONS); set => this.SetValue(K_CW2.K_CW2_USE_COLLECTIONS, value); }
         string DataStateDefinition { get => this.Prop<string>(); set => this.Prop(value); }
-        BPItemDefinition ItemSubjectRef { get => this.Prop<BPItemDefinition>(); set => this.Prop(value); }
+        BPItemDefinition ItemSubjectRef { get => this.GetView(K_VW2.ItemSubjectRef).OfType<BPItemDefinition>().FirstOrDefault(); set => this.SetView(K_VW2.ItemSubjectRef, value == null ? new ELElement[0] : new ELElement[] { value }); }
         List<BPDataIOAssociation> DataIOAssociationAtSrc => GetDataIOAssocAtSrc();
         List<BPDataIOAssociation> DataIOAssociationAtTrg => GetDataIOAssocAtTrg();
         List<BPDataIOAssociation> GetDataIOAssocAtSrc() => Context.Elements.OfType<BPDataIOAssociation>().Where(x => x.GetView(K_VW2.FROM).Contains(this)).ToList();
         List<BPDataIOAssociation> GetDataIOAssocAtTrg() => Context.Elements.OfType<BPDataIOAssociation>().Where(x => x.GetView(K_VW2.TO).Contains(this)).ToList();
-        List<T> GetInState<T>() => this.PropList<BSState>("InState").OfType<T>().ToList();
-        void SetInState(List<BSState> states)
-        {
-            var list = this.PropList<BSState>("InState");
-            list.Clear();
-            list.AddRange(states);
-        }
+        void SetInState(List<BSState> states) => this.SetView(K_VW2.BPItemAwareElementToDataStateRef, states);
     }
 
     public partial interface BPDataStore
     {
-        BPItemDefinition ItemSubjectRef { get => this.Prop<BPItemDefinition>(); set => this.Prop(value); }
+        BPItemDefinition ItemSubjectRef { get => this.GetView(K_VW2.ItemSubjectRef).OfType<BPItemDefinition>().FirstOrDefault(); set => this.SetView(K_VW2.ItemSubjectRef, value == null ? new ELElement[0] : new ELElement[] { value }); }
     }
 
     public partial interface BPDataIOAssociation
@@ -237,7 +226,7 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPProcess
     {
-        K_BP_PROCESS_TYPE ProcessType { get => this.Prop<K_BP_PROCESS_TYPE>(); set => this.Prop(value); }
+        K_BP_PROCESS_TYPE ProcessType { get => (K_BP_PROCESS_TYPE)this.GetValue<int>(K_CW2.BPProcessType); set => this.SetValue(K_CW2.BPProcessType, (int)value); }
         MERefAbleAsResource ResponsibleResource { get => this.Prop<MERefAbleAsResource>(); set => this.Prop(value); }
         List<BPParticipant> Participant => Context.Elements.OfType<BPParticipant>().Where(x => Equals(x.Process, this)).ToList();
         BPCollaboration Collaboration => Participant.Select(x => x.Owner).OfType<BPCollaboration>().FirstOrDefault();
@@ -250,7 +239,7 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPCallAbleProcessElement
     {
-        List<BPInterface> SupportedInterfaceRef { get => this.PropList<BPInterface>(); set => this.Prop(value); }
+        List<BPInterface> SupportedInterfaceRef { get => this.GetView(K_VW2.SupportedInterfaceRef).OfType<BPInterface>().ToList(); set => this.SetView(K_VW2.SupportedInterfaceRef, value); }
     }
 
     public partial interface BPCollaboration
@@ -261,13 +250,13 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPParticipant
     {
-        List<BPInterface> InterfaceRef { get => this.PropList<BPInterface>(); set => this.Prop(value); }
+        List<BPInterface> InterfaceRef { get => this.GetView(K_VW2.BPParticipantInterfaceRef).OfType<BPInterface>().ToList(); set => this.SetView(K_VW2.BPParticipantInterfaceRef, value); }
         string Lower { get => this.Prop<string>(); set => this.Prop(value); }
         string Upper { get => this.Prop<string>(); set => this.Prop(value); }
-        List<T> GetPartnerEntity<T>() => this.PropList<ELElement>("PartnerEntity").OfType<T>().ToList();
-        List<T> GetPartnerRole<T>() => this.PropList<ELElement>("PartnerRole").OfType<T>().ToList();
-        void SetPartnerEntity<T>(List<T> entities) where T : ELElement => this.Prop(entities.Cast<ELElement>().ToList(), "PartnerEntity");
-        void SetPartnerRole<T>(List<T> roles) where T : ELElement => this.Prop(roles.Cast<ELElement>().ToList(), "PartnerRole");
+        List<T> GetPartnerEntity<T>() => this.GetView(K_VW2.vParticipantEntityOfParticipant).OfType<T>().ToList();
+        List<T> GetPartnerRole<T>() => this.GetView(K_VW2.vParticipantRoleOfParticipant).OfType<T>().ToList();
+        void SetPartnerEntity<T>(List<T> entities) where T : ELElement => this.SetView(K_VW2.vParticipantEntityOfParticipant, entities.Cast<ELElement>());
+        void SetPartnerRole<T>(List<T> roles) where T : ELElement => this.SetView(K_VW2.vParticipantRoleOfParticipant, roles.Cast<ELElement>());
     }
 
     public partial interface BPLane
@@ -278,7 +267,7 @@ namespace SOLNONEX.Innovator.API.icw2bp
         BPResourceAtLane AssignResource(MERefAbleAsResource resource)
         {
             var assignment = Context.CreateElement<BPResourceAtLane>(this);
-            assignment.Prop(resource, "Resource");
+            assignment.SetView(K_VW2.Resource, new ELElement[] { resource });
             return assignment;
         }
     }
@@ -290,12 +279,12 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPMessage
     {
-        BPItemDefinition ItemRef { get => this.Prop<BPItemDefinition>(); set => this.Prop(value); }
+        BPItemDefinition ItemRef { get => this.GetView(K_VW2.ItemSubjectRef).OfType<BPItemDefinition>().FirstOrDefault(); set => this.SetView(K_VW2.ItemSubjectRef, value == null ? new ELElement[0] : new ELElement[] { value }); }
     }
 
     public partial interface BPSignal
     {
-        BPItemDefinition ItemRef { get => this.Prop<BPItemDefinition>(); set => this.Prop(value); }
+        BPItemDefinition ItemRef { get => this.GetView(K_VW2.ItemSubjectRef).OfType<BPItemDefinition>().FirstOrDefault(); set => this.SetView(K_VW2.ItemSubjectRef, value == null ? new ELElement[0] : new ELElement[] { value }); }
     }
 
     public partial interface BPError
@@ -313,7 +302,7 @@ namespace SOLNONEX.Innovator.API.icw2bp
     public partial interface BPItemDefinition
     {
         bool IsCollection { get => this.GetValue<bool>(K_CW2.K_CW2_USE_COLLECTIONS); set => this.SetValue(K_CW2.K_CW2_USE_COLLECTIONS, value); }
-        K_BP_ITEM_KIND ItemKind { get => this.Prop<K_BP_ITEM_KIND>(); set => this.Prop(value); }
+        K_BP_ITEM_KIND ItemKind { get => (K_BP_ITEM_KIND)this.GetValue<int>(K_CW2.kCW2_ITEM_KIND); set => this.SetValue(K_CW2.kCW2_ITEM_KIND, (int)value); }
         List<BSDia> GetBSDia() => Context.Elements.OfType<BSDia>().Where(x => Equals(x.Owner, this)).ToList();
         List<T> GetPossibleState<T>() => GetOwnedElementTransitiveDown<T>();
     }
@@ -325,21 +314,21 @@ namespace SOLNONEX.Innovator.API.icw2bp
 
     public partial interface BPActivityResource
     {
-        K_BP_ACTIVITYRESOURCE_RACI_TYPE AssignmentType { get => this.Prop<K_BP_ACTIVITYRESOURCE_RACI_TYPE>(); set => this.Prop(value); }
+        K_BP_ACTIVITYRESOURCE_RACI_TYPE AssignmentType { get => (K_BP_ACTIVITYRESOURCE_RACI_TYPE)this.GetValue<int>(K_CW2.ActivityResource_RACIType); set => this.SetValue(K_CW2.ActivityResource_RACIType, (int)value); }
         string OperatingDemand { get => this.Prop<string>(); set => this.Prop(value); }
         int OperatingTime { get => this.Prop<int>(); set => this.Prop(value); }
     }
 
     public partial interface BPGlobalTaskResource
     {
-        K_BP_ACTIVITYRESOURCE_RACI_TYPE AssignmentType { get => this.Prop<K_BP_ACTIVITYRESOURCE_RACI_TYPE>(); set => this.Prop(value); }
+        K_BP_ACTIVITYRESOURCE_RACI_TYPE AssignmentType { get => (K_BP_ACTIVITYRESOURCE_RACI_TYPE)this.GetValue<int>(K_CW2.ActivityResource_RACIType); set => this.SetValue(K_CW2.ActivityResource_RACIType, (int)value); }
         string OperatingDemand { get => this.Prop<string>(); set => this.Prop(value); }
         int OperatingTime { get => this.Prop<int>(); set => this.Prop(value); }
     }
 
     public partial interface BPResourceAtLane
     {
-        K_BP_ACTIVITYRESOURCE_RACI_TYPE AssignmentType { get => this.Prop<K_BP_ACTIVITYRESOURCE_RACI_TYPE>(); set => this.Prop(value); }
+        K_BP_ACTIVITYRESOURCE_RACI_TYPE AssignmentType { get => (K_BP_ACTIVITYRESOURCE_RACI_TYPE)this.GetValue<int>(K_CW2.ActivityResource_RACIType); set => this.SetValue(K_CW2.ActivityResource_RACIType, (int)value); }
         string OperatingDemand { get => this.Prop<string>(); set => this.Prop(value); }
         int OperatingTime { get => this.Prop<int>(); set => this.Prop(value); }
     }
@@ -358,18 +347,18 @@ namespace SOLNONEX.Innovator.API.icw2br
     public partial interface BRResource
     {
         bool IsClass { get => this.Prop<bool>(); set => this.Prop(value); }
-        bool IsExternal { get => this.Prop<bool>(); set => this.Prop(value); }
-        K_BR_RESOURCE_TYPE ResourceType { get => this.Prop<K_BR_RESOURCE_TYPE>(); set => this.Prop(value); }
-        string EAddress { get => this.Prop<string>(); set => this.Prop(value); }
+        bool IsExternal { get => this.GetValue<bool>(K_CW2.IsExternal); set => this.SetValue(K_CW2.IsExternal, value); }
+        K_BR_RESOURCE_TYPE ResourceType { get => (K_BR_RESOURCE_TYPE)this.GetValue<int>(K_CW2.ResourceType); set => this.SetValue(K_CW2.ResourceType, (int)value); }
+        string EAddress { get => this.GetValue<string>(K_CW2.ResourceEMail); set => this.SetValue(K_CW2.ResourceEMail, value); }
     }
 
     public partial interface BRPerson
     {
-        string FirstName { get => this.Prop<string>(); set => this.Prop(value); }
+        string FirstName { get => this.GetValue<string>(K_CW2.ResourceFirstName); set => this.SetValue(K_CW2.ResourceFirstName, value); }
         string OtherNames { get => this.Prop<string>(); set => this.Prop(value); }
-        string Surname { get => this.Prop<string>(); set => this.Prop(value); }
-        string Title { get => this.Prop<string>(); set => this.Prop(value); }
-        K_BR_PERSON_GENDER Gender { get => this.Prop<K_BR_PERSON_GENDER>(); set => this.Prop(value); }
+        string Surname { get => this.GetValue<string>(K_CW2.ResourceLastName); set => this.SetValue(K_CW2.ResourceLastName, value); }
+        string Title { get => this.GetValue<string>(K_CW2.ResPersonTitle); set => this.SetValue(K_CW2.ResPersonTitle, value); }
+        K_BR_PERSON_GENDER Gender { get => (K_BR_PERSON_GENDER)this.GetValue<int>(K_CW2.ResPersonGender); set => this.SetValue(K_CW2.ResPersonGender, (int)value); }
     }
 }
 

@@ -11,7 +11,7 @@ namespace SOLNONEX.Innovator.API.icw2meta
     public partial interface MMCreateTemplate
     {
         /// <summary>The stereotype that the created elements get.</summary>
-        MMStereotype Stereotype { get => this.Prop<MMStereotype>(); set => this.Prop(value); }
+        MMStereotype Stereotype { get => this.GetView(K_VW2.MMStereotype).OfType<MMStereotype>().FirstOrDefault(); set => this.SetView(K_VW2.MMStereotype, value == null ? new ELElement[0] : new ELElement[] { value }); }
     }
 
 }
@@ -57,28 +57,39 @@ namespace SOLNONEX.Innovator.API.icw2meta
 
     public partial interface MMStereotypeAble
     {
-        List<KeyValuePair<string, string>> StereotypePropertyValues => this.PropList<KeyValuePair<string, string>>();
-
+        /// <summary>Sets the values of the stereotype properties: a value element of the property's name
+        /// (K_VW2.STEREOTYPE_PROPERTY_VALUE_MM2STEREOTYPEABLE) holding K_CW2.VAPP_STEREO_PROPERTY_VALUE.</summary>
         void ModifyStereotypePropertyValuesByName(List<string> names, List<string> values, List<bool> isBBCode, bool noEvent = false)
         {
             for (var i = 0; i < names.Count; i++)
             {
-                StereotypePropertyValues.RemoveAll(x => x.Key == names[i]);
-                StereotypePropertyValues.Add(new KeyValuePair<string, string>(names[i], values[i]));
+                var value = this.GetView(K_VW2.STEREOTYPE_PROPERTY_VALUE_MM2STEREOTYPEABLE).OfType<MMStereotypeProperty>().FirstOrDefault(x => x.Name == names[i]);
+                if (value == null)
+                {
+                    value = Context.CreateElement<MMStereotypeProperty>(this);
+                    value.Name = names[i];
+                    this.AddView(K_VW2.STEREOTYPE_PROPERTY_VALUE_MM2STEREOTYPEABLE, value);
+                }
+                value.SetValue(K_CW2.VAPP_STEREO_PROPERTY_VALUE, values[i]);
             }
         }
     }
 
     public partial interface MMLabelAble
     {
-        List<KeyValuePair<string, string>> LabelValues => this.PropList<KeyValuePair<string, string>>();
-
+        /// <summary>Sets the label values: a label of the given name (K_VW2.vLabelOfElement) holding K_CW2.kCW2_LABEL.</summary>
         void ModifyLabelValuesByName(List<string> names, List<string> values, List<bool> isBBCode, bool noEvent = false)
         {
             for (var i = 0; i < names.Count; i++)
             {
-                LabelValues.RemoveAll(x => x.Key == names[i]);
-                LabelValues.Add(new KeyValuePair<string, string>(names[i], values[i]));
+                var label = this.GetView(K_VW2.vLabelOfElement).OfType<MMLabel>().FirstOrDefault(x => x.Name == names[i]);
+                if (label == null)
+                {
+                    label = Context.CreateElement<MMLabel>(this);
+                    label.Name = names[i];
+                    this.AddView(K_VW2.vLabelOfElement, label);
+                }
+                label.SetValue(K_CW2.kCW2_LABEL, values[i]);
             }
         }
     }
@@ -92,46 +103,55 @@ namespace SOLNONEX.Innovator.API.icw2meta
 
     public partial interface MMTextAble
     {
-        /// <summary>Sets the element's values of the texts (the texts its stereotype defines).</summary>
+        /// <summary>Sets the element's values of the texts (the texts its stereotype defines): the value of K_CW2.Text_Text
+        /// for the text, as the bulk calls read it.</summary>
         void ModifyTextValuesDlg(List<MMText> texts, List<string> values, object dialog = null, bool ask = false)
         {
-            var store = this.PropList<KeyValuePair<MMText, string>>("TextValues");
             for (var i = 0; i < texts.Count; i++)
             {
                 if (!this.GetView(K_VW2.MMTextable_Texts).Contains(texts[i]))
                 {
                     this.AddView(K_VW2.MMTextable_Texts, texts[i]);
                 }
-                store.RemoveAll(x => x.Key == texts[i]);
-                store.Add(new KeyValuePair<MMText, string>(texts[i], values[i]));
+                this.SetValue(K_CW2.Text_Text, texts[i], values[i]);
             }
         }
 
         void ModifyFlowDocuments(List<MMText> texts, List<string> flowDocuments, List<string> plainTexts) => ModifyTextValuesDlg(texts, flowDocuments);
 
         /// <summary>The element's value of the text.</summary>
-        string GetTextValue(MMText text)
-        {
-            var store = this.PropList<KeyValuePair<MMText, string>>("TextValues");
-            return store.Any(x => x.Key == text) ? store.First(x => x.Key == text).Value : text.Value;
-        }
+        string GetTextValue(MMText text) => this.GetValue(K_CW2.Text_Text, text) as string ?? text.Value;
     }
 
     public partial interface ADTranslationAble
     {
-        /// <summary>The translations that this language holds: element, attribute, text.</summary>
-        List<(ELElement Element, string Attribute, string Text)> Translations => this.PropList<(ELElement, string, string)>();
-
+        /// <summary>Sets translated texts (K_VW2.K_VW2_TEXT): a text value owned by the element, named as the attribute.</summary>
         void SetTranslation(ADTranslationAble language, List<ARG_UpdateTranslationProperty> updates)
         {
             foreach (var update in updates)
             {
-                Translations.RemoveAll(x => Equals(x.Element, update.OhElem) && x.Attribute == update.OhM2Attr?.Name);
-                Translations.Add((update.OhElem, update.OhM2Attr?.Name, update.StrTranslation));
+                Translated(update.OhElem, update.OhM2Attr?.Name).SetValue(K_CW2.PLAIN_TEXT, update.StrTranslation);
             }
         }
 
-        void SetTextTranslation(MMTextValue text, string flowDocument, string plainText) => Translations.Add((text, null, plainText));
+        void SetTextTranslation(MMTextValue text, string flowDocument, string plainText)
+        {
+            var translated = Translated(text, null);
+            translated.SetValue(K_CW2.PLAIN_TEXT, plainText);
+            translated.SetValue(K_CW2.Text_Text, flowDocument);
+        }
+
+        private MMTextValue Translated(ELElement element, string attribute)
+        {
+            var translated = this.GetView(K_VW2.K_VW2_TEXT).OfType<MMTextValue>().FirstOrDefault(x => Equals(((ELElement)x).Owner, element) && x.Name == attribute);
+            if (translated == null)
+            {
+                translated = Context.CreateElement<MMTextValue>(element);
+                translated.Name = attribute;
+                this.AddView(K_VW2.K_VW2_TEXT, translated);
+            }
+            return translated;
+        }
     }
 
     public partial class ADTranslationAbleHelper

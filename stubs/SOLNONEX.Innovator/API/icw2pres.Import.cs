@@ -41,7 +41,7 @@ namespace SOLNONEX.Innovator.API.icw2pres
 
     public partial interface PRPresContent
     {
-        string PresColor { get => this.Prop<string>(); set => this.Prop(value); }
+        string PresColor { get => this.GetValue<string>(K_CW2.PRVisualNode_BackgroundColor); set => this.SetValue(K_CW2.PRVisualNode_BackgroundColor, value); }
         int PresentationLevel { get => this.Prop<int>(); set => this.Prop(value); }
 
         /// <summary>The diagram that the presentation belongs to.</summary>
@@ -53,8 +53,8 @@ namespace SOLNONEX.Innovator.API.icw2pres
         /// <summary>Position relative to the parent node.</summary>
         Point Position { get => this.GetValue<Point>(K_CW2.POSITION); set => this.SetValue(K_CW2.POSITION, value); }
         Point Size { get => this.GetValue<Point>(K_CW2.SIZE); set => this.SetValue(K_CW2.SIZE, value); }
-        Point TextPosition { get => this.Prop<Point>(); set => this.Prop(value); }
-        Point TextSize { get => this.Prop<Point>(); set => this.Prop(value); }
+        Point TextPosition { get => this.GetValue<Point>(K_CW2.LOCATION); set => this.SetValue(K_CW2.LOCATION, value); }
+        Point TextSize { get => this.GetValue<Point>(K_CW2.TEXT_SIZE); set => this.SetValue(K_CW2.TEXT_SIZE, value); }
 
         void SetCoord(Point position, Point size)
         {
@@ -76,10 +76,10 @@ namespace SOLNONEX.Innovator.API.icw2pres
         PRDiaNode Source => this.GetView(K_VW2.FROM).FirstOrDefault() as PRDiaNode;
         PRDiaNode Target => this.GetView(K_VW2.TO).FirstOrDefault() as PRDiaNode;
 
-        /// <summary>The points of the edge, from the source to the target.</summary>
-        List<Point> Points { get => this.PropList<Point>(); set => this.Prop(value); }
-        Point TextPosition { get => this.Prop<Point>(); set => this.Prop(value); }
-        Point TextSize { get => this.Prop<Point>(); set => this.Prop(value); }
+        /// <summary>The points of the edge, from the source to the target (relative to the source node).</summary>
+        List<Point> Points { get => GetEdgePositions; set => this.SetValue(K_CW2.aPRDiaEdgeOrthogonalWayPoint, value); }
+        Point TextPosition { get => this.GetValue<Point>(K_CW2.LOCATION); set => this.SetValue(K_CW2.LOCATION, value); }
+        Point TextSize { get => this.GetValue<Point>(K_CW2.TEXT_SIZE); set => this.SetValue(K_CW2.TEXT_SIZE, value); }
 
         void SetEdgePositions(List<Point> points) => Points = points.ToList();
 
@@ -216,7 +216,7 @@ namespace SOLNONEX.Innovator.API.icw2bpdia
 
     public partial interface BPDiaViewNode
     {
-        K_ORIENTATION Orientation { get => this.Prop<K_ORIENTATION>() == 0 ? K_ORIENTATION.HORIZONTAL : this.Prop<K_ORIENTATION>(); set => this.Prop(value); }
+        K_ORIENTATION Orientation { get => this.GetValue<int>(K_CW2.PRDiaParagraph_Orientation) == 0 ? K_ORIENTATION.HORIZONTAL : (K_ORIENTATION)this.GetValue<int>(K_CW2.PRDiaParagraph_Orientation); set => this.SetValue(K_CW2.PRDiaParagraph_Orientation, (int)value); }
         BPDia DiagramOfView => Diagram as BPDia;
 
         void ToggleOrientation() => Orientation = Orientation == K_ORIENTATION.HORIZONTAL ? K_ORIENTATION.VERTICAL : K_ORIENTATION.HORIZONTAL;
@@ -277,7 +277,7 @@ namespace SOLNONEX.Innovator.API.icw2bpdia
 
     public partial interface BPDiaTaskNode
     {
-        bool IsExpanded { get => this.Prop<bool>(); set => this.Prop(value); }
+        bool IsExpanded { get => this.GetValue<bool>(K_CW2.PRDiaCollapsableVisualNode_Expanded); set => this.SetValue(K_CW2.PRDiaCollapsableVisualNode_Expanded, value); }
         bool HasEmbeddedContent { get => this.Prop<bool>(); set => this.Prop(value); }
         void Expand() => IsExpanded = true;
     }
