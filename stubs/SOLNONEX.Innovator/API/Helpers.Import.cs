@@ -276,6 +276,7 @@ namespace SOLNONEX.Innovator.API.icw2elem
             {
                 element.SetView(K_VW2.MMStereotype, new ELElement[] { template.Stereotype });
             }
+            AddToContainerViews(element, container);
             return element;
         }
 
@@ -284,7 +285,45 @@ namespace SOLNONEX.Innovator.API.icw2elem
             var element = Create<T>(context, template, source?.Owner);
             element.SetView(K_VW2.FROM, new[] { source });
             element.SetView(K_VW2.TO, new[] { target });
+            if (element is icw2bp.BPSequenceFlow)
+            {
+                source.AddView(K_VW2.BP_SEQUENCE_FLOW_NODE_HAS_BP_OUTGOING, element);
+                target.AddView(K_VW2.BP_SEQUENCE_FLOW_NODE_HAS_BP_INCOMING, element);
+                if (source is icw2bp.BPGateway)
+                {
+                    source.AddView(K_VW2.BP_EVENT_NODE_OWNS_BP_SEQUENCE_FLOW, element);
+                }
+            }
             return element;
+        }
+
+        /// <summary>Lists the new element where the host lists the content of its container: a flow node among the flow
+        /// elements of its process or sub-process (and in its lane), a (concrete) data object among the data objects, a lane set
+        /// among the lanes of the process, a lane in its lane set.</summary>
+        private static void AddToContainerViews(ELElement element, ELElement container)
+        {
+            var owner = container;
+            while (owner is icw2bp.BPLane || owner is icw2bp.BPLaneSet)
+            {
+                owner = owner.Owner;
+            }
+            switch (element)
+            {
+                case icw2bp.BPSequenceFlowNode _ when owner is icw2bp.BPFlowElementContainer:
+                    owner.AddView(K_VW2.BpFlowElementContainerFlowElementRef, element);
+                    (container as icw2bp.BPLane)?.AddView(K_VW2.kVW2_ITERATE_GROUPING_ELEMENT_RES_LANE, element);
+                    break;
+                case icw2bp.BPDataObject dataObject when owner is icw2bp.BPFlowElementContainer:
+                    dataObject.DataObjectType = K_BP_DATA_OBJECT_TYPE.K_BP_DO_CONCRETE; // a new data object is a concrete one
+                    owner.AddView(K_VW2.BpBpdObjectToObjectChildrenDataObjectRefConnection, element);
+                    break;
+                case icw2bp.BPLaneSet _ when owner != null:
+                    owner.AddView(K_VW2.BpBpdProcessObjectToLaneChildrenRefConnection, element);
+                    break;
+                case icw2bp.BPLane _:
+                    container?.AddView(container is icw2bp.BPLane ? K_VW2.kVW2_CHILD_LANE : K_VW2.kVW2_VISUALIZED_RESOURCELANE_LEAF, element);
+                    break;
+            }
         }
     }
 }

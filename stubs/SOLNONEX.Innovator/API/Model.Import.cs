@@ -54,7 +54,7 @@ namespace SOLNONEX.Innovator.API.icw2elem
             return result;
         }
 
-        /// <summary>Removes the element and what it owns from the model.</summary>
+        /// <summary>Removes the element and what it owns from the model (and from the views that list it).</summary>
         void Delete()
         {
             foreach (var child in this.GetView(K_VW2.OWNEDELEMENT).ToList())
@@ -63,6 +63,10 @@ namespace SOLNONEX.Innovator.API.icw2elem
             }
             Owner = null;
             Context.Elements.Remove(this);
+            foreach (var element in Context.Elements)
+            {
+                ElementBase.Of(element).Views.Values.ToList().ForEach(x => x.Remove(this));
+            }
         }
     }
 

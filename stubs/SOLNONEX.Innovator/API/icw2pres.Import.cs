@@ -106,6 +106,12 @@ namespace SOLNONEX.Innovator.API.icw2pres
             var dia = parent as BPDia ?? parent.GetOwnerTransitive<BPDia>().FirstOrDefault();
             if (dia != null)
             {
+                node.AddView(K_VW2.PARENT_DIAGRAM, dia);
+                if (parent == dia && node is BPDiaViewNode)
+                {
+                    dia.AddView(K_VW2.NODES, node);
+                    node.AddView(K_VW2.BP_LANESET, dia); // the diagram whose root the view node is
+                }
                 AddEdges(dia);
             }
             return node as T;
@@ -143,6 +149,7 @@ namespace SOLNONEX.Innovator.API.icw2pres
                 {
                     var childNode = ElementBase.Create(presType, node.Context, node);
                     childNode.AddView(K_VW2.REPRESENTED_ITEM, child);
+                    childNode.SetView(K_VW2.PARENT_DIAGRAM, node.GetView(K_VW2.PARENT_DIAGRAM));
                     if (child is BPLane)
                     {
                         AddContent((PRPresElement)childNode, child);
@@ -183,6 +190,9 @@ namespace SOLNONEX.Innovator.API.icw2bpdia
         {
             var node = PRPresElementHelper.AddNode<BPDiaProcessViewNode>(parent ?? this, typeof(BPDiaProcessViewNode), process, position, size);
             node.IsMasterView = process.MasterProcessViewNode == null;
+            process.AddView(K_VW2.OWNED_VIEW, node);
+            node.AddView(K_VW2.PresContentToBaseViewNodeRefConnection, this);
+            (parent as BPDiaParticipantNode)?.AddView(K_VW2.BPDiaLaneNode_OwnedProcessNode, node);
             if (withContent)
             {
                 PRPresElementHelper.AddContent(node, process);
@@ -195,6 +205,7 @@ namespace SOLNONEX.Innovator.API.icw2bpdia
         {
             var node = PRPresElementHelper.AddNode<BPDiaCollaborationViewNode>(this, typeof(BPDiaCollaborationViewNode), collaboration, position, size);
             node.IsMasterView = masterView || collaboration.GetCollaborationViewCompletelyMaintained().Count == 1;
+            collaboration.AddView(K_VW2.OWNED_VIEW, node);
             return node;
         }
 
