@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using SOLNONEX.Innovator.API.icw2bp;
+using SOLNONEX.Innovator.API.icw2bpdia;
+using SOLNONEX.Innovator.API.icw2elem;
+using SOLNONEX.Innovator.API.icw2pres;
+using SOLNONEX.Innovator.Plugins.BPMNExport.Extensions;
+using SOLNONEX.Innovator.Plugins.BPMNExport.Model;
+using SOLNONEX.Innovator.Plugins.BPMNExport.Public;
+using SOLNONEX.Innovator.Plugins.BPMNExport.Utilities;
+using SOLNONEX.Innovator.Util.Public;
+using Xunit;
+
+namespace SOLNONEX.Innovator.Plugins.Tests
+{
+    /// <summary>
+    /// The parts as one whole: a BPMN file that the import (003) brought into the model is exported again by the export
+    /// (002), below its WPF layer. It runs in the collection of the import tests (both keep static state).
+    /// </summary>
+    [Collection("BPMNImport")]
+    public class RoundTripTests
+    {
+        private static T Single<T>(BPMNImportModel model, string name) where T : ELNamedElement =>
+            model.Model.Elements.OfType<T>().Single(x => x.Name == name);
+
+        // What the import writes through the host's typed members and create helpers, the export reads by its keys.
+        [Fact]
+        public void ImportedCollaborationIsExportedWithItsFlowsAndShapes()
+        {
+            var model = new BPMNImportModel();
+            model.Import("Collaboration.bpmn");
+            var selection = new ElementSet { model.Package };
+            Cache.Instance.Clear();
+            Cache.Instance.Fill(new List<ElementSet> { selection });
+            new BPMNDefinitions().FillElements(selection, ExportMode.GetExportMode("UTF8"));
+            var document = new XmlDocument();
+            BPMNModelElement Wrapper(ELElement element) => BPMNModelElementFactory.FindElement(element);
+            XmlElement Write(ELElement element)
+            {
+                var xml = document.CreateElement("bpmn", Wrapper(element).ElementTag, Namespace.BPMN.URI);
+                Wrapper(element).AddAttributes(document, xml);
+                Wrapper(element).AddElement(document, xml);
+                return xml;
+            }
+            var process = Single<BPProcess>(model, "Handle order");
+            var sales = Single<BPLane>(model, "Sales");
+            var start = Single<BPEventNode>(model, "Order received");
+            var task = Single<BPTaskNode>(model, "Check order");
+            var gateway = Single<BPGateway>(model, "Order ok?");
+            var shipped = Single<BPEventNode>(model, "Order shipped");
+            var yes = Single<BPSequenceFlow>(model, "yes");
+
+            var tags = new Dictionary<ELElement, string>
+            {
+                [process] = "process", [sales] = "lane", [start] = "startEvent", [task] = "userTask",
+                [gateway] = "exclusiveGateway", [shipped] = "endEvent", [yes] = "sequenceFlow",
+            };
+            Assert.All(tags, x => Assert.Equal(x.Value, Wrapper(x.Key).ElementTag));
+            Assert.All(tags.Keys.Skip(2), x => Assert.Same(Wrapper(process), Wrapper(x).Parent));
+            var flow = Write(yes);
+            Assert.Equal(new[] { "Gateway_1", "End_Shipped" }, new[] { flow.GetAttribute("sourceRef"), flow.GetAttribute("targetRef") });
+            Assert.Equal("ok == true", flow["conditionExpression", Namespace.BPMN.URI].InnerText);
+            Assert.Equal(new[] { "Flow_Yes", "Flow_No" }, Write(gateway).GetElementsByTagName("outgoing", Namespace.BPMN.URI).Cast<XmlNode>().Select(x => x.InnerText));
+            var refs = Write(sales).GetElementsByTagName("flowNodeRef", Namespace.BPMN.URI).Cast<XmlNode>().Select(x => x.InnerText).ToList();
+            Assert.Equal(new[] { "Start_1", "Task_Check", "Gateway_1" }, refs.Take(3));
+
+            // the shapes keep the DI sizes and places (relative to the lane Sales at 130,80 in the file)
+            var dia = model.Model.Elements.OfType<BPDia>().Single();
+            var plane = document.CreateElement("bpmndi", "BPMNPlane", "http://www.omg.org/spec/BPMN/20100524/DI");
+            var handler = new ExtensionHandler { Extensions = new List<IBpmnExtension>(), ExtensionsV2 = new List<IBpmnExtensionV2>() };
+            double[] Bounds(ELElement logic)
+            {
+                var bounds = (XmlElement)Wrapper(dia.GetPresentationOfLogic<PRDiaNode>(logic).Single()).ToDiaXml(document, plane, handler).FirstChild;
+                return new[] { "x", "y", "width", "height" }.Select(x => double.Parse(bounds.GetAttribute(x), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+            }
+            var lane = Bounds(sales);
+            Assert.Equal(new double[] { 670, 150 }, lane.Skip(2));
+            Assert.Equal(new double[] { 50, 55, 40, 40 }, Bounds(start).Select((v, i) => i < 2 ? v - lane[i] : v));
+            Assert.Equal(new double[] { 140, 35, 100, 80 }, Bounds(task).Select((v, i) => i < 2 ? v - lane[i] : v));
+            Assert.Equal(new double[] { 295, 50, 50, 50 }, Bounds(gateway).Select((v, i) => i < 2 ? v - lane[i] : v));
+            Assert.Equal(new double[] { 430, 180, 40, 40 }, Bounds(shipped).Select((v, i) => i < 2 ? v - lane[i] : v));
+        }
+    }
+}
