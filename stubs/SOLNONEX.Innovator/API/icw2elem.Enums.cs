@@ -907,7 +907,7 @@ namespace SOLNONEX.Innovator.API.icw2elem
         BPParticipantInterfaceRef = 27,
         BPParticipantMessageFlowConnection = 28,
         BPParticipantMessageRef = 29,
-        BPParticipantParticipantPartnerRef = 30,
+        BPParticipantParticipantPartnerRef = REFERENCEDPROCESS,
         BPParticipantToObjectTypeRef = 31,
         BPProcessDiagramViewNode = 32,
         BPProcessProcessLoopRef = 33,
