@@ -74,7 +74,7 @@ namespace SOLNONEX.Innovator.API.icw2bp
     {
         List<DRDecision> UsedDecision { get => this.PropList<DRDecision>(); set => this.Prop(value); }
         K_BP_TASKNODE_TYPE TaskType { get => (K_BP_TASKNODE_TYPE)this.GetValue<int>(K_CW2.CA_P_BP_TASK_TYPE); set => this.SetValue(K_CW2.CA_P_BP_TASK_TYPE, (int)value); }
-        BPCallAbleProcessElement CallAbleProcessElement { get => this.Prop<BPCallAbleProcessElement>(); set => this.Prop(value); }
+        BPCallAbleProcessElement CallAbleProcessElement { get => this.GetView(K_VW2.REFERENCEDPROCESS).OfType<BPCallAbleProcessElement>().FirstOrDefault(); set => this.SetView(K_VW2.REFERENCEDPROCESS, value == null ? new ELElement[0] : new ELElement[] { value }); }
         BPDiaProcessViewNode CalledMasterProcessViewNode => (CallAbleProcessElement as BPProcess)?.MasterProcessViewNode;
         List<BPDataObject> GetDataInput() => GetOwnedElement<BPDataObject>().Where(x => x.DataObjectType == K_BP_DATA_OBJECT_TYPE.DATA_INPUT).ToList();
         List<BPDataObject> GetDataOutput() => GetOwnedElement<BPDataObject>().Where(x => x.DataObjectType == K_BP_DATA_OBJECT_TYPE.DATA_OUTPUT).ToList();
@@ -251,8 +251,8 @@ namespace SOLNONEX.Innovator.API.icw2bp
     public partial interface BPParticipant
     {
         List<BPInterface> InterfaceRef { get => this.GetView(K_VW2.BPParticipantInterfaceRef).OfType<BPInterface>().ToList(); set => this.SetView(K_VW2.BPParticipantInterfaceRef, value); }
-        string Lower { get => this.Prop<string>(); set => this.Prop(value); }
-        string Upper { get => this.Prop<string>(); set => this.Prop(value); }
+        string Lower { get => this.GetValue<string>(K_CW2.BPParticipantMinimum); set => this.SetValue(K_CW2.BPParticipantMinimum, value); }
+        string Upper { get => this.GetValue<string>(K_CW2.BPParticipantMaximum); set => this.SetValue(K_CW2.BPParticipantMaximum, value); }
         List<T> GetPartnerEntity<T>() => this.GetView(K_VW2.vParticipantEntityOfParticipant).OfType<T>().ToList();
         List<T> GetPartnerRole<T>() => this.GetView(K_VW2.vParticipantRoleOfParticipant).OfType<T>().ToList();
         void SetPartnerEntity<T>(List<T> entities) where T : ELElement => this.SetView(K_VW2.vParticipantEntityOfParticipant, entities.Cast<ELElement>());
