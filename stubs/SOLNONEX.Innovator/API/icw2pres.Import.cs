@@ -103,6 +103,10 @@ namespace SOLNONEX.Innovator.API.icw2pres
             node.AddView(K_VW2.REPRESENTED_ITEM, logic);
             node.Position = position;
             node.Size = size;
+            if (node is BPDiaViewNode view)
+            {
+                view.Orientation = K_ORIENTATION.HORIZONTAL; // a new view is horizontal
+            }
             var dia = parent as BPDia ?? parent.GetOwnerTransitive<BPDia>().FirstOrDefault();
             if (dia != null)
             {
