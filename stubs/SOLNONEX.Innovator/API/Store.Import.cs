@@ -1,4 +1,5 @@
-// Stand-in for the host's typed element attributes that have no K_CW2 key in the stand-in: kept per element by member name.
+// Stand-in for the host's typed element attributes that only the BPMN import writes and reads (no other part reads them by a
+// K_CW2/K_VW2 key): kept per element by member name. Whatever another part reads lives in the element store (icw2elem.Element.cs).
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
