@@ -41,7 +41,7 @@ namespace SOLNONEX.Innovator.API.icw2elem
                 });
             }
             var el = (ElementBase)Activator.CreateInstance(impl);
-            el.Id = model.Elements.Count + 1;
+            el.Id = ++model.LastId;
             el.ElementType = type;
             el.Model = model;
             model.Elements.Add((ELElement)el);

@@ -9,8 +9,11 @@ namespace SOLNONEX.Innovator.API.srv
 {
     public partial class SrvContext
     {
-        /// <summary>Every element of the model, in the order of creation (element id = index + 1).</summary>
+        /// <summary>Every element of the model, in the order of creation.</summary>
         public List<ELElement> Elements { get; } = new List<ELElement>();
+
+        /// <summary>The id of the element created last; ids are not given again after a delete.</summary>
+        internal int LastId;
 
         /// <summary>Creates an element of the given type with its owner (the host's create helpers end here).</summary>
         public T CreateElement<T>(ELElement owner) where T : ELElement => ElementBase.Create<T>(this, owner);
