@@ -50,7 +50,7 @@ namespace SOLNONEX.Innovator.API.icw2pres
 
     public partial interface PRDiaNode
     {
-        /// <summary>Position relative to the parent node.</summary>
+        /// <summary>Position relative to the parent node, within it.</summary>
         Point Position { get => this.GetValue<Point>(K_CW2.POSITION); set => this.SetValue(K_CW2.POSITION, value); }
         Point Size { get => this.GetValue<Point>(K_CW2.SIZE); set => this.SetValue(K_CW2.SIZE, value); }
         Point TextPosition { get => this.GetValue<Point>(K_CW2.LOCATION); set => this.SetValue(K_CW2.LOCATION, value); }
@@ -61,6 +61,10 @@ namespace SOLNONEX.Innovator.API.icw2pres
             if (size.X < 0 || size.Y < 0)
             {
                 throw new SrvErrorException("Invalid size " + size);
+            }
+            if (Owner is PRDiaNode parent && (position.X < 0 || position.Y < 0 || position.X + size.X > parent.Size.X || position.Y + size.Y > parent.Size.Y))
+            {
+                throw new SrvErrorException("Not inside the parent node " + position); // a node lies within its parent node
             }
             Position = position;
             Size = size;
