@@ -65,21 +65,26 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             var refs = Write(sales).GetElementsByTagName("flowNodeRef", Namespace.BPMN.URI).Cast<XmlNode>().Select(x => x.InnerText).ToList();
             Assert.Equal(new[] { "Start_1", "Task_Check", "Gateway_1" }, refs.Take(3));
 
-            // the shapes keep the DI sizes and places (relative to the lane Sales at 130,80 in the file)
+            // the shapes keep the DI places and sizes, less the place of the collaboration (the pool at 100,80), which the
+            // import puts at the diagram's origin; the horizontal pool stays horizontal
             var dia = model.Model.Elements.OfType<BPDia>().Single();
             var plane = document.CreateElement("bpmndi", "BPMNPlane", "http://www.omg.org/spec/BPMN/20100524/DI");
             var handler = new ExtensionHandler { Extensions = new List<IBpmnExtension>(), ExtensionsV2 = new List<IBpmnExtensionV2>() };
+            XmlElement Shape(ELElement logic) => Wrapper(dia.GetPresentationOfLogic<PRDiaNode>(logic).Single()).ToDiaXml(document, plane, handler);
             double[] Bounds(ELElement logic)
             {
-                var bounds = (XmlElement)Wrapper(dia.GetPresentationOfLogic<PRDiaNode>(logic).Single()).ToDiaXml(document, plane, handler).FirstChild;
-                return new[] { "x", "y", "width", "height" }.Select(x => double.Parse(bounds.GetAttribute(x), System.Globalization.CultureInfo.InvariantCulture)).ToArray();
+                var bounds = Shape(logic)["Bounds", "http://www.omg.org/spec/DD/20100524/DC"];
+                return new[] { "x", "y", "width", "height" }.Select(x => double.Parse(bounds.GetAttribute(x), System.Globalization.CultureInfo.InvariantCulture))
+                    .Select((v, i) => i == 0 ? v + 100 : i == 1 ? v + 80 : v).ToArray();
             }
-            var lane = Bounds(sales);
-            Assert.Equal(new double[] { 670, 150 }, lane.Skip(2));
-            Assert.Equal(new double[] { 50, 55, 40, 40 }, Bounds(start).Select((v, i) => i < 2 ? v - lane[i] : v));
-            Assert.Equal(new double[] { 140, 35, 100, 80 }, Bounds(task).Select((v, i) => i < 2 ? v - lane[i] : v));
-            Assert.Equal(new double[] { 295, 50, 50, 50 }, Bounds(gateway).Select((v, i) => i < 2 ? v - lane[i] : v));
-            Assert.Equal(new double[] { 430, 180, 40, 40 }, Bounds(shipped).Select((v, i) => i < 2 ? v - lane[i] : v));
+            var pool = Single<BPParticipant>(model, "Order handling");
+            Assert.Equal(new double[] { 100, 80, 700, 300 }, Bounds(pool));
+            Assert.Equal("true", Shape(pool).GetAttribute("isHorizontal"));
+            Assert.Equal(new double[] { 130, 80, 670, 150 }, Bounds(sales));
+            Assert.Equal(new double[] { 180, 135, 40, 40 }, Bounds(start));
+            Assert.Equal(new double[] { 270, 115, 100, 80 }, Bounds(task));
+            Assert.Equal(new double[] { 425, 130, 50, 50 }, Bounds(gateway));
+            Assert.Equal(new double[] { 560, 260, 40, 40 }, Bounds(shipped));
         }
     }
 }

@@ -169,7 +169,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model.PresElement
 				{
 					view = process.MasterProcessViewNode;
 				}
-				if (IsHorizontal ^ view.Orientation.Equals(API.icw2elem.K_ORIENTATION.VERTICAL))
+				if (IsHorizontal ^ view.Orientation.Equals(API.icw2elem.K_ORIENTATION.HORIZONTAL))
 				{
 					view.ToggleOrientation();
 				}
