@@ -66,7 +66,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Assert.Equal(new[] { "Start_1", "Task_Check", "Gateway_1" }, refs.Take(3));
 
             // the shapes keep the DI places and sizes, less the place of the collaboration (the pool at 100,80), which the
-            // import puts at the diagram's origin; the horizontal pool stays horizontal
+            // import puts at the diagram's origin; the horizontal pool and its lanes stay horizontal
             var dia = model.Model.Elements.OfType<BPDia>().Single();
             var plane = document.CreateElement("bpmndi", "BPMNPlane", "http://www.omg.org/spec/BPMN/20100524/DI");
             var handler = new ExtensionHandler { Extensions = new List<IBpmnExtension>(), ExtensionsV2 = new List<IBpmnExtensionV2>() };
@@ -81,6 +81,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Assert.Equal(new double[] { 100, 80, 700, 300 }, Bounds(pool));
             Assert.Equal("true", Shape(pool).GetAttribute("isHorizontal"));
             Assert.Equal(new double[] { 130, 80, 670, 150 }, Bounds(sales));
+            Assert.Equal("true", Shape(sales).GetAttribute("isHorizontal"));
             Assert.Equal(new double[] { 180, 135, 40, 40 }, Bounds(start));
             Assert.Equal(new double[] { 270, 115, 100, 80 }, Bounds(task));
             Assert.Equal(new double[] { 425, 130, 50, 50 }, Bounds(gateway));

@@ -111,6 +111,7 @@ namespace SOLNONEX.Innovator.API.icw2pres
             {
                 view.Orientation = K_ORIENTATION.HORIZONTAL; // a new view is horizontal
             }
+            Orient(node);
             var dia = parent as BPDia ?? parent.GetOwnerTransitive<BPDia>().FirstOrDefault();
             if (dia != null)
             {
@@ -158,11 +159,21 @@ namespace SOLNONEX.Innovator.API.icw2pres
                     var childNode = ElementBase.Create(presType, node.Context, node);
                     childNode.AddView(K_VW2.REPRESENTED_ITEM, child);
                     childNode.SetView(K_VW2.PARENT_DIAGRAM, node.GetView(K_VW2.PARENT_DIAGRAM));
+                    Orient(childNode);
                     if (child is BPLane)
                     {
                         AddContent((PRPresElement)childNode, child);
                     }
                 }
+            }
+        }
+
+        /// <summary>A lane or pool node runs the way of the nearest view that holds it.</summary>
+        public static void Orient(ELElement node)
+        {
+            if (node is BPDiaLaneNode && node.GetOwnerTransitive<BPDiaViewNode>().FirstOrDefault() is BPDiaViewNode view)
+            {
+                node.SetValue(K_CW2.PRDiaParagraph_Orientation, (int)view.Orientation);
             }
         }
 
@@ -235,7 +246,15 @@ namespace SOLNONEX.Innovator.API.icw2bpdia
 
     public partial interface BPDiaViewNode
     {
-        K_ORIENTATION Orientation { get => this.GetValue<int>(K_CW2.PRDiaParagraph_Orientation) == 0 ? K_ORIENTATION.HORIZONTAL : (K_ORIENTATION)this.GetValue<int>(K_CW2.PRDiaParagraph_Orientation); set => this.SetValue(K_CW2.PRDiaParagraph_Orientation, (int)value); }
+        K_ORIENTATION Orientation
+        {
+            get => this.GetValue<int>(K_CW2.PRDiaParagraph_Orientation) == 0 ? K_ORIENTATION.HORIZONTAL : (K_ORIENTATION)this.GetValue<int>(K_CW2.PRDiaParagraph_Orientation);
+            set
+            {
+                this.SetValue(K_CW2.PRDiaParagraph_Orientation, (int)value);
+                GetOwnedElementTransitiveDown<BPDiaLaneNode>().ForEach(PRPresElementHelper.Orient); // its lanes and pools turn with it
+            }
+        }
         BPDia DiagramOfView => Diagram as BPDia;
 
         void ToggleOrientation() => Orientation = Orientation == K_ORIENTATION.HORIZONTAL ? K_ORIENTATION.VERTICAL : K_ORIENTATION.HORIZONTAL;
