@@ -64,7 +64,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             return template;
         }
 
-        internal BPMNImportModelElementFactory Factory() => new BPMNImportModelElementFactory(Model);
+        internal BPMNImportModelElementFactory Factory() => new BPMNImportModelElementFactory(Model, null, null, null);
 
                 internal BPMNImportModelElementFactory Import(params string[] files) => Import(new List<IBpmnExtension>(), files);
 

@@ -84,7 +84,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
         private readonly List<Configuration> _listConfiguration = new List<Configuration>();
         private readonly List<ConfigurationBpmnType> _listConfigurationBpmnType = new List<ConfigurationBpmnType>();
 
-        public BPMNImportModelElementFactory(ExcellenceModel exModel, ExtCommand cmd = null, Configuration model = null, ModelLogin login = null)
+        public BPMNImportModelElementFactory(ExcellenceModel exModel, ExtCommand cmd, Configuration model, ModelLogin login)
         {
             _cmd = cmd;
             ExcellenceModel = exModel;
