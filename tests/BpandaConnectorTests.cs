@@ -61,7 +61,8 @@ namespace SOLNONEX.Innovator.Plugins.Tests
         {
             var m = new BpandaConnectorModel();
             var process = m.Add<BPProcess>(null, "Order handling");
-            m.Add<BROrgUnit>(null, "Sales");
+            var unit = m.Add<BROrgUnit>(null, "Sales");
+            var concept = m.Add<GCConcept>(null, "Logistics");
             FindService.Instance.ModelSearches.Clear();
             FindService.Instance.ModelSearches.Add(new FindSearch { Name = "Everything", Term = new ARG_XFindVOCLTerm(false, typeof(ADClientAble), true) });
             var bridge = m.Bridge();
@@ -70,6 +71,10 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             var json = Compact(bridge.ExecuteSavedSearch("{\"id\":\"modelEverything\",\"type\":\"PROCESS\"}"));
 
             Assert.Equal("[{\"id\":\"_" + process.UUID + "\",\"name\":\"Order handling\",\"type\":\"PROCESS\"}]", json);
+            // a concept is listed as an org unit too, as in the selection
+            var units = Compact(bridge.ExecuteSavedSearch("{\"id\":\"modelEverything\",\"type\":\"ORG_UNIT\"}"));
+            Assert.Contains("\"id\":\"_" + unit.UUID + "\"", units);
+            Assert.Contains("\"id\":\"_" + concept.UUID + "\"", units);
         }
 
         [Theory]
@@ -106,11 +111,6 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             department.SetValue(K_CW2.DisplayTypeForIA, "Department");
             var sales = m.Add<BROrgUnit>(null, "Sales", department);
             var europe = m.Add<BROrgUnit>(null, "Sales Europe", department);
-            foreach (var unit in new[] { sales, europe })
-            {
-                unit.SetValue(K_CW2.IsExternal, "isFalse");
-                unit.SetValue(K_CW2.DisplayTypeForIA, "Department");
-            }
             europe.AddView(K_VW2.DirectParentsInHierarchy, sales);
 
             var json = Compact(m.Bridge().ExportOrgStructure(Ids(sales, europe)));
@@ -146,9 +146,20 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             var process = m.Add<BPProcess>(null, "Order handling", m.Stereotype<BPProcess>("process"));
             var task = m.Add<BPTaskNode>(process, "Ship goods", m.Stereotype<BPTaskNode>("task"));
             var realization = m.Add<GCConceptConnection>(null, "realizes", m.Stereotype<GCConceptConnection>("riskRealization"));
-            var risk = m.Add<GCConcept>(null, "Goods damaged", m.Stereotype<GCConcept>("risk"));
+            var riskStereotype = m.Stereotype<GCConcept>("risk");
+            var risk = m.Add<GCConcept>(null, "Goods damaged", riskStereotype);
             task.AddView(K_VW2.OutgoingConceptRealization, realization);
             realization.AddView(K_VW2.Concept, risk);
+            // the values as the host API writes them: a stereotype property value and a text
+            risk.AddView(K_VW2.USED_STEREOTYPE_PROPERTY_MM2STEREOTYPEABLE, m.Add<MMStereotypeProperty>(riskStereotype, "Risk Category"));
+            ((API.icw2model.MEStereotypeAble)risk).ModifyStereotypePropertyValuesByName(new List<string> { "Risk Category" }, new List<string> { "IT Risk" }, new List<bool> { false }, false);
+            var description = m.Add<MMTextValue>(risk, "Description");
+            description.SetValue(K_CW2.TRANSFORMED_TEXT, "Falls off the truck");
+            risk.AddView(K_VW2.USED_TEXT_FORMAT, description);
+            // a responsible org unit whose group name (ProjectGrpName) is not set
+            var responsible = m.Add<GCConceptConnection>(null, "is responsible", m.Stereotype<GCConceptConnection>("isResponsible"));
+            risk.AddView(K_VW2.IncomingConceptRealization, responsible);
+            responsible.AddView(K_VW2.RealizingElement, m.Add<BROrgUnit>(null, "Shipping"));
             var folder = Directory.CreateTempSubdirectory().FullName;
 
             var files = new BpandaConnector.Services.Exchange.Export.RiskExporter(new ElementFactory(m.Model), m.Dep)
@@ -159,6 +170,8 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Assert.Contains("\"title\":{\"translations\":[],\"value\":\"Goods damaged\"}", json);
             Assert.Contains("\"type\":\"RISK\"", json);
             Assert.Contains("\"importedBy\":\"modeller\"", json);
+            Assert.Contains("\"category\":\"IT\"", json);
+            Assert.Contains("Falls off the truck", json);
         }
 
         [Fact]

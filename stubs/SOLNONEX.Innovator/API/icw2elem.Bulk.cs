@@ -104,7 +104,9 @@ namespace SOLNONEX.Innovator.API.icw2elem
                         case bool b: map.ValResult.SeqBoolean.Add(b); break;
                         case Point p: map.ValResult.SeqPoint.Add(p); break;
                         case IEnumerable<Point> points: map.ValResult.SeqPoint.AddRange(points); break;
-                        case null: break;
+                        // an unset attribute: the host answers its empty value (0 for the numeric VALN_ values, else an empty text)
+                        case null when arg.ValInfoIn.CWhat.ToString().StartsWith("VALN_"): map.ValResult.SeqLong.Add(0); break;
+                        case null: map.ValResult.SeqString.Add(string.Empty); break;
                         case var v: map.ValResult.SeqLong.Add(Convert.ToInt32(v)); break;
                     }
                     result.SeqResultMap.Add(map);

@@ -83,7 +83,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model.Search
                 case "PROCESSMAP":
                     return element is GCDia;
                 case "ORG_UNIT":
-                    return element is BROrgUnit || element is BRRole;
+                    return element is GCConcept || element is BROrgUnit || element is BRRole;
                 case "ARCHITECTURE_ELEMENT":
                     return element is GCConcept || element is BPProcess;
                 default:
