@@ -66,6 +66,14 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Assert.Same(Wrapper(m.Dia), Wrapper(m.CollaborationNode).Parent);
             Assert.Same(Wrapper(m.CollaborationNode), Wrapper(m.CheckNode).Parent);
             Assert.Same(Wrapper(m.CollaborationNode), Wrapper(m.YesEdge).Parent);
+
+            // the document as Export starts it, in the language of a model that sets none, and the process with its name
+            var document = (XmlDocument)typeof(BPMNDefinitions).GetMethod("CreateDocument", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(new BPMNDefinitions(), new object[] { Select(m.Dia) });
+            Assert.Equal("en", document.DocumentElement.GetAttribute("lang", Namespace.XML.URI));
+            var process = document.CreateElement("bpmn", "process", Namespace.BPMN.URI);
+            Wrapper(m.Process).AddAttributes(document, process);
+            Assert.Equal("Handle order", process.GetAttribute("name"));
         }
 
         [Fact]
@@ -97,6 +105,17 @@ namespace SOLNONEX.Innovator.Plugins.Tests
 
             Assert.NotNull(Wrapper(m.Dia));
             Assert.Equal("HandleOrder", Wrapper(m.Process).GetId());
+
+            // a flow's translated name: the name translation of its expression, as the bpanda extension reads it (below its WPF part)
+            var german = m.Model.CreateElement<ADTranslationAble>(m.Model.ModelRoot);
+            var expression = m.Create<API.icw2bc.BCExpression>(m.Yes, "order.ok");
+            m.Yes.AddView(K_VW2.End_to_Generic, expression);
+            german.SetTranslation(german, new List<ARG_UpdateTranslationProperty>
+            {
+                new ARG_UpdateTranslationProperty { OhElem = expression, OhM2Attr = m.Create<MM2Attribute>(null, "Name"), StrTranslation = "Auftrag ok" },
+            });
+            Assert.Equal("Auftrag ok", typeof(bpandaBpmn).GetMethod("ConcatenateName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(new bpandaBpmn(), new object[] { german, m.Yes, K_VW2.End_to_Generic }));
         }
 
         [Fact]

@@ -23,7 +23,6 @@ namespace SOLNONEX.Innovator.Plugins.Tests
 
         internal ProcessMapExportModel()
         {
-            Model.ModelRoot.ModelLocaleCode = K_LOCALE.en_US;
             Ino.Site = new InternalModelDockSite { Model = Model };
         }
 
@@ -79,10 +78,11 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             return translation;
         }
 
-        /// <summary>The translation of an element's name, or of a text.</summary>
-        internal void Translate(ADTranslationAble translation, ELElement element, string text)
+        /// <summary>The translation of an element's attribute (by its name), or of a text.</summary>
+        internal void Translate(ADTranslationAble translation, ELElement element, string text, string attribute = null)
         {
             var translated = Model.CreateElement<MMTextValue>(element);
+            translated.Name = attribute;
             translated.SetValue(K_CW2.PLAIN_TEXT, text);
             translation.AddView(K_VW2.K_VW2_TEXT, translated);
         }

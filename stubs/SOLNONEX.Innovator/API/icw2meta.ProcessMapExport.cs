@@ -77,7 +77,8 @@ namespace SOLNONEX.Innovator.API.icw2meta
 
     public partial class ADTranslationAbleHelper
     {
-        /// <summary>The label translations (K_VATTR.P_LABEL_TEXT) that each translation holds for the elements asked for.</summary>
+        /// <summary>The translations that each translation holds for the elements asked for, each under the attribute it was
+        /// written for (the translated value's name: the attribute's name).</summary>
         public static ARG_TranslationMatrix GetTranslations(SrvContext context, List<ELUUIDAble> elements, List<ADTranslationAble> translations, bool a, bool b)
         {
             var matrix = new ARG_TranslationMatrix();
@@ -88,7 +89,8 @@ namespace SOLNONEX.Innovator.API.icw2meta
                 {
                     language.SeqTrans.Add(new ARG_TranslationProperty
                     {
-                        ValProp = new ARG_PropVal { ValElem = new ARG_ElemVal { OhElem = text.Owner }, KVAttr = K_VATTR.P_LABEL_TEXT },
+                        ValProp = new ARG_PropVal { ValElem = new ARG_ElemVal { OhElem = text.Owner }, StrName = (text as ELNamedElement)?.Name,
+                            KVAttr = Enum.TryParse((text as ELNamedElement)?.Name, out K_VATTR vattr) ? vattr : K_VATTR.UNDEF },
                         StrTranslation = text.GetValue<string>(K_CW2.PLAIN_TEXT)
                     });
                 }

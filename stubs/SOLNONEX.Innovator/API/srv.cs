@@ -39,6 +39,7 @@ namespace SOLNONEX.Innovator.API.srv.excellence
         public ExcellenceModel()
         {
             ModelRoot = CreateElement<ADXModel>(null);
+            ModelRoot.ModelLocaleCode = K_LOCALE.en_US; // a model always has a language
         }
 
         public ADModel ModelRoot { get; }
