@@ -112,10 +112,14 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             m.Yes.AddView(K_VW2.End_to_Generic, expression);
             german.SetTranslation(german, new List<ARG_UpdateTranslationProperty>
             {
-                new ARG_UpdateTranslationProperty { OhElem = expression, OhM2Attr = m.Create<MM2Attribute>(null, "Name"), StrTranslation = "Auftrag ok" },
+                new ARG_UpdateTranslationProperty { OhElem = expression, OhM2Attr = m.Create<MM2Attribute>(null, "BPArtifact_DocText"), StrTranslation = "Auftrag ok" },
             });
             Assert.Equal("Auftrag ok", typeof(bpandaBpmn).GetMethod("ConcatenateName", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .Invoke(new bpandaBpmn(), new object[] { german, m.Yes, K_VW2.End_to_Generic }));
+            // and an attribute's property, under the attribute's name
+            var properties = new List<PropertyDescription>();
+            PropertyDescription.ExportProperty(m.Model, K_VATTR.BPGateway_GatewayDirection, "diverging", ref properties);
+            Assert.Equal("BPGateway_GatewayDirection", properties.Single().ModelName);
         }
 
         [Fact]

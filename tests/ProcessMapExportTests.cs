@@ -80,7 +80,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             model.AddConcept(mapA, "", 300, 100).SetValue(ELConcept.P_OBJ_TYPE, "junction");
             model.AddConcept(mapB, "Invoice", 10, 10);
             var german = model.AddTranslation(K_LOCALE.de_DE);
-            model.Translate(german, mapA, "Auftrag bis Zahlung", "Name");
+            model.Translate(german, mapA, "Auftrag bis Zahlung", "P_LABEL_TEXT");
             var description = model.AddFlowText(mapA, "Description", "<FlowDocument><Paragraph><Run>Cash in</Run></Paragraph></FlowDocument>");
             model.Translate(german, description, "Geld rein");
 

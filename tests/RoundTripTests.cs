@@ -64,6 +64,11 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Assert.Equal(new[] { "Flow_Yes", "Flow_No" }, Write(gateway).GetElementsByTagName("outgoing", Namespace.BPMN.URI).Cast<XmlNode>().Select(x => x.InnerText));
             var refs = Write(sales).GetElementsByTagName("flowNodeRef", Namespace.BPMN.URI).Cast<XmlNode>().Select(x => x.InnerText).ToList();
             Assert.Equal(new[] { "Start_1", "Task_Check", "Gateway_1" }, refs.Take(3));
+            // the task writes the data object
+            var association = Write(model.Model.Elements.OfType<BPDataIOAssociation>().Single());
+            Assert.Equal("dataOutputAssociation", association.LocalName);
+            Assert.Equal(new[] { Wrapper(task).GetId(), Wrapper(Single<BPDataObject>(model, "Order")).GetId() },
+                new[] { association["sourceRef", Namespace.BPMN.URI].InnerText, association["targetRef", Namespace.BPMN.URI].InnerText });
 
             // the shapes keep the DI places and sizes, less the place of the collaboration (the pool at 100,80), which the
             // import puts at the diagram's origin; the horizontal pool and its lanes stay horizontal

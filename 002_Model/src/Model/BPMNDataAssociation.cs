@@ -19,7 +19,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Model
         }
 
         internal override string ElementTag =>
-            _direction == K_BP_DATA_IOASSOC_DIRECTION.K_BP_DATA_IOA_SOURCE2TARGET ? "dataInputAssociation" : "dataOutputAssociation";
+            _direction == K_BP_DATA_IOASSOC_DIRECTION.INPUT ? "dataInputAssociation" : "dataOutputAssociation";
 
         internal override void AddAttributes(XmlDocument document, XmlElement elemSelf)
         {

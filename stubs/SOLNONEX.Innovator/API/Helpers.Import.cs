@@ -285,6 +285,13 @@ namespace SOLNONEX.Innovator.API.icw2elem
             var element = Create<T>(context, template, source?.Owner);
             element.SetView(K_VW2.FROM, new[] { source });
             element.SetView(K_VW2.TO, new[] { target });
+            if (element is icw2bp.BPDataIOAssociation) // owned and listed by its node; it writes the data (SOURCE2TARGET) or reads it (INPUT)
+            {
+                var node = source is icw2bp.BPItemAwareElement ? target : source;
+                element.Owner = node;
+                node.AddView(K_VW2.BP_ACTIVITY_INCOMING_ASSOCIATION_DATAOUTPUT_SOURCE, element);
+                element.SetValue(K_CW2.K_CW2_GUIDEACTION_QTY, (int)(node == source ? K_BP_DATA_IOASSOC_DIRECTION.K_BP_DATA_IOA_SOURCE2TARGET : K_BP_DATA_IOASSOC_DIRECTION.INPUT));
+            }
             if (element is icw2bp.BPSequenceFlow)
             {
                 source.AddView(K_VW2.BP_SEQUENCE_FLOW_NODE_HAS_BP_OUTGOING, element);

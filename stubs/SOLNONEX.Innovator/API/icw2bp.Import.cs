@@ -207,7 +207,7 @@ namespace SOLNONEX.Innovator.API.icw2bp
         BPItemAwareElement TargetItemAwareElement => this.GetView(K_VW2.TO).FirstOrDefault() as BPItemAwareElement;
         List<T> GetSourceItemAwareElement<T>() => this.GetView(K_VW2.FROM).OfType<T>().ToList();
         ELElement ExternalElement => this.GetView(K_VW2.FROM).Concat(this.GetView(K_VW2.TO)).FirstOrDefault(x => x is BPDataObject);
-        K_BP_DATA_IOASSOC_DIRECTION FlowDirection => this.GetView(K_VW2.TO).FirstOrDefault() is BPDataObject ? K_BP_DATA_IOASSOC_DIRECTION.K_BP_DATA_IOA_SOURCE2TARGET : K_BP_DATA_IOASSOC_DIRECTION.INPUT;
+        K_BP_DATA_IOASSOC_DIRECTION FlowDirection => (K_BP_DATA_IOASSOC_DIRECTION)this.GetValue<int>(K_CW2.K_CW2_GUIDEACTION_QTY);
         ELElement OwningPathAble => Owner;
         BPDataObject IOElementAtOwner { get => this.Prop<BPDataObject>(); set => this.Prop(value); }
         BCExpression TransformExpression { get => this.Prop<BCExpression>(); set => this.Prop(value); }

@@ -78,7 +78,7 @@ namespace SOLNONEX.Innovator.API.icw2meta
     public partial class ADTranslationAbleHelper
     {
         /// <summary>The translations that each translation holds for the elements asked for, each under the attribute it was
-        /// written for (the translated value's name: the attribute's name).</summary>
+        /// written for (the translated value's name: the name of the attribute's K_VATTR).</summary>
         public static ARG_TranslationMatrix GetTranslations(SrvContext context, List<ELUUIDAble> elements, List<ADTranslationAble> translations, bool a, bool b)
         {
             var matrix = new ARG_TranslationMatrix();

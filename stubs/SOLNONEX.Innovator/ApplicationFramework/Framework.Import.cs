@@ -92,7 +92,13 @@ namespace SOLNONEX.Innovator.Util.Server
             var type = kind switch
             {
                 K_ENUM.BP_EVENT_TYPE_LABEL => typeof(K_BP_EVENT_TYPE),
-                _ => typeof(K_ENUM).Assembly.GetTypes().FirstOrDefault(x => x.IsEnum && x.Name == "K_" + kind)
+                K_ENUM.E_K_VATTR => typeof(K_VATTR),
+                K_ENUM.ENUM_BC_EXPRESSION_TYPE => typeof(K_BC_EXPRESSION_TYPE),
+                K_ENUM.ENUM_BP_DATA_OBJECT_TYPE => typeof(K_BP_DATA_OBJECT_TYPE),
+                K_ENUM.ENUM_BP_EVENTDEFINITION_TYPE => typeof(K_BP_EVENTDEFINITION_TYPE),
+                K_ENUM.ENUM_BP_GATEWAY_TYPE => typeof(K_BP_GATEWAY_TYPE),
+                K_ENUM.ENUM_BP_TASKNODE_TYPE => typeof(K_BP_TASKNODE_TYPE),
+                _ => null
             };
             return type != null && Enum.IsDefined(type, value) ? Enum.GetName(type, value) : value.ToString();
         }
