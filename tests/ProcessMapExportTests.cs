@@ -74,7 +74,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             toMap.AddView(K_VW2.DIARESPONSIBLE, mapB);
             var toProcess = model.AddConcept(mapA, "Ship", 200, 10);
             var process = model.AddProcess("Shipping");
-            toProcess.AddView(K_VW2.BPPROCESSS, process);
+            toProcess.AddView(K_VW2.DIARESPONSIBLE, process);
             var toUrl = model.AddConcept(mapA, "Portal", 400, 10);
             model.SetStereotypeProperty(toUrl, "Link", "http://portal.example/orders");
             model.AddConcept(mapA, "", 300, 100).SetValue(ELConcept.P_OBJ_TYPE, "junction");

@@ -35,7 +35,7 @@ namespace SOLNONEX.Innovator.API.icw2gcdia
 
 namespace SOLNONEX.Innovator.API.icw2bpdia
 {
-    public partial interface BPDia : icw2pres.PRPresContext
+    public partial interface BPDia : icw2pres.PRPresContext, MMCommentContainerAble
     {
     }
 }
@@ -52,9 +52,13 @@ namespace SOLNONEX.Innovator.API.icw2gc
 
 namespace SOLNONEX.Innovator.API.icw2bp
 {
-    public partial interface BPCollaboration
+    public partial interface BPCollaboration : MMCommentContainerAble
     {
         List<BPParticipant> GetParticipant() => this.GetView(K_VW2.OWNEDELEMENT).OfType<BPParticipant>().ToList();
+    }
+
+    public partial interface BPProcess : MMCommentContainerAble
+    {
     }
 
     public partial interface BPParticipant
