@@ -25,7 +25,8 @@ namespace SOLNONEX.Innovator.Plugins.Tests
         {
             typeof(BPProcess), typeof(BPCollaboration), typeof(BPParticipant), typeof(BPLaneSet), typeof(BPLane),
             typeof(BPTaskNode), typeof(BPEventNode), typeof(BPGateway), typeof(BPSequenceFlow), typeof(BPDataObject),
-            typeof(BPDataIOAssociation), typeof(BCExpression), typeof(BPDia)
+            typeof(BPDataIOAssociation), typeof(BCExpression), typeof(BPDia),
+            typeof(BPMessageFlow), typeof(BPMessage), typeof(BPTimerEventDefinition)
         };
 
         internal ExcellenceModel Model { get; } = new ExcellenceModel();

@@ -76,6 +76,10 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             var association = model.Model.Elements.OfType<BPDataIOAssociation>().Single();
             Assert.Equal(order, association.TargetItemAwareElement);
             Assert.Equal(task, association.GetSourceItemAwareElement<ELElement>().Single());
+            var message = model.Model.Elements.OfType<BPMessageFlow>().Single();
+            Assert.Equal(new ELElement[] { Single<BPTaskNode>(model, "Send order"), start }, new[] { message.Source, message.Target });
+            var timer = Single<BPEventNode>(model, "Too long");
+            Assert.Equal((task, K_BP_EVENT_TYPE.BOUNDARY), (timer.ActivityNode, timer.EventType));
 
             // the diagram: its nodes sit at the DI places, relative to their lane (DI lane Sales at 130,80, Shipping at 130,230)
             var dia = model.Model.Elements.OfType<BPDia>().Single();
@@ -88,7 +92,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Assert.Equal(new Point(172, 20), NodeOf(dia, order).Position);
             var taskNode = NodeOf(dia, task);
             Assert.Equal(new Point(190, 75), new Point(taskNode.Position.X + taskNode.Size.X / 2, taskNode.Position.Y + taskNode.Size.Y / 2));
-            Assert.Equal(5, dia.GetOwnedElementTransitiveDown<PRDiaEdge>().Count(x => x.Points.Any()));
+            Assert.Equal(6, dia.GetOwnedElementTransitiveDown<PRDiaEdge>().Count(x => x.Points.Any()));
 
             Assert.Equal(ResultType.Info, ResultDlg.Last.Type);
             Assert.Contains(process, factory.Logger.AddedElements);
@@ -210,6 +214,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             configuration.SetConfigurationTemplate(nameof(BPTaskNode), "0", "uuid-1", "Task");
 
             factory.CreateOrModifyConfiguration(configuration);
+            Assert.Equal(200, Assert.Single(factory.GetConfigurations()).ScalingFactor);
             configuration.ScalingFactor = 250;
             factory.CreateOrModifyConfiguration(configuration);
 

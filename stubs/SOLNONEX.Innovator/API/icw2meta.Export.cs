@@ -36,7 +36,8 @@ namespace SOLNONEX.Innovator.API.icw2elem
 
     public partial interface ELNamedElement
     {
-        K_NAME NameKind { get => (K_NAME)this.GetValue<int>(K_CW2.NameKind); set => this.SetValue(K_CW2.NameKind, (int)value); }
+        // an element without a name has the name kind NAME_NONE unless one was set
+        K_NAME NameKind { get => this.GetValue(K_CW2.NameKind) == null && string.IsNullOrEmpty(Name) ? K_NAME.NAME_NONE : (K_NAME)this.GetValue<int>(K_CW2.NameKind); set => this.SetValue(K_CW2.NameKind, (int)value); }
     }
 
     public partial interface ELObject

@@ -227,6 +227,7 @@ namespace SOLNONEX.Innovator.API.icw2meta
                         if (attr.Vattr == K_VATTR.BP_ACTIVITYNODE_BOUNDARYEVENT && selected is icw2bp.BPEventNode eventNode)
                         {
                             eventNode.ActivityNode = attr.SeqOhVal.OfType<icw2bp.BPActivityNode>().FirstOrDefault();
+                            eventNode.EventType = K_BP_EVENT_TYPE.BOUNDARY;
                         }
                         else
                         {

@@ -118,8 +118,8 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                 if (!_factory.Model.LogicOverwritesGraphic)
                     root.GraphicOverwritesLogic(_factory);
                 result.AddRange(root.ToModel(_factory, container).OfType<ELElement>());
-                root.FlowsToModel(_factory, container);
                 root.PreSetProps(_factory);
+                root.FlowsToModel(_factory, container);
                 root.SetProps(_factory);
                 root.UpdateLayout(_factory);
                 result.AddRange(root.PostLayout(_factory).OfType<ELElement>());

@@ -8,6 +8,7 @@ using SOLNONEX.Innovator.API.icw2model;
 using SOLNONEX.Innovator.API.srv;
 using SOLNONEX.Innovator.API.srv.excellence;
 using SOLNONEX.Innovator.Plugins.BPMNImport.Model;
+using SOLNONEX.Innovator.Plugins.BPMNImport.Utilities;
 
 namespace SOLNONEX.Innovator.Plugins.BPMNImport.Public
 {
@@ -132,7 +133,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Public
 
         public bool IsEquivalent(Configuration other)
         {
-            return other != null && Equals(Name, other.Name) && Equals(Server?.ConfigValue, other.Server?.ConfigValue);
+            return other != null && Equals(Name, other.Name) && Equals(JsonHelper.Serialize(this), other.Server?.ConfigValue);
         }
 
         public ConfigurationTemplate GetConfigurationTemplate(Type elementType, int subType)

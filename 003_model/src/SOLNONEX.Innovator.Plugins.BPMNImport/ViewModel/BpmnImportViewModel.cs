@@ -32,6 +32,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.ViewModel
         {
             _wizard = wizard;
             _factory = factory;
+            FillAppConf();
         }
 
         public Configuration Model
