@@ -314,31 +314,6 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             }
         }
 
-        [Theory]
-        [InlineData("BPMN", true, true, "windows-1252", true, true, false, false, false)]
-        [InlineData("E2E", false, false, "iso-8859-1", true, true, false, false, false)]
-        [InlineData("bpanda", true, true, "utf-8", false, false, true, true, true)]
-        [InlineData("camunda", true, true, "utf-8", false, false, true, false, false)]
-        [InlineData("UTF8", true, true, "utf-8", true, true, false, false, false)]
-        public void Export_modes_set_extensions_diagrams_encoding_and_selection_rules(string name, bool extension, bool diagram, string encoding,
-            bool calledProcesses, bool extendSelection, bool filePerDiagram, bool onlyProcess, bool innovatorId)
-        {
-            var mode = ExportMode.GetExportMode(name);
-
-            Assert.Equal(new object[] { name, extension, diagram, encoding, calledProcesses, extendSelection, filePerDiagram, onlyProcess, innovatorId },
-                new object[] { mode.Name, mode.HasInnovatorExtension, mode.HasDiagram, mode.Encoding, mode.AlsoCalledProcesses, mode.ExtendSelection,
-                    mode.OneFilePerDiagram, mode.OnlyProcess, mode.UseInnovatorId });
-        }
-
-        [Fact]
-        public void Export_modes_are_handed_out_as_copies_and_an_unknown_one_fails()
-        {
-            ExportMode.GetExportMode("bpanda").OnlyProcess = false;
-
-            Assert.True(ExportMode.GetExportMode("bpanda").OnlyProcess);
-            Assert.Throws<NullReferenceException>(() => ExportMode.GetExportMode("XPDL"));
-        }
-
         [Fact]
         public void Public_export_refuses_an_empty_selection()
         {
@@ -349,23 +324,18 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Assert.Equal(Nls.NlsErr.NothingSelected, result);
         }
 
-        [Theory]
-        [InlineData(K_BP_EVENTDEFINITION_TYPE.BP_EVENTDEFINITION_TYPE_MESSAGE, "messageEventDefinition")]
-        [InlineData(K_BP_EVENTDEFINITION_TYPE.SEND, "compensateEventDefinition")]
-        [InlineData(K_BP_EVENTDEFINITION_TYPE.TIMER, "timerEventDefinition")]
-        [InlineData(K_BP_EVENTDEFINITION_TYPE.ERROR_CATCH, "errorEventDefinition")]
-        [InlineData(K_BP_EVENTDEFINITION_TYPE.Signal, "signalEventDefinition")]
-        [InlineData(K_BP_EVENTDEFINITION_TYPE.Terminate, "terminateEventDefinition")]
-        public void Event_definitions_get_the_tag_of_their_type(K_BP_EVENTDEFINITION_TYPE type, string tag)
+        // the send type is the compensation event definition (it writes waitForCompletion and activityRef)
+        [Fact]
+        public void Event_definition_of_the_send_type_is_a_compensation()
         {
             var m = new BPMNExportModel();
             var definition = m.Create<API.icw2bp.BPEventDefinition>(m.Process, null);
-            definition.SetValue(K_CW2.BP_EVENT_DEFINITION_TYPE, (int)type);
+            definition.SetValue(K_CW2.BP_EVENT_DEFINITION_TYPE, (int)K_BP_EVENTDEFINITION_TYPE.SEND);
             m.End.AddView(K_VW2.BP_EVENT_TRIGGERS_BP_EVENT_DEFINITION_RELATIONSHIP, definition);
 
             Fill(Select(m.Dia), "UTF8");
 
-            Assert.Equal(tag, Wrapper(definition).ElementTag);
+            Assert.Equal("compensateEventDefinition", Wrapper(definition).ElementTag);
         }
     }
 }

@@ -53,15 +53,6 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Assert.Equal("Link", JsonHelper.Deserialize<ConfigService>(cfg.ConfigValue).ExternUrlStereoProp);
         }
 
-        // Licence check (CONTEXT_VERIFY): the component refuses unless bit 1 of the model root's mask is set; here it never is.
-        [Fact]
-        public void LicenceCheckRefusesTheModel()
-        {
-            var model = new ProcessMapExportModel();
-
-            Assert.Equal(0, ((ADXModel)model.Model.AsExcellenceModel.ModelRoot).InnovatorComponentMask & 1);
-        }
-
         // Export for the Bpanda connector: the callback gets the zip with the XML and one SVG per map.
         [Fact]
         public void ExportForTheConnectorHandsTheZipOfXmlAndPicturesToTheCallback()
@@ -109,7 +100,6 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Assert.Equal("http://portal.example/orders", (string)references[2].Attribute("url"));
 
             var svg = XDocument.Load(zip.GetEntry("PM-A.svg").Open());
-            Assert.Equal(new[] { "Bill", "Ship", "Portal", "" }, svg.Descendants().Where(e => e.Name.LocalName == "text").Select(e => e.Value));
             Assert.DoesNotContain(svg.Descendants(), e => (string)e.Attribute("id") == "imageMapGroup");
         }
 

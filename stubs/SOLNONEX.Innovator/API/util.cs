@@ -34,5 +34,6 @@ namespace SOLNONEX.Innovator.API.util
 
         public double Width { get; set; }
         public double Height { get; set; }
+        public double Area => Width * Height;
     }
 }

@@ -7,14 +7,6 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport
     {
         private const double EPSILON = 0.001;
 
-        extension(Size inSize)
-        {
-            /// <summary>
-            /// The area: Height * Width
-            /// </summary>
-            public double Area => inSize.Height * inSize.Width;
-        }
-
         /// <summary>
         /// Converts a Size to a Point.
         /// </summary>

@@ -19,7 +19,6 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.ViewModel
     /// </summary>
     public class BpmnImportViewModel : INotifyPropertyChanged
     {
-        private readonly BpmnImportWizard _wizard;
         private readonly BPMNImportModelElementFactory _factory;
         private Configuration _model = new Configuration();
         private string _fileErrorText;
@@ -30,7 +29,6 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.ViewModel
 
         public BpmnImportViewModel(BpmnImportWizard wizard, BPMNImportModelElementFactory factory)
         {
-            _wizard = wizard;
             _factory = factory;
             FillAppConf();
         }
