@@ -1,4 +1,4 @@
-// The host's part, and no more: builds a small model in the host stand-in, opens it as the site's model, loads the
+// The host's part, and no more: opens a new, empty model of the host stand-in as the site's model, loads the
 // four plug-in assemblies, finds their IApplicationComponent classes as the host does, sends each its start request
 // and the licence check, and runs the commands of each plug-in that passes the check through its
 // ICommandDispatchable. The stand-in's licence answer stays "not licensed", so here every plug-in is refused.
@@ -8,15 +8,9 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Input;
-using SOLNONEX.Innovator.API.icw2elem;
-using SOLNONEX.Innovator.API.icw2gc;
-using SOLNONEX.Innovator.API.icw2gcdia;
-using SOLNONEX.Innovator.API.icw2pres;
 using SOLNONEX.Innovator.API.srv.excellence;
-using SOLNONEX.Innovator.API.util;
 using SOLNONEX.Innovator.ApplicationFramework.ContentManager.Intern;
 using SOLNONEX.Innovator.ApplicationFramework.Public;
-using SOLNONEX.Innovator.Plugins.Tests;
 using SOLNONEX.Innovator.Util.Public;
 
 namespace SOLNONEX.Innovator.Examples
@@ -34,8 +28,7 @@ namespace SOLNONEX.Innovator.Examples
         [STAThread]
         private static void Main()
         {
-            var selection = BuildModel(out var model);
-            var site = new InternalModelDockSite { Model = model };
+            var site = new InternalModelDockSite { Model = new ExcellenceModel() };
             Ino.Site = site;
 
             foreach (var name in PlugIns)
@@ -55,7 +48,6 @@ namespace SOLNONEX.Innovator.Examples
                         continue;
                     }
 
-                    site.Selection = selection;
                     foreach (var command in GUIRegistration.Commands.Skip(registered))
                     {
                         RunCommand(component as ICommandDispatchable, command);
@@ -95,25 +87,5 @@ namespace SOLNONEX.Innovator.Examples
         private static object Create(Type args, ICommand command) =>
             args.GetConstructor(BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(ICommand), typeof(object) }, null)
                 .Invoke(new object[] { command, null });
-
-        /// <summary>
-        /// A package with a collaboration of one pool, two lanes, a start event, two tasks, an exclusive gateway, an end
-        /// event, the sequence flows, a data object and the collaboration diagram (the model of the export tests); and a
-        /// process map with a concept leading to the process. Returns the selection: the diagram, the process, the map.
-        /// </summary>
-        private static ElementSet BuildModel(out ExcellenceModel model)
-        {
-            var bpmn = new BPMNExportModel();
-            model = bpmn.Model;
-            var map = bpmn.Create<GCDia>(bpmn.Package, "Process landscape");
-            var concept = bpmn.Create<GCConcept>(bpmn.Package, "Order handling");
-            map.AddView(K_VW2.SLANGUAGETOCONCEPT, concept);
-            concept.AddView(K_VW2.BPPROCESSS, bpmn.Process);
-            var node = model.CreateElement<PRDiaNode>(map);
-            node.SetValue(K_CW2.POSITION, new Point(40, 40));
-            node.SetValue(K_CW2.SIZE, new Point(160, 80));
-            node.AddView(K_VW2.AD_CLIENTS, concept);
-            return new ElementSet { bpmn.Dia, bpmn.Process, map };
-        }
     }
 }
