@@ -1,1 +1,0 @@
-// Stand-in placeholder: grows with the host API that the plug-ins use.
