@@ -3,7 +3,6 @@
 namespace SOLNONEX.Innovator.API.icw2elem
 {
     public partial class ARG_File { }
-    public partial class ARG_FilterTranslationState { }
     public partial class ARG_GetTextTranslation { }
     public partial class ARG_ModifyByM2Attr { }
     public partial class ARG_ModifyByM2AttrOcl { }
