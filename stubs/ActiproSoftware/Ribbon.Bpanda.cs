@@ -22,11 +22,7 @@ namespace ActiproSoftware.Windows.Controls.Docking
 {
     public partial class ToolWindow : ContentControl
     {
-        public string Title { get; set; }
-
-        public bool IsActive { get; private set; }
-
-        public void Activate() => IsActive = true;
+        public void Activate() { }
     }
 
     public partial class DockingWindowEventArgs : EventArgs

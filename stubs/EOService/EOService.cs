@@ -12,11 +12,9 @@ namespace SOLNONEX.Innovator.Dialog.EssentialObjects
         /// <summary>Language of the pages (e.g. "de-de").</summary>
         public string Language { get; set; }
 
-        public bool IsRemoteDebugging { get; private set; }
+        public void RemoteDebugging() { }
 
-        public void RemoteDebugging() => IsRemoteDebugging = true;
-
-        public WebView CreateWebView() => new WebView { Language = Language };
+        public WebView CreateWebView() => new WebView();
     }
 
     public class WebView
@@ -24,8 +22,6 @@ namespace SOLNONEX.Innovator.Dialog.EssentialObjects
         private object _control;
 
         public string Url { get; set; }
-
-        public string Language { get; set; }
 
         /// <summary>The object whose public methods the page's script calls.</summary>
         public object ObjectForScripting { get; set; }

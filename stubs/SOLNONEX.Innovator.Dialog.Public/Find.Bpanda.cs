@@ -46,10 +46,7 @@ namespace SOLNONEX.Innovator.Dialog.SelectSearches
     {
         public DlgSelectSearchData(Public.Find.FindSearch search)
         {
-            Search = search;
             DisplayName = search.Name;
         }
-
-        public Public.Find.FindSearch Search { get; }
     }
 }

@@ -24,19 +24,15 @@ namespace SOLNONEX.Innovator.Dialog.Public.NamespaceSelection
         public ELElement Element { get; set; }
     }
 
-    /// <summary>Shows the tree of the dialog; the elements forced in are selected at first.</summary>
+    /// <summary>The host shows the tree of the dialog; the elements forced in are selected at first.</summary>
     public partial class SelectElementControl : UserControl
     {
         public event EventHandler SelectionChanged;
 
-        public ARG_NameAbleSelectDlg Dialog { get; private set; }
-        public PurposeNamespacePurpose Purpose { get; private set; }
         public List<SelectedElementItem> SelectedElements { get; } = new List<SelectedElementItem>();
 
         public void Init(ARG_NameAbleSelectDlg dlg, SelectElementControlForcedElements forced, PurposeNamespacePurpose purpose)
         {
-            Dialog = dlg;
-            Purpose = purpose;
             Select(forced?.Elements ?? new List<ELElement>());
         }
 
@@ -60,10 +56,7 @@ namespace SOLNONEX.Innovator.Dialog.Public.NamespaceSelection.InnovatorModel
     {
         public PurposeNamespacePurpose(NamespacePurpose purpose)
         {
-            Purpose = purpose;
         }
-
-        public NamespacePurpose Purpose { get; }
     }
 
     /// <summary>A node of the selection tree.</summary>
@@ -71,13 +64,6 @@ namespace SOLNONEX.Innovator.Dialog.Public.NamespaceSelection.InnovatorModel
     {
         public SelElemNode(SelElemNode parent, IClientTreeNode<ARG_NameAbleSelectDlgNode> node, SelectElementControl control)
         {
-            Parent = parent;
-            Node = node;
-            Control = control;
         }
-
-        public SelElemNode Parent { get; }
-        public IClientTreeNode<ARG_NameAbleSelectDlgNode> Node { get; }
-        public SelectElementControl Control { get; }
     }
 }

@@ -187,14 +187,10 @@ namespace SOLNONEX.Innovator.API.icw2elem
     {
         public ARG_File(System.IO.Stream content, string name, DateTime time)
         {
-            Content = content;
             Name = name;
-            Time = time;
         }
 
-        public System.IO.Stream Content { get; }
         public string Name { get; }
-        public DateTime Time { get; }
     }
 }
 
@@ -263,7 +259,6 @@ namespace SOLNONEX.Innovator.API.icw2model
         {
             var attachment = context.CreateElement<MEModelElement>(owner);
             attachment.Name = file.Name;
-            attachment.Prop(file, "File");
             return attachment;
         }
     }

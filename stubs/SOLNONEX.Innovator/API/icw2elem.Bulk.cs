@@ -17,13 +17,11 @@ namespace SOLNONEX.Innovator.API.icw2elem
         {
             OhRef = ohRef;
             CWhat = cWhat;
-            OpCharacters = opCharacters;
             UseTranslation = useTranslation;
         }
 
         public ELElement OhRef { get; set; }
         public K_CW2 CWhat { get; set; }
-        public int OpCharacters { get; set; }
         public int UseTranslation { get; set; }
     }
 

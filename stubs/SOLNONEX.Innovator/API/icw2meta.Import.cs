@@ -179,17 +179,11 @@ namespace SOLNONEX.Innovator.API.icw2meta
         List<T> GetFindByUUID<T>(string uuid) => Context.Elements.OfType<T>().Where(x => x is ELUUIDAble u && u.UUID == uuid).ToList();
     }
 
-    public partial interface ADApplicationConfiguration
-    {
-        int Flags { get => this.Prop<int>(); set => this.Prop(value); }
-    }
-
     public partial class ADApplicationConfigurationHelper
     {
         public static ADApplicationConfiguration Create(SrvContext context, string name, string purpose, string value, int flags)
         {
             var configuration = Create((Model)context, name, purpose, value, flags);
-            configuration.Flags = flags;
             return configuration;
         }
     }
@@ -350,14 +344,7 @@ namespace SOLNONEX.Innovator.API.icw2elem
 
         public ARG_PropVal(List<int> seqInt, List<string> seqString, List<ELElement> seqElem)
         {
-            SeqInt = seqInt;
-            SeqString = seqString;
-            SeqElem = seqElem;
         }
-
-        public List<int> SeqInt { get; }
-        public List<string> SeqString { get; }
-        public List<ELElement> SeqElem { get; }
     }
 
     public partial class ARG_StereotypeInfo

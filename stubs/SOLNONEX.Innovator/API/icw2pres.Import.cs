@@ -296,8 +296,7 @@ namespace SOLNONEX.Innovator.API.icw2bpdia
 
     public partial interface BPDiaParticipantNode
     {
-        bool IsCollapsed { get => this.Prop<bool>(); set => this.Prop(value); }
-        void Collapse() => IsCollapsed = true;
+        void Collapse() { }
     }
 
     public partial interface BPDiaLaneNode

@@ -19,18 +19,12 @@ namespace SOLNONEX.Innovator.ApplicationFramework.Public
 
     public partial class Request
     {
-        /// <summary>The texts shown in the output window (title, text).</summary>
-        public static List<(string Title, string Text)> TextInfos { get; } = new List<(string, string)>();
-
-        public static void SendShowTextInfoRequest(string title, string text, bool show, bool append) => TextInfos.Add((title, text));
+        public static void SendShowTextInfoRequest(string title, string text, bool show, bool append) { }
     }
 
     public partial class FrameworkManager
     {
-        /// <summary>The exceptions handled so far.</summary>
-        public static List<Exception> HandledExceptions { get; } = new List<Exception>();
-
-        public static void HandleException(Exception exception, string location) => HandledExceptions.Add(exception);
+        public static void HandleException(Exception exception, string location) { }
     }
 
     public partial class ModelDockSite
@@ -41,10 +35,7 @@ namespace SOLNONEX.Innovator.ApplicationFramework.Public
 
     public partial class WorkArea
     {
-        /// <summary>The elements sent to tool windows (window, elements).</summary>
-        public static List<(object WorkArea, ElementSet Elements)> Sent { get; } = new List<(object, ElementSet)>();
-
-        public static void SendAddCommandMessage(object workArea, ElementSet elements) => Sent.Add((workArea, elements));
+        public static void SendAddCommandMessage(object workArea, ElementSet elements) { }
     }
 }
 
@@ -121,9 +112,7 @@ namespace SOLNONEX.Innovator.Util.ConfigurationFile
     {
         public static InternalDebug Log { get; } = new InternalDebug();
 
-        public List<string> Messages { get; } = new List<string>();
-
-        public void WritingIniFileErrorOut(string file, Exception exception) => Messages.Add(file + ": " + exception.Message);
+        public void WritingIniFileErrorOut(string file, Exception exception) { }
     }
 }
 

@@ -43,23 +43,16 @@ namespace SOLNONEX.Innovator.ApplicationFramework.Public
         public ToolWindow CreateToolWindow(string header, object image, string toolTip, object workArea)
         {
             ToolWorkAreas.Add(workArea);
-            return new ToolWindow { Title = header, Content = workArea, ToolTip = toolTip };
+            return new ToolWindow { Content = workArea, ToolTip = toolTip };
         }
 
         public void Dock(ToolWindow toolWindow, WindowPosition position, bool open)
         {
-            Docked[toolWindow] = position;
         }
-
-        /// <summary>The docked tool windows and where they are docked.</summary>
-        public Dictionary<object, WindowPosition> Docked { get; } = new Dictionary<object, WindowPosition>();
     }
 
     public partial class WorkArea
     {
-        /// <summary>The work area activated last.</summary>
-        public static object Active { get; private set; }
-
-        public static void Activate(object workArea) => Active = workArea;
+        public static void Activate(object workArea) { }
     }
 }

@@ -75,11 +75,8 @@ namespace SOLNONEX.Innovator.Util
 {
     public partial class ModelLogin
     {
-        /// <summary>Modes in which the login is read-only.</summary>
-        public HashSet<ApplicationFramework.Public.ROMode> ReadOnlyModes { get; } = new HashSet<ApplicationFramework.Public.ROMode>();
-
         public bool HasEditApplConfMode { get; set; }
 
-        public bool IsReadOnly(ApplicationFramework.Public.ROMode mode, bool b = false) => ReadOnlyModes.Contains(mode);
+        public bool IsReadOnly(ApplicationFramework.Public.ROMode mode, bool b = false) => false;
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the host's InnoSync REST client library (SOLNONEX.Innovator.InnoSyncRestServices.Util) and its program
-// descriptions: the client keeps its service address and every request made, in order; it has no server behind it.
-using System.Collections.Generic;
+// descriptions: the client has no server behind it (its requests do nothing, the log file it fetches has no content).
 
 namespace SOLNONEX.Innovator.InnoSyncRestServices.Util
 {
@@ -15,12 +14,7 @@ namespace SOLNONEX.Innovator.InnoSyncRestServices.Util
     {
         public InitInnoSyncAPI(string baseUrl)
         {
-            BaseUrl = baseUrl;
         }
-
-        public string BaseUrl { get; }
-
-        public List<string> Requests { get; } = new List<string>();
 
         public ActivityApi InitActivity() => new ActivityApi(this);
 
@@ -28,28 +22,21 @@ namespace SOLNONEX.Innovator.InnoSyncRestServices.Util
 
         public partial class ActivityApi
         {
-            private readonly InitInnoSyncAPI _api;
-
             internal ActivityApi(InitInnoSyncAPI api)
             {
-                _api = api;
             }
 
-            public void ProcessImportActivity(string activityId, int timeout) => _api.Requests.Add("activity/processImport/" + activityId);
+            public void ProcessImportActivity(string activityId, int timeout) { }
         }
 
         public partial class InfoApi
         {
-            private readonly InitInnoSyncAPI _api;
-
             internal InfoApi(InitInnoSyncAPI api)
             {
-                _api = api;
             }
 
             public LogFileInfo GetLogFileInfo(string fileName, int timeout)
             {
-                _api.Requests.Add("info/logFile");
                 return new LogFileInfo();
             }
         }

@@ -1,6 +1,6 @@
 // Stand-in for the host utilities the Bpanda connector uses: login and translation mode, logging and tracing, files,
 // option files, registry and environment folders, zip archives, option messages, server names, and texts (flow documents,
-// BBCode); files and archives are real, the rest keeps what it was given.
+// BBCode); files and archives are real, log lines, traces and option messages go nowhere, the rest keeps what it was given.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -36,9 +36,7 @@ namespace SOLNONEX.Innovator.Util
 
     public partial class Log
     {
-        public static List<string> Lines { get; } = new List<string>();
-
-        public static void WritingIniFileErrorOut(string path, Exception exception) => Lines.Add(path + ": " + exception.Message);
+        public static void WritingIniFileErrorOut(string path, Exception exception) { }
     }
 
     public enum OptionType
@@ -49,10 +47,7 @@ namespace SOLNONEX.Innovator.Util
 
     public partial class WindowMessage
     {
-        /// <summary>The option changes sent to the host's windows, in order.</summary>
-        public static List<OptionType> Sent { get; } = new List<OptionType>();
-
-        public static void SendOptionChangedMessage(OptionType option) => Sent.Add(option);
+        public static void SendOptionChangedMessage(OptionType option) { }
     }
 }
 
@@ -75,9 +70,9 @@ namespace SOLNONEX.Innovator.Util.Public
 {
     public partial class Logger
     {
-        public static void Info(string message) => Lines.Add(message);
+        public static void Info(string message) { }
 
-        public static void ExceptionOut(Exception exception) => Lines.Add(exception?.Message);
+        public static void ExceptionOut(Exception exception) { }
     }
 
     public partial class ElementSet
@@ -148,29 +143,19 @@ namespace SOLNONEX.Innovator.Core.Logging
     {
         private static readonly Dictionary<string, Tracer> TRACERS = new Dictionary<string, Tracer>();
 
-        public string Name { get; private set; }
-
-        public List<string> Lines { get; } = new List<string>();
-
         public static Tracer Get(string name)
         {
             lock (TRACERS)
             {
                 if (!TRACERS.TryGetValue(name, out var tracer))
                 {
-                    TRACERS[name] = tracer = new Tracer { Name = name };
+                    TRACERS[name] = tracer = new Tracer();
                 }
                 return tracer;
             }
         }
 
-        public void Print(string message, bool withStack)
-        {
-            lock (Lines)
-            {
-                Lines.Add(message);
-            }
-        }
+        public void Print(string message, bool withStack) { }
 
         public void PrintTime(long startTicks, string message, bool withStack) =>
             Print(message + " (" + TimeSpan.FromTicks(DateTime.Now.Ticks - startTicks).TotalMilliseconds + " ms)", withStack);
@@ -206,10 +191,7 @@ namespace SOLNONEX.Innovator.ApplicationFramework.ModelConfiguration
         /// <summary>The model's language (null until a model is open).</summary>
         public static ModelLanguage ModelLanguageItem { get; set; }
 
-        /// <summary>The display language set last (null: the model's language).</summary>
-        public static string CurrentDisplayLanguage { get; private set; }
-
-        public static void SetCurrentDisplayLanguage(string language) => CurrentDisplayLanguage = language;
+        public static void SetCurrentDisplayLanguage(string language) { }
     }
 
     public partial class ModelLanguage
@@ -242,10 +224,7 @@ namespace SOLNONEX.Innovator.API.srv.excellence
 
         public ExcellenceLogin LoginId => this;
 
-        /// <summary>The locale in which the model's texts are read.</summary>
-        public MM2Locale DisplayLocale { get; private set; }
-
-        public void SetDisplayLocale(MM2Locale locale) => DisplayLocale = locale;
+        public void SetDisplayLocale(MM2Locale locale) { }
     }
 }
 
@@ -258,9 +237,7 @@ namespace SOLNONEX.Innovator.API.srv
 
     public partial class ModelConnection
     {
-        public int CacheClears { get; private set; }
-
-        public void CacheClear() => CacheClears++;
+        public void CacheClear() { }
     }
 }
 

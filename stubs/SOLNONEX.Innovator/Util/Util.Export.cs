@@ -75,21 +75,16 @@ namespace SOLNONEX.Innovator.Util.ConfigurationFile
 
 namespace SOLNONEX.Innovator.Util.Windows
 {
-    /// <summary>The host's busy cursor: busy while any object is registered.</summary>
+    /// <summary>The host's busy cursor (the stand-in shows none).</summary>
     public partial class MouseCursor
     {
-        private static readonly HashSet<object> Busy = new HashSet<object>();
-
-        public static bool IsBusy => Busy.Count > 0;
-
         public static object RegisterUntimedBusyObject(object owner)
         {
             var cookie = new object();
-            Busy.Add(cookie);
             return cookie;
         }
 
-        public static void UnregisterUntimedBusyObject(object cookie) => Busy.Remove(cookie);
+        public static void UnregisterUntimedBusyObject(object cookie) { }
     }
 }
 

@@ -1,7 +1,6 @@
 // Stand-in for the host utilities the process-map export (004) uses: XML attribute helpers, URI check, logging,
 // flow-document text and BBCode conversion, registry culture, error texts and the result dialog.
 using System;
-using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Xml;
@@ -26,10 +25,8 @@ namespace SOLNONEX.Innovator.Util
     {
         public ExtUri(string uri)
         {
-            Uri = new Uri(uri, UriKind.Absolute);
+            new Uri(uri, UriKind.Absolute);
         }
-
-        public Uri Uri { get; }
     }
 }
 
@@ -37,10 +34,7 @@ namespace SOLNONEX.Innovator.Util.Public
 {
     public partial class Logger
     {
-        /// <summary>What was logged (the host writes it to its log file).</summary>
-        public static List<string> Lines { get; } = new List<string>();
-
-        public static void ExceptionOut(string message, Exception exception, bool show) => Lines.Add(message + ": " + exception?.Message);
+        public static void ExceptionOut(string message, Exception exception, bool show) { }
     }
 }
 

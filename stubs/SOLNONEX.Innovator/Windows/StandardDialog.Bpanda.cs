@@ -1,25 +1,21 @@
-// Stand-in for the host's message boxes, result dialog and abort dialog as the Bpanda connector uses them: each keeps
-// what it was given to show, so a caller can read the result the dialog would have shown.
-using System.Collections.Generic;
+// Stand-in for the host's message boxes, result dialog and abort dialog as the Bpanda connector uses them: the result
+// dialog keeps what it was given to show, so a caller can read the result it would have shown; message boxes show nothing.
 
 namespace SOLNONEX.Innovator.Windows.StandardDialog
 {
     public partial class Msg
     {
-        /// <summary>The messages shown, in order (type, header, text).</summary>
-        public static List<(ResultType Type, string Header, string Text)> Shown { get; } = new List<(ResultType, string, string)>();
+        public static void Error(string text) { }
 
-        public static void Error(string text) => Shown.Add((ResultType.Error, null, text));
+        public static void Error(string header, string text) { }
 
-        public static void Error(string header, string text) => Shown.Add((ResultType.Error, header, text));
+        public static void Warning(string text) { }
 
-        public static void Warning(string text) => Shown.Add((ResultType.Warning, null, text));
+        public static void Warning(string header, string text) { }
 
-        public static void Warning(string header, string text) => Shown.Add((ResultType.Warning, header, text));
+        public static void Info(string text) { }
 
-        public static void Info(string text) => Shown.Add((ResultType.Info, null, text));
-
-        public static void Info(string header, string text) => Shown.Add((ResultType.Info, header, text));
+        public static void Info(string header, string text) { }
     }
 
     public partial class ResultDlg
@@ -38,14 +34,11 @@ namespace SOLNONEX.Innovator.Windows.StandardDialog
         /// <summary>The user pressed cancel.</summary>
         public bool IsAborted { get; set; }
 
-        public bool IsOpen { get; private set; }
-
         public bool? ShowDialog()
         {
-            IsOpen = true;
             return !IsAborted;
         }
 
-        public void Close() => IsOpen = false;
+        public void Close() { }
     }
 }
