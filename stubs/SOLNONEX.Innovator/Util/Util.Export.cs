@@ -1,5 +1,5 @@
-// Stand-in for the host utilities that the BPMN export calls: list filter, enum names, parsed flow documents, logger,
-// texts (Nls), configuration paths, busy cursor, translation mode, and the site's open document.
+// Stand-in for the host utilities that the BPMN export calls: list filter, parsed flow documents, logger, texts (Nls),
+// configuration paths, busy cursor, and the site's open document.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,10 +15,6 @@ namespace SOLNONEX.Innovator.Util.Server
     public static partial class ListUtil
     {
         public static List<T> Filter<T>(this IEnumerable list) => list?.OfType<T>().ToList() ?? new List<T>();
-    }
-
-    public partial class ServerUtil
-    {
     }
 }
 
@@ -46,17 +42,6 @@ namespace SOLNONEX.Innovator.Util.Public
     public partial class Logger
     {
         public static void ExceptionOut(string message, Exception exception) => ExceptionOut(message, exception, true);
-    }
-
-    public partial class ExtCommand
-    {
-    }
-}
-
-namespace SOLNONEX.Innovator.Util
-{
-    public partial class ModelLogin
-    {
     }
 }
 
