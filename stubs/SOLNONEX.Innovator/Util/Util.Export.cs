@@ -1,5 +1,5 @@
-// Stand-in for the host utilities that the BPMN export calls: list filter, enum names, parsed flow documents, logger,
-// texts (Nls), configuration paths, busy cursor, translation mode, and the site's open document.
+// Stand-in for the host utilities that the BPMN export calls: list filter, parsed flow documents, logger, texts (Nls),
+// configuration paths, busy cursor, and the site's open document.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,10 +15,6 @@ namespace SOLNONEX.Innovator.Util.Server
     public static partial class ListUtil
     {
         public static List<T> Filter<T>(this IEnumerable list) => list?.OfType<T>().ToList() ?? new List<T>();
-    }
-
-    public partial class ServerUtil
-    {
     }
 }
 
@@ -47,17 +43,6 @@ namespace SOLNONEX.Innovator.Util.Public
     {
         public static void ExceptionOut(string message, Exception exception) => ExceptionOut(message, exception, true);
     }
-
-    public partial class ExtCommand
-    {
-    }
-}
-
-namespace SOLNONEX.Innovator.Util
-{
-    public partial class ModelLogin
-    {
-    }
 }
 
 namespace SOLNONEX.Innovator.Util.ConfigurationFile
@@ -75,21 +60,16 @@ namespace SOLNONEX.Innovator.Util.ConfigurationFile
 
 namespace SOLNONEX.Innovator.Util.Windows
 {
-    /// <summary>The host's busy cursor: busy while any object is registered.</summary>
+    /// <summary>The host's busy cursor (the stand-in shows none).</summary>
     public partial class MouseCursor
     {
-        private static readonly HashSet<object> Busy = new HashSet<object>();
-
-        public static bool IsBusy => Busy.Count > 0;
-
         public static object RegisterUntimedBusyObject(object owner)
         {
             var cookie = new object();
-            Busy.Add(cookie);
             return cookie;
         }
 
-        public static void UnregisterUntimedBusyObject(object cookie) => Busy.Remove(cookie);
+        public static void UnregisterUntimedBusyObject(object cookie) { }
     }
 }
 
