@@ -297,11 +297,6 @@ namespace SOLNONEX.Innovator.API.icw2elem
         public List<ARG_TranslationElement> SeqElem { get; set; } = new List<ARG_TranslationElement>();
     }
 
-    public partial class ARG_Translations
-    {
-        public List<ARG_TranslationElement> SeqElem { get; set; } = new List<ARG_TranslationElement>();
-    }
-
     public partial class ARG_UpdateTranslationProperty
     {
         public bool IsOutdated { get; set; }
