@@ -87,10 +87,11 @@ namespace SOLNONEX.Innovator.API.icw2meta
                 var language = new ARG_TranslationLanguage { StrLocale = translation.Locale.ToString() };
                 foreach (var text in translation.GetView(K_VW2.K_VW2_TEXT).Where(t => elements.Contains(t.Owner as ELUUIDAble)))
                 {
+                    var attribute = (text as ELNamedElement)?.Name;
                     language.SeqTrans.Add(new ARG_TranslationProperty
                     {
-                        ValProp = new ARG_PropVal { ValElem = new ARG_ElemVal { OhElem = text.Owner }, StrName = (text as ELNamedElement)?.Name,
-                            KVAttr = Enum.TryParse((text as ELNamedElement)?.Name, out K_VATTR vattr) ? vattr : K_VATTR.UNDEF },
+                        ValProp = new ARG_PropVal { ValElem = new ARG_ElemVal { OhElem = text.Owner }, StrName = attribute,
+                            KVAttr = Enum.TryParse(attribute, out K_VATTR vattr) ? vattr : K_VATTR.UNDEF },
                         StrTranslation = text.GetValue<string>(K_CW2.PLAIN_TEXT)
                     });
                 }
