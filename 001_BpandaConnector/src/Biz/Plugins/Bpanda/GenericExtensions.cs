@@ -179,7 +179,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Configuration
                     {
                         var innerValue = concatenate.GetProperty(element, factory, localeName);
                         if (Trim)
-                            innerValue = innerValue.Trim();
+                            innerValue = innerValue?.Trim();
                         actValue = actValue + innerValue;
                     }
 
@@ -258,12 +258,12 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Configuration
         public LocalizedString GetLocalizedString(ELElement element, IFactory factory)
         {
             string defaultValue = GetProperty(element, factory, null);
-            LocalizedString r = new LocalizedString() { Value = Trim ? defaultValue.Trim() : defaultValue };
+            LocalizedString r = new LocalizedString() { Value = Trim ? defaultValue?.Trim() : defaultValue };
             foreach (MM2Locale loc in factory.GetLocales())
             {
                 string lang = loc.Name.Substring(0, 2);
                 string value = GetProperty(element, factory, lang);
-                r.ListTranslation.Add(new StringTranslation() { Language = lang, Value = Trim ? value.Trim() : value });
+                r.ListTranslation.Add(new StringTranslation() { Language = lang, Value = Trim ? value?.Trim() : value });
             }
 
             return r;
@@ -283,7 +283,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Configuration
                         r.DefaultLanguage = lang;
                 }
 
-                r.ListTranslation.Add(new StringTranslation2 { Language = lang, Value = Trim ? value.Trim() : value ?? string.Empty });
+                r.ListTranslation.Add(new StringTranslation2 { Language = lang, Value = Trim ? value?.Trim() : value ?? string.Empty });
             }
 
             return r;
@@ -325,7 +325,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Configuration
                     }
                 }
 
-                r.Text.ListTranslation.Add(new StringTranslation() { Language = lang, Value = Trim ? value.Trim() : value });
+                r.Text.ListTranslation.Add(new StringTranslation() { Language = lang, Value = Trim ? value?.Trim() : value });
             }
 
             return r;
