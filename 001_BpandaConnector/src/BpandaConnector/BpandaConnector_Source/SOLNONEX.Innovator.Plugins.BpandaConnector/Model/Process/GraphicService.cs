@@ -116,6 +116,11 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model.Process
             catch (IOException ioe)
             {
               Logger.ExceptionOut(ioe);
+              cancelled = true;
+              ModelConfiguration.ModelConfig.SetCurrentDisplayLanguage(null);
+              WindowMessage.SendOptionChangedMessage(OptionType.LanguageField);
+              exportCompletedCallback(cancelled);
+              languageEnumerator.Dispose();
               return;
             }
           }
