@@ -22,7 +22,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Util
                 }
                 catch (Exception)
                 {
-                    result = Encoding.Default;
+                    result = Encoding.GetEncoding("iso-8859-1");
                 }
                 reader.BaseStream.Seek(0, SeekOrigin.Begin);
             }
