@@ -68,6 +68,12 @@ class BpConArchiMateExport : BpConExport
         }
       }
 
+      if (configArchiMate == null)
+      {
+        _showResultCb(new ImportResult(ImportStatus.ERROR, "An error occurred while importing!"));
+        return;
+      }
+
       var fileName = Path.Combine(Utils.CreateDirectory(DIRECTORY), XML_FILE);
 
       if (File.Exists(fileName))
