@@ -243,6 +243,7 @@ internal class BpConProcessExport
 			if (abortDlg.IsAborted)
 			{
 				_showResultCb(new ImportResult(ImportStatus.CANCEL, null, null, null));
+				return;
 			}
 
 			if (RiskExtension.Instance.SetTask.Any() || RiskExtension.Instance.SetProcess.Any())
@@ -286,6 +287,7 @@ internal class BpConProcessExport
 			if (abortDlg.IsAborted)
 			{
 				_showResultCb(new ImportResult(ImportStatus.CANCEL, null, null, null));
+				return;
 			}
 
 			var listPresContext = new List<PRPresContext>();
@@ -343,6 +345,7 @@ internal class BpConProcessExport
 		listFile.Add(svgFile);
 		return true;
 	});
+				e.Result = true;
 				return;
 			}
 
@@ -352,9 +355,19 @@ internal class BpConProcessExport
 				abortDlg = null;
 				ExportFinished(false, listFile);
 			}), null);
+			e.Result = true;
 		};
 		worker.RunWorkerCompleted += (sender, e) =>
 		{
+			if (e.Error != null)
+			{
+				_showResultCb(new ImportResult(ImportStatus.ERROR, e.Error.Message, null, null));
+			}
+			if (e.Error != null || !(e.Result is bool handled && handled))
+			{
+				abortDlg?.Close();
+				abortDlg = null;
+			}
 		};
 		worker.RunWorkerAsync();
 
