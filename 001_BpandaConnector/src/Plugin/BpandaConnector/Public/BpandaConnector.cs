@@ -49,6 +49,10 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Public
             {
                 _js = _toolWindow?.DataContext as JavaScriptCommands;
             }
+            else
+            {
+                _js = null;
+            }
 
             return _js != null;
         }
@@ -90,6 +94,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Public
                 Directory.CreateDirectory(importPath);
             }
             var input = $"{{\"processids\":[{Environment.NewLine}";
+            var separator = string.Empty;
 
             foreach (string uuid in listUuid)
             {
@@ -102,10 +107,11 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Public
 
                 if (info != null && info.Count > 0)
                 {
-                    processName = info[0]?.OhElem?.DisplayName;
+                    processName = (info[0]?.OhElem?.DisplayName ?? string.Empty).Replace("\\", "\\\\").Replace("\"", "\\\"");
                 }
 
-                input = $"{input}{{\"uuid\":\"{uuid}\", \"name\":\"{processName}\"}},{Environment.NewLine}";
+                input = $"{input}{separator}{{\"uuid\":\"{uuid}\", \"name\":\"{processName}\"}}";
+                separator = $",{Environment.NewLine}";
             }
 
             input = $"{input}]}}";
