@@ -64,14 +64,16 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Configuration
                 K_VOCL elementType;
                 if (Enum.TryParse (TypeName, true, out elementType))
                 {
-                    if (M2TypeHelper.GetTypeOf (elementType)
+                    if (!M2TypeHelper.GetTypeOf (elementType)
                                     .IsAssignableFrom (element.GetType ()))
                     {
-                        return false;
+                        return true;
                     }
                 }
-
-                return true;
+                else
+                {
+                    return true;
+                }
             }
 
             if (!string.IsNullOrEmpty (Value))
