@@ -160,6 +160,15 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             var responsible = m.Add<GCConceptConnection>(null, "is responsible", m.Stereotype<GCConceptConnection>("isResponsible"));
             risk.AddView(K_VW2.IncomingConceptRealization, responsible);
             responsible.AddView(K_VW2.RealizingElement, m.Add<BROrgUnit>(null, "Shipping"));
+            // a control measure that meets the risk through a control objective, each connected towards the next
+            var objective = m.Add<GCConcept>(null, "Careful loading", m.Stereotype<GCConcept>("control objective"));
+            var measure = m.Add<GCConcept>(null, "Strap the goods", m.Stereotype<GCConcept>("control measure"));
+            foreach (var (source, target) in new[] { (objective, risk), (measure, objective) })
+            {
+                var connection = m.Add<GCConceptConnection>(null, "");
+                connection.AddView(K_VW2.SourceNode, source);
+                target.AddView(K_VW2.IncomingConnection, connection);
+            }
             var folder = Directory.CreateTempSubdirectory().FullName;
 
             var files = new BpandaConnector.Services.Exchange.Export.RiskExporter(new ElementFactory(m.Model), m.Dep)
@@ -172,6 +181,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Assert.Contains("\"importedBy\":\"modeller\"", json);
             Assert.Contains("\"category\":\"IT\"", json);
             Assert.Contains("Falls off the truck", json);
+            Assert.Contains("Strap the goods", json);
         }
 
         [Fact]

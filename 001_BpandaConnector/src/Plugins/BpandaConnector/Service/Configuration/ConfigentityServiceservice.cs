@@ -467,7 +467,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Services.Configuration
                     ListRelationship = new List<ConfigRelationship>()
                     {
                         new ConfigRelationship() { View = "OutgoingConnection", Next = new ConfigRelationship() { View = "TargetNode", FilterType = new ConfigType() { StereotypeName = "control objective" }, Next = new ConfigRelationship() { View = "IncomingConnection", Next = new ConfigRelationship() { View = "SourceNode", FilterType = new ConfigType() { StereotypeName = "control measure" } } } } },
-                        new ConfigRelationship() { View = "IncomingConnection", Next = new ConfigRelationship() { View = "TargetNode", FilterType = new ConfigType() { StereotypeName = "control objective" }, Next = new ConfigRelationship() { View = "IncomingConnection", Next = new ConfigRelationship() { View = "SourceNode", FilterType = new ConfigType() { StereotypeName = "control measure" } } } } }
+                        new ConfigRelationship() { View = "IncomingConnection", Next = new ConfigRelationship() { View = "SourceNode", FilterType = new ConfigType() { StereotypeName = "control objective" }, Next = new ConfigRelationship() { View = "IncomingConnection", Next = new ConfigRelationship() { View = "SourceNode", FilterType = new ConfigType() { StereotypeName = "control measure" } } } } }
                     }
                 },
                 EventDescription = new ConfigProperty() { Text = "Description" },
