@@ -48,7 +48,7 @@ internal class InnovatorCache
     var result = new List<string>();
     foreach (var obj in GetObject(listElement, cw2))
     {
-      result.Add(obj.ToString());
+      result.Add(obj?.ToString());
     }
 
     return result;
@@ -269,6 +269,8 @@ internal class InnovatorCache
             result.Add(bulkResultMap.ValResult.SeqBoolean.FirstOrDefault());
           else if (bulkResultMap.ValResult.SeqPoint.Any())
             result.Add(bulkResultMap.ValResult.SeqPoint.FirstOrDefault());
+          else
+            result.Add(null);
         }
       }
     }
