@@ -374,7 +374,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model
                 return value?.ToString();
             }
             object resultValue = null;
-            if (_dictRefProperty.ContainsKey(elElement) && _dictRefProperty[elElement].ContainsKey(ohRef) && _dictRefProperty[elElement][ohRef].ContainsKey(cw2))
+            if (ohRef != null && _dictRefProperty.ContainsKey(elElement) && _dictRefProperty[elElement].ContainsKey(ohRef) && _dictRefProperty[elElement][ohRef].ContainsKey(cw2))
             {
                 resultValue = _dictRefProperty[elElement][ohRef][cw2];
             }
