@@ -6,7 +6,7 @@ using System.Text.Json.Serialization;
 
 namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model
 {
-    [System.Text.Json.Serialization.JsonConverter(typeof(System.Text.Json.Serialization.JsonStringEnumConverter))]
+    [System.Text.Json.Serialization.JsonConverter(typeof(Util.JsonEnumMemberConverter<ValueTypeKind>))]
     public enum ValueTypeKind
     {
         [EnumMember(Value = "INTEGER")]
