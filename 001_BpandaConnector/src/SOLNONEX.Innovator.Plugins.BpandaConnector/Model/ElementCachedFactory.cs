@@ -105,7 +105,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model
             }
 
             if (!hasCached &&
-                (this._dictTranslation.Any() && this._dictRefTranslation.Any()) &&
+                (this._dictTranslation.Any() || this._dictRefTranslation.Any()) &&
                 !this._translationLoaded)
             {
                 try
@@ -394,14 +394,14 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model
                                     .GetPropertyString(elType, K_CW2.K_CW2_NAME, null, localeName);
                                 if (string.Equals(ret, "isFalse"))
                                 {
-                                    ret = Equals(((IFactory)this).GetLocale(), "de")
+                                    ret = string.Equals(((IFactory)this).GetLocaleName(), "de")
                                         ? "nein"
                                         : "no";
                                 }
 
                                 if (string.Equals(ret, "isTrue"))
                                 {
-                                    ret = Equals(((IFactory)this).GetLocale(), "de")
+                                    ret = string.Equals(((IFactory)this).GetLocaleName(), "de")
                                         ? "ja"
                                         : "yes";
                                 }
@@ -420,14 +420,14 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model
                             .GetPropertyString(elType2, K_CW2.K_CW2_NAME, null, localeName);
                         if (string.Equals(ret2, "isFalse"))
                         {
-                            ret2 = Equals(((IFactory)this).GetLocale(), "de")
+                            ret2 = string.Equals(((IFactory)this).GetLocaleName(), "de")
                                 ? "nein"
                                 : "no";
                         }
 
                         if (string.Equals(ret2, "isTrue"))
                         {
-                            ret2 = Equals(((IFactory)this).GetLocale(), "de")
+                            ret2 = string.Equals(((IFactory)this).GetLocaleName(), "de")
                                 ? "ja"
                                 : "yes";
                         }
