@@ -194,7 +194,7 @@ internal class InnovatorService : IInnovatorService
                     List<bool> current_remove = new List<bool>();
                     current_key.Add(item.Key);
                     current_value.Add(item.Value);
-                    current_remove.Add(false);
+                    current_remove.Add(item.Value == null);
                     try
                     {
                         meStereotypeAble.ModifyStereotypePropertyValuesByName(current_key, current_value,
