@@ -282,6 +282,7 @@ internal class BpConProcessExport
                 if (abortDlg.IsAborted)
                 {
                     _showResultCb.Invoke(new ImportResult(ImportStatus.CANCEL, null, null, null));
+                    return;
                 }
 
                 Utils.TracerOut("BpConProcessExport BPMN exported");
@@ -337,6 +338,7 @@ internal class BpConProcessExport
                 if (abortDlg.IsAborted)
                 {
                     _showResultCb.Invoke(new ImportResult(ImportStatus.CANCEL, null, null, null));
+                    return;
                 }
 
                 Utils.TracerOut("BpConProcessExport Risk exported");
