@@ -237,11 +237,15 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             var clerk = m.Create<API.icw2br.BRRole>(null, "Clerk");
             assignment.AddView(K_VW2.Resource, clerk);
             assignment.SetValue(K_CW2.CREATOR, "approver");
+            m.ProcessNode.SetValue(K_CW2.SIZE, new API.util.Point(900.5, 400));
             Fill(Select(m.Dia), "UTF8");
 
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
             var check = Extend(m.Check, "userTask", new InoBpmn());
             var sales = Extend(m.Sales, "lane", new InoBpmn());
             var process = Extend(m.Process, "process", new InoBpmn());
+            System.Globalization.CultureInfo.CurrentCulture = culture;
 
             Assert.Equal("BPMN 2.0", Ino(check, "profilename").GetAttribute("value"));
             Assert.Equal("Check order", Ino(check, "stereotypename").GetAttribute("value"));
@@ -253,7 +257,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Assert.Contains(role.ChildNodes.OfType<XmlElement>(), x => x.LocalName == "property" && x.GetAttribute("value") == "approver");
             var node = Ino(process, "node");
             Assert.Equal(Wrapper(m.ProcessNode).GetId(), node.GetAttribute("bpmnid"));
-            Assert.Equal(new[] { "900", "400", "true" }, new[] { "width", "height", "isMaster" }.Select(node.GetAttribute));
+            Assert.Equal(new[] { "900.5", "400", "true" }, new[] { "width", "height", "isMaster" }.Select(node.GetAttribute));
         }
 
         [Fact]

@@ -146,10 +146,10 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Extensions
                         var size = Cache.Instance.GetPoint(diaNode, SIZE);
                         var diaNodeElement = document.CreateElement(Namespace.INO.Prefix,"node",Namespace.INO.URI);
                         diaNodeElement.SetAttribute("bpmnid",Cache.Instance.GetUniqueId(diaNode));
-                        diaNodeElement.SetAttribute("x",$"{position.X:0.##}");
-                        diaNodeElement.SetAttribute("y",$"{position.Y:0.##}");
-                        diaNodeElement.SetAttribute("width",$"{size.X:0.##}");
-                        diaNodeElement.SetAttribute("height",$"{size.Y:0.##}");
+                        diaNodeElement.SetAttribute("x",FormattableString.Invariant($"{position.X:0.##}"));
+                        diaNodeElement.SetAttribute("y",FormattableString.Invariant($"{position.Y:0.##}"));
+                        diaNodeElement.SetAttribute("width",FormattableString.Invariant($"{size.X:0.##}"));
+                        diaNodeElement.SetAttribute("height",FormattableString.Invariant($"{size.Y:0.##}"));
                         diaNodeElement.SetAttribute("isMaster",diaNode.IsMasterView.ToString().ToLower());
                         
                         var fillColor = Cache.Instance.Get(diaNode, FILLCOLOR);
@@ -211,10 +211,10 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Extensions
                             var size = Cache.Instance.GetPoint(pvn,SIZE);
                             var diaNodeElement = document.CreateElement(Namespace.INO.Prefix,"node",Namespace.INO.URI);
                             diaNodeElement.SetAttribute("bpmnid",Cache.Instance.GetUniqueId(pvn));
-                            diaNodeElement.SetAttribute("x",$"{position.X:0.##}");
-                            diaNodeElement.SetAttribute("y",$"{position.Y:0.##}");
-                            diaNodeElement.SetAttribute("width",$"{size.X:0.##}");
-                            diaNodeElement.SetAttribute("height",$"{size.Y:0.##}");
+                            diaNodeElement.SetAttribute("x",FormattableString.Invariant($"{position.X:0.##}"));
+                            diaNodeElement.SetAttribute("y",FormattableString.Invariant($"{position.Y:0.##}"));
+                            diaNodeElement.SetAttribute("width",FormattableString.Invariant($"{size.X:0.##}"));
+                            diaNodeElement.SetAttribute("height",FormattableString.Invariant($"{size.Y:0.##}"));
                             diaNodeElement.SetAttribute("isMaster",$"{isMasterView.ToString().ToLower()}");
 
                             var fillColor = Cache.Instance.Get(bp, FILLCOLOR);
