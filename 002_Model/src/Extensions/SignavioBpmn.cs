@@ -53,7 +53,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Extensions
                 for (var i = 0; i < mods.SeqValue.Count; i++)
                 {
                     var name = mods.SeqText[i].Name;
-                    if(name.Equals(TEXT)) continue;
+                    if(TEXT.Equals(name)) continue;
                     var value = mods.SeqValue[i];
                     if (mods.SeqDefault[i] || mods.SeqReadOnly[i] || string.IsNullOrEmpty(name)) continue;
                     var xmlResource = document.CreateElement(Namespace.INO.Prefix,"text",Namespace.INO.URI);

@@ -60,7 +60,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Extensions
                     if (!argModifyFlowDocumentsReq.SeqReadOnly[i])
                     {
                         var key = Cache.Instance.Get(argModifyFlowDocumentsReq.SeqText[i], K_CW2.Name);
-                        if (!key.ToUpper().Equals(TEXT) && !string.IsNullOrEmpty(key) && !dictionaryFlowDocuments.ContainsKey(key))
+                        if (!TEXT.Equals(key?.ToUpper()) && !string.IsNullOrEmpty(key) && !dictionaryFlowDocuments.ContainsKey(key))
                         {
                             var value = argModifyFlowDocumentsReq.SeqValue[i];
                             var valueDefault = argModifyFlowDocumentsReq.SeqDefault[i];
@@ -83,7 +83,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Extensions
                 for (int i = 0; i < argMmTextValueList.SeqValue.Count; i++)
                 {
                     var key = Cache.Instance.Get(argMmTextValueList.SeqText[i], K_CW2.Name);
-                    if (!key.ToUpper().Equals(TEXT) && !string.IsNullOrEmpty(key) && !dictionaryText2.ContainsKey(key))
+                    if (!TEXT.Equals(key?.ToUpper()) && !string.IsNullOrEmpty(key) && !dictionaryText2.ContainsKey(key))
                     {
                         var value = argMmTextValueList.SeqValue[i];
                         var valueDefault = argMmTextValueList.SeqDefault[i];
