@@ -379,7 +379,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Model
                     {
                         XmlNode xmlPlane = nodeRootElementDI.ChildNodes[0];
                         List<XmlNode> listAppend = new List<XmlNode>();
-                        foreach (XmlNode currDiPlaneElement in nodeRootElementDI.ChildNodes) //bpmndi:BPMNPlane
+                        foreach (XmlNode currDiPlaneElement in nodeRootElementDI.ChildNodes.Cast<XmlNode>().ToList()) //bpmndi:BPMNPlane
                         {
                             if (currDiPlaneElement is XmlElement currDiPlaneElementAsUsableElement &&
                                 object.Equals(xmlPlane, currDiPlaneElementAsUsableElement) == false)
@@ -829,7 +829,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Model
             if (m2Locales != null && m2Locales.Any())
             {
                 var firstLocale = m2Locales.FirstOrDefault(x => x.IsModelLocale);
-                root.SetAttribute("lang", Namespace.XML.URI, firstLocale.Code.Substring(0, 2));
+                if (firstLocale != null) root.SetAttribute("lang", Namespace.XML.URI, firstLocale.Code.Substring(0, 2));
             }
 
             // Append the root element to the document.
