@@ -1312,7 +1312,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Utilities
                     }
                 }
 
-                Regex regex = new Regex(@"[_A-Za-z][-._A-Za-z0-9]*");
+                Regex regex = new Regex(@"\A[_A-Za-z][-._A-Za-z0-9]*\z");
 
                 if (!regex.IsMatch(name))
                 {
