@@ -171,6 +171,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Assert.Equal("false", check.GetAttribute("isForCompensation"));
             Assert.Equal("1", check.GetAttribute("startQuantity"));
             Assert.False(check.HasAttribute("completionQuantity"));
+            Assert.False(check.HasAttribute("implementation"));
 
             var sales = Write(m.Sales);
             Assert.Equal("Sales", sales.GetAttribute("name"));

@@ -105,7 +105,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNExport.Model
             }
             else if (_taskType == K_BP_TASKNODE_TYPE.K_BP_TASK_TYPE_USER)
             {
-                if (task.TaskImplementation != K_BP_TASK_IMPLEMENTATION.K_BP_TASK_IMPLEMENTATION_WEBSERVICE)
+                if (task.TaskImplementation == K_BP_TASK_IMPLEMENTATION.K_BP_TASK_IMPLEMENTATION_WEBSERVICE)
                 {
                     elemSelf.SetAttribute("implementation", "##WebService");
                 }
