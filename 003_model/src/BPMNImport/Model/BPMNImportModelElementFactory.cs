@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Documents;
@@ -1110,7 +1111,26 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
         {
             if (!FlowDocUtils.IsFlowDocument(flowDocument))
                 return flowDocument;
-            return new RichTextPropertyGetter((FlowDocument)XamlReader.Parse(FlowDocXML.Repair(flowDocument, true))).GetPlainText();
+            var repaired = FlowDocXML.Repair(flowDocument, true);
+            CheckFlowDocumentTypes(repaired);
+            return new RichTextPropertyGetter((FlowDocument)XamlReader.Parse(repaired)).GetPlainText();
+        }
+
+        private static void CheckFlowDocumentTypes(string xaml)
+        {
+            using (var reader = new System.Xaml.XamlXmlReader(new StringReader(xaml), XamlReader.GetWpfSchemaContext()))
+            {
+                while (reader.Read())
+                {
+                    if (reader.NodeType != System.Xaml.XamlNodeType.StartObject)
+                        continue;
+                    var type = reader.Type?.UnderlyingType;
+                    if (type == null || !(typeof(TextElement).IsAssignableFrom(type) || typeof(FlowDocument).IsAssignableFrom(type) ||
+                        typeof(TableColumn).IsAssignableFrom(type) || typeof(System.Windows.Media.Brush).IsAssignableFrom(type) ||
+                        typeof(System.Windows.TextDecoration).IsAssignableFrom(type) || typeof(System.Windows.TextDecorationCollection).IsAssignableFrom(type)))
+                        throw new XamlParseException("Unsupported element in flow document: " + reader.Type?.Name);
+                }
+            }
         }
 
         internal ARG_TreeArgNameAbleSelectDlgNode GetTargetTree()
