@@ -1049,7 +1049,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                     {
                         var modifyList = new List<ARG_VAttrStringValue>()
                         {
-                            new ARG_VAttrStringValue(vattr, translationPair.Value.FirstOrDefault().Key, false, element as ADClientAble, true, K_LOCKSTATUS.i_LOCKSTATUS_NOCHANGE)
+                            new ARG_VAttrStringValue(vattr, text, false, element as ADClientAble, true, K_LOCKSTATUS.i_LOCKSTATUS_NOCHANGE)
                         };
                         modifyAble.F2ModifyByM2Attr(modifyList);
                     }
@@ -1177,7 +1177,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                                     x => Equals(x.OhElem, seqFlow.ConditionalExpression));
                             if (translation == null)
                             {
-                                return;
+                                continue;
                             }
 
                             elementName = K_VATTR.i_VATTR_NAME.ToString();
@@ -1746,7 +1746,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                     result += "/></Run.TextDecorations>";
                 }
 
-                result += part.Item1.Replace("<", "&lt;").Replace(">", "&gt;");
+                result += part.Item1.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;");
 
                 if (part.Item2 || part.Item3 || part.Item4 || part.Item5)
                 {
