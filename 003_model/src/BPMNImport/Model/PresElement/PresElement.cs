@@ -276,6 +276,13 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model.PresElement
 			}
 			catch (SrvErrorException)
 			{
+				if (Owner == null)
+				{
+					Dia.Factory.LogWarning(child, string.Format(
+						NlsBPMNImport.DiaNoCoord,
+						OhLogic.MetaName, OhLogic.DisplayName));
+					return;
+				}
 				double parentA = Owner.GetAbsPosition().X;
 				double parentB = Owner.GetAbsPosition().Y;
 				double xA = GetAbsPosition().X;
