@@ -39,6 +39,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                     catch (SrvErrorException err)
                     {
                         bpmeFactory.LogError(ohFlowProcess, string.Format(NlsBPMNImport.BPMNCreateChildFailed, err.Message));
+                        return null;
                     }
                     if (OhDataObject.DataObjectType != K_BP_DATA_OBJECT_TYPE.DATA_INPUT)
                     {
@@ -60,6 +61,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                     catch (SrvErrorException err)
                     {
                         bpmeFactory.LogError(ohFlowProcess, string.Format(NlsBPMNImport.BPMNCreateChildFailed, err.Message));
+                        return null;
                     }
                     if (OhDataObject.DataObjectType != K_BP_DATA_OBJECT_TYPE.DATA_OUTPUT)
                     {
@@ -115,6 +117,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                         catch (SrvErrorException err)
                         {
                             bpmeFactory.LogError(ohSubProcess, string.Format(NlsBPMNImport.BPMNCreateChildFailed, err.Message));
+                            return null;
                         }
                         if (OhDataObject.DataObjectType != K_BP_DATA_OBJECT_TYPE.DATA_INPUT)
                         {
@@ -136,6 +139,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                         catch (SrvErrorException err)
                         {
                             bpmeFactory.LogError(ohSubProcess, string.Format(NlsBPMNImport.BPMNCreateChildFailed, err.Message));
+                            return null;
                         }
                         if (OhDataObject.DataObjectType != K_BP_DATA_OBJECT_TYPE.DATA_OUTPUT)
                         {
