@@ -21,7 +21,10 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
         {
             MMCreateTemplate ohTemplate = bpmeFactory.GetTemplate(typeof(BPDataObject), (int)K_BP_DATA_OBJECT_TYPE.DATA_OBJECT, Profilename, Stereotypename);
             OhDataObject = BPDataObjectHelper.Create(ohContainer.Context, ohTemplate, ohContainer);
-            OhDataObject.IsStateReused = false;
+            if (OhDataObject != null)
+            {
+                OhDataObject.IsStateReused = false;
+            }
             return OhDataObject;
         }
 
