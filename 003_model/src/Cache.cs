@@ -631,7 +631,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Utilities
       }
 
       // Regex Validation
-      var validCh = new Regex("[_A-Za-z][-._A-Za-z0-9]*");
+      var validCh = new Regex("^[_A-Za-z][-._A-Za-z0-9]*$");
       if (!validCh.IsMatch(cad))
         cad = string.Empty;
       if (_dictIdElem.ContainsKey(cad) && !_dictIdElem[cad].Equals(elElement))
