@@ -162,7 +162,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model.PresElement
                             
                             foreach (var temp in logicCollaboration.GetParticipant())
                             {
-                                if (temp.Process.Equals(oh))
+                                if (oh.Equals(temp.Process))
                                 {
                                     temp.Delete();
                                     continue;
@@ -553,7 +553,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model.PresElement
                                 }
                             }
                             
-                            foreach (var keyValuePair in from child in bpmnDia.Parent.GetChildrenTransitive().OfType<DIBPMNShape>() let taskLogic = child.GetBPMNLogic(Factory) as BPMELane where taskLogic != null select new KeyValuePair<DIBPMNShape, BPDiaLaneNode>(child, dictLane[taskLogic.OhLane]))
+                            foreach (var keyValuePair in from child in bpmnDia.Parent.GetChildrenTransitive().OfType<DIBPMNShape>() let taskLogic = child.GetBPMNLogic(Factory) as BPMELane where taskLogic != null && dictLane.ContainsKey(taskLogic.OhLane) select new KeyValuePair<DIBPMNShape, BPDiaLaneNode>(child, dictLane[taskLogic.OhLane]))
                             {
                                 dict[keyValuePair.Key] = keyValuePair.Value;
                             }
