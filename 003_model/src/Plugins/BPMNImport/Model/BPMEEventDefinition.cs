@@ -146,7 +146,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
 
                 SetName(_ohEventDefinition, noName ? null : bpmeFactory);
 
-                if (Parent is BPMEEvent && eventNode != null)
+                if (Parent is BPMEEvent && eventNode != null && _ohEventDefinition != null)
                 {
                     if (bpmeFactory.Model.RenameEventDefinition)
                     {
