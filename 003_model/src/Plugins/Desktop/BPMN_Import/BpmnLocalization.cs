@@ -45,7 +45,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
             {
                 List<XmlProperty> props = new List<XmlProperty>() { new XmlProperty("value", Namespace.BPANDA.URI, Namespace.BPANDA.Prefix, Text) };
                 BPMNModelElement translatedElement = parentElement;
-                if (string.IsNullOrEmpty(Target) || Target.Contains("@"))
+                if (string.IsNullOrEmpty(Target) || Target.Contains("@") || parentElement.LChildren.Any())
                 {
                     string targetProperty = string.IsNullOrEmpty(Target) ? "@name" : Target;
                     int num = targetProperty.IndexOf("@");
