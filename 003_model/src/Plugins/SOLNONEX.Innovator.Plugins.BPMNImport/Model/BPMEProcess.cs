@@ -164,7 +164,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
 				}
 			}
 
-			var dictProperties = enumerable.ToDictionary(property => property.Name, property => property.Value);
+			var dictProperties = enumerable.GroupBy(property => property.Name).ToDictionary(group => group.Key, group => group.First().Value);
 
 			if (!DictNode.ContainsKey(id))
 				DictNode.Add(id, dictProperties);
