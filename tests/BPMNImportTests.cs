@@ -224,6 +224,9 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             Assert.True(read.SubProcessAsTask);
             Assert.Equal(model.Package, read.Container);
             Assert.Equal("uuid-1", read.GetConfigurationTemplate(typeof(BPTaskNode), 0).UuidCreateTemplate);
+            // a stored configuration without the scaling factor keeps the default
+            read.Server.ConfigValue = "{\"SubProcessAsTask\":true}";
+            Assert.Equal(100, factory.GetConfiguration("Signavio").ScalingFactor);
         }
     }
 }

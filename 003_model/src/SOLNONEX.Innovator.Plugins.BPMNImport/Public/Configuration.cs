@@ -119,6 +119,8 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Public
         public void PostDeserialize(SrvContext context)
         {
             ListTemplate ??= new List<ConfigurationTemplate>();
+            if (ScalingFactor == 0)
+                ScalingFactor = 100;
             Container = Find(context, _container) as MEHierarchyAble;
             ContainerOwner = Find(context, _containerOwner) as MEHierarchyAble;
             ContainerTemplate = Find(context, _containerTemplate) as MMCreateTemplate;
