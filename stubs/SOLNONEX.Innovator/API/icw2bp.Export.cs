@@ -251,7 +251,7 @@ namespace SOLNONEX.Innovator.API.icw2bp
     {
         ELElement Source => this.GetView(K_VW2.BPSequenceFlow_Source).FirstOrDefault();
         ELElement Target => this.GetView(K_VW2.BPSequenceFlow_Target).FirstOrDefault();
-        K_BP_ASSOCIATION_DIRECTION AssociationDirection => (K_BP_ASSOCIATION_DIRECTION)this.GetValue<int>(K_CW2.aBPAssociationAssociationDirection);
+        K_BP_ASSOCIATION_DIRECTION AssociationDirection { get => (K_BP_ASSOCIATION_DIRECTION)this.GetValue<int>(K_CW2.aBPAssociationAssociationDirection); set => this.SetValue(K_CW2.aBPAssociationAssociationDirection, (int)value); }
     }
 
     public partial interface BPSupportsRel : ELObject

@@ -17,6 +17,8 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
 
         private ELElement _ohTarget;
 
+        private ELElement _ohArtifact;
+
 
         private K_BP_ASSOCIATION_DIRECTION _direction = K_BP_ASSOCIATION_DIRECTION.KE_NONE;
 
@@ -169,7 +171,9 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                 var ataTemp = bpmeFactory.GetTemplate(typeof(BPAssociationArtifact), 0, Profilename, Stereotypename);
                 try
                 {
-                    ohFlow = BPAssociationArtifactHelper.Create(_ohSrc.Context, ataTemp, _ohSrc, _ohTarget);
+                    var ata = BPAssociationArtifactHelper.Create(_ohSrc.Context, ataTemp, _ohSrc, _ohTarget);
+                    ata.AssociationDirection = _direction;
+                    ohFlow = _ohArtifact = ata;
                 }
                 catch (Exception)
                 {
@@ -182,7 +186,9 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                 var ataTemp = bpmeFactory.GetTemplate(typeof(BPAssociationArtifact), 0, Profilename, Stereotypename);
                 try
                 {
-                    ohFlow = BPAssociationArtifactHelper.Create(eventNode.Context, ataTemp, eventNode, _ohTarget);
+                    var ata = BPAssociationArtifactHelper.Create(eventNode.Context, ataTemp, eventNode, _ohTarget);
+                    ata.AssociationDirection = _direction;
+                    ohFlow = _ohArtifact = ata;
                 }
                 catch (Exception)
                 {
@@ -206,11 +212,12 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
             if (_ohSrc == null || _ohTarget == null) return;
             if (_ohSrc is MEComment || _ohTarget is MEComment) return;
 
-            if (_ohSrc is BPProcess || _ohSrc is BPCollaboration || _ohSrc is BPSubProcess)
+            if (_ohArtifact == null && (_ohSrc is BPProcess || _ohSrc is BPCollaboration || _ohSrc is BPSubProcess))
             {
                 var artifactTemp = bpmeFactory.GetTemplate(typeof(BPAssociationArtifact), 0, Profilename, Stereotypename);
                 var ataArtifact = BPAssociationArtifactHelper.Create(_ohSrc.Context, artifactTemp, _ohSrc, _ohTarget);
                 var direction = ataArtifact.AssociationDirection;
+                ataArtifact.AssociationDirection = _direction;
             }
         }
     }
