@@ -342,7 +342,16 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                                 parent = (parent as BPMEParticipant).GetReference(bpmeFactory);
                             }
 
-                            child.Parent.Parent.Equals(parent);
+                            if (!child.Parent.Parent.Equals(parent))
+                            {
+                                var laneSet = parent.LChildren.OfType<BPMELaneSet>().FirstOrDefault();
+                                if (laneSet != null)
+                                {
+                                    laneSet.LChildren.Add(child);
+                                    child.Parent.LChildren.Remove(child);
+                                    child.Parent = laneSet;
+                                }
+                            }
                         }
                     }
                 }
