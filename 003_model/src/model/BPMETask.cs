@@ -197,6 +197,8 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                                     input.BusinessIdentifier = input.UUID + "|" + tuple.Item2;
                                     input.Name = inputOld.Name;
                                     bpmeFactory.Delete(inputOld);
+                                    listInputOld.Remove(inputOld);
+                                    break;
                                 }
                             }
                         }
@@ -209,12 +211,14 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                         {
                             if (!outputOld.GetDataIOAssocAtSrc().Any())
                             {
-                                var tuple = ListInput.FirstOrDefault(x => string.Equals(x.Item1, outputOld.Name));
+                                var tuple = ListOutput.FirstOrDefault(x => string.Equals(x.Item1, outputOld.Name));
                                 if (tuple != null)
                                 {
                                     output.BusinessIdentifier = output.UUID + "|" + tuple.Item2;
                                     output.Name = outputOld.Name;
                                     bpmeFactory.Delete(outputOld);
+                                    listOutputOld.Remove(outputOld);
+                                    break;
                                 }
                             }
                         }
