@@ -73,22 +73,24 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                             }
                         }
 
-                        DIBPMNShape mine = dict[this];
-                        Rect r1 = new Rect(mine.Position, mine.Size);
-                        List<KeyValuePair<DIBPMNShape, BPDiaLaneNode>> oh = new List<KeyValuePair<DIBPMNShape, BPDiaLaneNode>>();
-                        foreach (var laneNode in dnLaneNodes)
+                        if (dict.TryGetValue(this, out DIBPMNShape mine))
                         {
-                            var lane = dictDnLanes[laneNode];
-                            var laneme = dictLanes[lane];
-                            var laneShape = dict[laneme];
-                            var r2 = new Rect(laneShape.Position, laneShape.Size);
-                            if (r1.IsMostlyWithin(r2))
+                            Rect r1 = new Rect(mine.Position, mine.Size);
+                            List<KeyValuePair<DIBPMNShape, BPDiaLaneNode>> oh = new List<KeyValuePair<DIBPMNShape, BPDiaLaneNode>>();
+                            foreach (var laneNode in dnLaneNodes)
                             {
-                                oh.Add(new KeyValuePair<DIBPMNShape, BPDiaLaneNode>(laneShape, laneNode));
+                                var lane = dictDnLanes[laneNode];
+                                var laneme = dictLanes[lane];
+                                var laneShape = dict[laneme];
+                                var r2 = new Rect(laneShape.Position, laneShape.Size);
+                                if (r1.IsMostlyWithin(r2))
+                                {
+                                    oh.Add(new KeyValuePair<DIBPMNShape, BPDiaLaneNode>(laneShape, laneNode));
+                                }
                             }
+                            var cand = oh.OrderBy(x => x.Key.Size.Area).FirstOrDefault().Value;
+                            newOwner = cand;
                         }
-                        var cand = oh.OrderBy(x => x.Key.Size.Area).FirstOrDefault().Value;
-                        newOwner = cand;
                     }
                 }
 
