@@ -77,7 +77,7 @@ namespace SOLNONEX.Innovator.Plugins.ProcessMapExport.Extensions
             }
 
             // if child has no element (just text), innerText is set to innermost element
-            if (element.InnerText.Equals(element.InnerXml) && !string.IsNullOrEmpty(element.InnerText))
+            if (element.SelectSingleNode("*") == null && !string.IsNullOrEmpty(element.InnerText))
                 child.InnerText = element.InnerText;
             
             return child;
