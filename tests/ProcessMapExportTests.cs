@@ -110,6 +110,8 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             var model = new ProcessMapExportModel();
             model.AddConfiguration(Config);
             var map = model.AddMap("Order to cash", "PM-A");
+            // a model without translations: the description in the model's language
+            model.AddFlowText(map, "Description", "<FlowDocument><Paragraph><Run>Cash in</Run></Paragraph></FlowDocument>");
 
             string zipPath = null;
             ProcessMapExportService.ExportToBPanda(true, new ElementSet { map }, (c, z) => zipPath = z);
@@ -117,6 +119,7 @@ namespace SOLNONEX.Innovator.Plugins.Tests
             using var zip = ZipFile.OpenRead(zipPath);
             var xml = XDocument.Load(zip.GetEntry("processMaps.xml").Open());
             Assert.Equal("_" + map.UUID, (string)xml.Root.Element("processMap").Attribute("uuid"));
+            Assert.Equal("Cash in", (string)xml.Root.Element("processMap").Element("description"));
             Assert.NotNull(zip.GetEntry("_" + map.UUID + ".svg"));
         }
 

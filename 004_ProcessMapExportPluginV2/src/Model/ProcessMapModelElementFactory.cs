@@ -205,6 +205,7 @@ internal static class ProcessMapModelElementFactory
                         value.Names.Add(langCode, prop.StrTranslation);
                     }
                 }
+            }
 
 
                 if (value.MOh is MMTextAble textAble && value.MOh is GCDia)
@@ -287,13 +288,12 @@ internal static class ProcessMapModelElementFactory
                                     {
                                     }
                                 }
-                                if(!string.IsNullOrEmpty(translatedDescription))
+                                if(!string.IsNullOrEmpty(translatedDescription) && !value.Descriptions.ContainsKey(langCode))
                                     value.Descriptions.Add(langCode, translatedDescription);
                             }
                         }
                     }
                 }
-            }
         }
     }
 
