@@ -175,7 +175,7 @@ abstract class ProcessMapModelElement : IComparable
         var sortOrder = GetInoSortOrder();
         var otherSortOrder = other.GetInoSortOrder();
 
-        return sortOrder != 0 ? sortOrder.CompareTo(otherSortOrder) : 0;
+        return sortOrder.CompareTo(otherSortOrder);
     }
 
     internal int GetInoSortOrder()
