@@ -103,7 +103,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Public
                     (SOLNONEX.Innovator.API.srv.SrvContext)Ino.Model, new List<string>
                     {
                         uuid.Substring(1),
-                    }); //BZ #31878
+                    });
 
                 if (info != null && info.Count > 0)
                 {
