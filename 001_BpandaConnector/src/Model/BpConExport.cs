@@ -73,7 +73,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model
             {
                 foreach (var elem in listSource)
                 {
-                    result.AddRange(((IFactory) _factory).GetView(elem, vw2));
+                    result.AddRange(_factory.GetView(elem, vw2));
                 }
                 result = result.Distinct().ToList();
             }
@@ -98,7 +98,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model
             }
             else
             {
-                result.AddRange(((IFactory) _factory).GetView(source, vw2));
+                result.AddRange(_factory.GetView(source, vw2));
                 result = result.Distinct().ToList();
             }
 
@@ -168,13 +168,13 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model
                 return id;
             }
 
-            var uuid  = ((IFactory) _factory).GetPropertyString(elUuidAble, K_CW2.common_uuid);
+            var uuid  = _factory.GetPropertyString(elUuidAble, K_CW2.common_uuid);
             id = "_" + uuid;
 
             var useUuid = Dep.GetDependency<IConfigService>()?.UseUuid ?? false;
             if (elElement is SOLNONEX.Innovator.API.icw2bc.BCBaseElement && !useUuid)
             {
-                var idOfBPanda = ((IFactory) _factory).GetPropertyString(elUuidAble, K_CW2.BprocessExportUuids);
+                var idOfBPanda = _factory.GetPropertyString(elUuidAble, K_CW2.BprocessExportUuids);
 
                 if (!string.IsNullOrEmpty(idOfBPanda))
                 {

@@ -39,7 +39,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
             var template = bpmeFactory.GetTemplate(typeof(BPTaskNode), 0, this.Profilename, this.Stereotypename);
             if(ohContainer is BPCollaboration bpmnInvalidTaskOwner)
             {
-                bpmeFactory.LogError(null, string.Format(NlsBPMNImport.BPMNInvalidTaskOwner, (object) this.Name, (object) bpmnInvalidTaskOwner.MetaName, (object) bpmnInvalidTaskOwner.DisplayName));
+                bpmeFactory.LogError(null, string.Format(NlsBPMNImport.BPMNInvalidTaskOwner, this.Name, bpmnInvalidTaskOwner.MetaName, bpmnInvalidTaskOwner.DisplayName));
                 return null;
             }
             this.OhTask = BPTaskNodeHelper.Create(ohContainer.Context, template, ohContainer);
@@ -90,7 +90,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                 {
                     this.OhTask.IsInstantiateReceiveTask = instantiate;
                 }
-                this.SetBpActivityProperties((BPActivity) this.OhTask, (BPMNImportModelElementFactory) bpmeFactory);
+                this.SetBpActivityProperties((BPActivity) this.OhTask, bpmeFactory);
             }
             if(this.OhTask != null)
             {
@@ -120,7 +120,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                 }
                 else
                 {
-                    bpmeFactory.LogWarning(this.OhTask, string.Format(NlsBPMNImport.BPMNReferenceNotFound, (object) attribute1));
+                    bpmeFactory.LogWarning(this.OhTask, string.Format(NlsBPMNImport.BPMNReferenceNotFound, attribute1));
                 }
             }
             string attribute2 = this.LookupAttribute("calledElement");
@@ -137,9 +137,9 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                     if(meModel != null)
                     {
                         List<BPProcess> lOhProcess = meModel.GetOwnedElementTransitiveDown<BPProcess>();
-                        lOhProcess.ForEach((System.Action<BPProcess>) (process => Cache.Instance.Add(process, K_CW2.IcwProcessInternalUUID)));
-                        lOhProcess.ForEach((System.Action<BPProcess>) (process => Cache.Instance.Add(process, K_CW2.IcwProcessQualifiedName)));
-                        lOhProcess.ForEach((System.Action<BPProcess>) (process => Cache.Instance.Add(process, K_CW2.IcwProcessId)));
+                        lOhProcess.ForEach(process => Cache.Instance.Add(process, K_CW2.IcwProcessInternalUUID));
+                        lOhProcess.ForEach(process => Cache.Instance.Add(process, K_CW2.IcwProcessQualifiedName));
+                        lOhProcess.ForEach(process => Cache.Instance.Add(process, K_CW2.IcwProcessId));
                         Cache.Instance.Add(OhTask, K_CW2.IcwProcessId);
                         Cache.Instance.Fill();
                         List<BPProcess> source = new List<BPProcess>();
@@ -175,7 +175,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                 }
                 if(callAbleProcessElement == null)
                 {
-                    bpmeFactory.LogWarning(this.OhTask, string.Format(NlsBPMNImport.BPMNReferenceNotFound, (object) attribute2));
+                    bpmeFactory.LogWarning(this.OhTask, string.Format(NlsBPMNImport.BPMNReferenceNotFound, attribute2));
                 }
                 else
                 {

@@ -74,11 +74,11 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
             {
                 if (prop.Name.Equals("x"))
                 {
-                    xString = ((XmlProperty)prop).Value;
+                    xString = prop.Value;
                 }
                 if (prop.Name.Equals("y"))
                 {
-                    yString = ((XmlProperty)prop).Value;
+                    yString = prop.Value;
                 }
             }
             double x;

@@ -143,7 +143,7 @@ namespace SOLNONEX.Innovator.API.icw2meta
 
         private MMTextValue Translated(ELElement element, string attribute)
         {
-            var translated = this.GetView(K_VW2.K_VW2_TEXT).OfType<MMTextValue>().FirstOrDefault(x => Equals(((ELElement)x).Owner, element) && x.Name == attribute);
+            var translated = this.GetView(K_VW2.K_VW2_TEXT).OfType<MMTextValue>().FirstOrDefault(x => Equals(x.Owner, element) && x.Name == attribute);
             if (translated == null)
             {
                 translated = Context.CreateElement<MMTextValue>(element);

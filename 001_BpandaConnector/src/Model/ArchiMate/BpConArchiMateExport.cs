@@ -130,7 +130,7 @@ class BpConArchiMateExport : BpConExport
         {
           foreach (var item in listElement)
           {
-            listView.AddRange(((IFactory)_factory).GetView(item, K_VW2.MM_StereoTypeSecondGen));
+            listView.AddRange(_factory.GetView(item, K_VW2.MM_StereoTypeSecondGen));
           }
         } while (_factory.HasCached());
 

@@ -629,7 +629,7 @@ internal class BpConProcessExport
             _originalFactory.LoadView(listElUuidAble.OfType<ELElement>().ToList(), [new(K_VW2.IDX_SUBPROCESS, 0)]);
             foreach (var p in listElUuidAble)
             {
-                listBpProcess.AddRange(((IFactory)_originalFactory).GetView(p, K_VW2.IDX_SUBPROCESS).OfType<ELUUIDAble>());
+                listBpProcess.AddRange(_originalFactory.GetView(p, K_VW2.IDX_SUBPROCESS).OfType<ELUUIDAble>());
             }
             listBpProcess.RemoveAll(x => listUuidAble.Exists(y => Equals(y, x)));
         }
@@ -993,7 +993,7 @@ internal class BpConProcessExport
                         foreach (var concept in dicLaneToListConcept[kvp2])
                         {
                             var conceptName = "_" + _originalFactory.GetPropertyString(concept, K_CW2.CWF_ITEMSTYLE);
-                            ((IFactory)_factory).GetElement<MMStereotype>(concept, K_VW2.IDX_STEREOTYPE);
+                            _factory.GetElement<MMStereotype>(concept, K_VW2.IDX_STEREOTYPE);
 
                             var c = new List<ELElement>() { concept };
                             if (configService.Org.OrgUnit == null)

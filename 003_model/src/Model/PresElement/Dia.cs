@@ -784,7 +784,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model.PresElement
             PresElement temp = null;
             foreach (var item in _dictElement)
             {
-                if (item.Key is BPProcess process && ((BPProcess) process).Collaboration == null)
+                if (item.Key is BPProcess process && process.Collaboration == null)
                 {
                     if (temp != null)
                     {
