@@ -118,8 +118,8 @@ public class BpandaConnectorComponent : IApplicationComponent, ICommandDispatcha
                 _bpandaConnectorViewModel = new BpandaConnectorViewModel(DependencyService);
                 var bpandaToolWorkArea =
                     new View.BpandaConnectorToolWindow(bpandaTabGroup, bpandaTabGroup.BpandaConnectorRibbonTab, _bpandaConnectorViewModel);
-                var rem1 = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("pack://application:,,,/SOLNONEX.Innovator.Plugins.BpandaConnector;component/images/bpanda_16.png"));
-                _bpandaToolWindow = (ActiproSoftware.Windows.Controls.Docking.ToolWindow) site.CreateToolWindow(NlsBpandaConnector.BpandaToolWinHeader, rem1, NlsBpandaConnector.BtnBpandaTT3, bpandaToolWorkArea);
+                var icon = new System.Windows.Media.Imaging.BitmapImage(new System.Uri("pack://application:,,,/SOLNONEX.Innovator.Plugins.BpandaConnector;component/images/bpanda_16.png"));
+                _bpandaToolWindow = (ActiproSoftware.Windows.Controls.Docking.ToolWindow) site.CreateToolWindow(NlsBpandaConnector.BpandaToolWinHeader, icon, NlsBpandaConnector.BtnBpandaTT3, bpandaToolWorkArea);
                 site.Dock(_bpandaToolWindow, WindowPosition.Bottom, true);
 
                 var importent = RibbonManager.GetRibbonGroup("ImportExportImportRibbonGroup");

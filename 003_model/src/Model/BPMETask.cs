@@ -110,26 +110,26 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
             {
                 return;
             }
-            string attribute1 = this.LookupAttribute("messageRef");
-            if(!string.IsNullOrEmpty(attribute1))
+            string messageRef = this.LookupAttribute("messageRef");
+            if(!string.IsNullOrEmpty(messageRef))
             {
-                BPMessage ohRef = bpmeFactory.LookupRef(attribute1) as BPMessage;
+                BPMessage ohRef = bpmeFactory.LookupRef(messageRef) as BPMessage;
                 if(ohRef != null)
                 {
                     this.OhTask.Message = ohRef;
                 }
                 else
                 {
-                    bpmeFactory.LogWarning(this.OhTask, string.Format(NlsBPMNImport.BPMNReferenceNotFound, attribute1));
+                    bpmeFactory.LogWarning(this.OhTask, string.Format(NlsBPMNImport.BPMNReferenceNotFound, messageRef));
                 }
             }
-            string attribute2 = this.LookupAttribute("calledElement");
-            if(!string.IsNullOrEmpty(attribute2))
+            string calledElement = this.LookupAttribute("calledElement");
+            if(!string.IsNullOrEmpty(calledElement))
             {
-                BPCallAbleProcessElement callAbleProcessElement = bpmeFactory.LookupRef(attribute2) as BPCallAbleProcessElement;
-                if(callAbleProcessElement == null && attribute2.StartsWith("_"))
+                BPCallAbleProcessElement callAbleProcessElement = bpmeFactory.LookupRef(calledElement) as BPCallAbleProcessElement;
+                if(callAbleProcessElement == null && calledElement.StartsWith("_"))
                 {
-                    callAbleProcessElement = bpmeFactory.GetProcess(attribute2);
+                    callAbleProcessElement = bpmeFactory.GetProcess(calledElement);
                 }
                 if(callAbleProcessElement == null)
                 {
@@ -145,13 +145,13 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                         List<BPProcess> source = new List<BPProcess>();
                         foreach(BPProcess item in lOhProcess)
                         {
-                            string str = Cache.Instance.Get(item, K_CW2.IcwProcessQualifiedName);
-                            if(attribute2.EndsWith(str))
+                            string qualifiedName = Cache.Instance.Get(item, K_CW2.IcwProcessQualifiedName);
+                            if(calledElement.EndsWith(qualifiedName))
                             {
                                 source.Add(item);
                             }
-                            string s = Cache.Instance.Get(item, K_CW2.IcwProcessInternalUUID);
-                            if(!string.IsNullOrEmpty(s) && s.EndsWith(attribute2))
+                            string internalUuid = Cache.Instance.Get(item, K_CW2.IcwProcessInternalUUID);
+                            if(!string.IsNullOrEmpty(internalUuid) && internalUuid.EndsWith(calledElement))
                             {
                                 source.Add(item);
                             }
@@ -159,11 +159,11 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                         if(source.Any())
                         {
                             callAbleProcessElement = source.FirstOrDefault();
-                            string s1 = Cache.Instance.Get(OhTask, K_CW2.IcwProcessId);
-                            int equal = NumberOfEqualChars(s1, Cache.Instance.Get(callAbleProcessElement, K_CW2.IcwProcessId));
+                            string taskProcessId = Cache.Instance.Get(OhTask, K_CW2.IcwProcessId);
+                            int equal = NumberOfEqualChars(taskProcessId, Cache.Instance.Get(callAbleProcessElement, K_CW2.IcwProcessId));
                             foreach (BPProcess current in source.Skip<BPProcess>(1))
                             {
-                                int i = NumberOfEqualChars(s1, Cache.Instance.Get(current, K_CW2.IcwProcessId));
+                                int i = NumberOfEqualChars(taskProcessId, Cache.Instance.Get(current, K_CW2.IcwProcessId));
                                 if (i > equal)
                                 {
                                     callAbleProcessElement = current;
@@ -175,7 +175,7 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                 }
                 if(callAbleProcessElement == null)
                 {
-                    bpmeFactory.LogWarning(this.OhTask, string.Format(NlsBPMNImport.BPMNReferenceNotFound, attribute2));
+                    bpmeFactory.LogWarning(this.OhTask, string.Format(NlsBPMNImport.BPMNReferenceNotFound, calledElement));
                 }
                 else
                 {
@@ -225,24 +225,24 @@ namespace SOLNONEX.Innovator.Plugins.BPMNImport.Model
                     }
                 }
             }
-            if(bpmeFactory.LookupRef(this.LookupAttribute("operationRef")) is BPOperation ohRef1)
+            if(bpmeFactory.LookupRef(this.LookupAttribute("operationRef")) is BPOperation operation)
             {
-                this.OhTask.Operation = ohRef1;
+                this.OhTask.Operation = operation;
             }
-            if(bpmeFactory.LookupRef(this.LookupAttribute("default")) is BPSequenceFlow ohRef2)
+            if(bpmeFactory.LookupRef(this.LookupAttribute("default")) is BPSequenceFlow defaultFlow)
             {
-                ohRef2.IsDefault = true;
+                defaultFlow.IsDefault = true;
             }
             if(this.OhTask.TaskType != K_BP_TASKNODE_TYPE.IcwTaskNodeTypeScript)
             {
                 return;
             }
-            string attribute3 = this.LookupAttribute("scriptFormat");
-            if(string.IsNullOrEmpty(attribute3))
+            string scriptFormat = this.LookupAttribute("scriptFormat");
+            if(string.IsNullOrEmpty(scriptFormat))
             {
                 return;
             }
-            this.OhTask.ScriptLanguage = attribute3;
+            this.OhTask.ScriptLanguage = scriptFormat;
         }
 
         internal void SetNode(IEnumerable<XmlProperty> properties)
