@@ -210,7 +210,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model
                                 // remove <svg> node and re-create without fixed dimensions
                                 svgNode.ParentNode.RemoveChild(svgNode);
 
-                                var svg = doc.CreateElement("svg", "http://www.w3.org/2000/svg");
+                                var svg = doc.CreateElement("svg");
                                 doc.AppendChild(svg);
                                 foreach (var attribute in svgNode.Attributes)
                                 {
@@ -230,7 +230,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model
                                 svg.SetAttribute("id", "rootNode");
                                 svg.RemoveAttribute("width");
                                 svg.RemoveAttribute("height");
-                                var rootGroup = doc.CreateElement("g", "http://www.w3.org/2000/svg");
+                                var rootGroup = doc.CreateElement("g");
                                 rootGroup.SetAttribute("id", "rootGroup");
                                 rootGroup.SetAttribute("transform", "matrix(1,0,0,1,0,0)");
                                 svg.AppendChild(rootGroup);
@@ -242,7 +242,7 @@ namespace SOLNONEX.Innovator.Plugins.BpandaConnector.Model
                                 }
 
                                 // create imageMapGroup
-                                var imageMapGroup = doc.CreateElement("g", "http://www.w3.org/2000/svg");
+                                var imageMapGroup = doc.CreateElement("g");
                                 svg.AppendChild(imageMapGroup);
                                 imageMapGroup.SetAttribute("id", "imageMapGroup");
                                 imageMapGroup.SetAttribute("transform", "matrix(0.75,0,0,0.75,0,0)");
