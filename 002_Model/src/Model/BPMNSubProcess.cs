@@ -61,14 +61,25 @@ internal class BPMNSubProcess : BPMNActivity
         AddExtension(document, elemSelf, handler);
         AddElement(document, elemSelf);
         IOSpecification.ToXml(document, elemSelf, handler);
+        // the subprocess's own data associations and loop characteristics come before its flow elements and artifacts
+        var dataAssociations = LChildren.OfType<BPMNDataAssociation>().ToList();
+        foreach (var rx in dataAssociations)
+        {
+            rx.ToXml(document, elemSelf, handler);
+        }
+        AddLoopCharacteristics(document, elemSelf, handler);
         if (LChildren != null)
         {
-            foreach (var rx in LChildren)
+            foreach (var rx in LChildren.Except(dataAssociations))
             {
                 rx.ToXml(document, elemSelf, handler);
             }
         }
-        AddLoopCharacteristics(document, elemSelf, handler);
+        // the ad-hoc completion condition that AddElement wrote closes the element
+        if (elemSelf["completionCondition", URI] is { } completionCondition)
+        {
+            elemSelf.AppendChild(completionCondition);
+        }
     }
 
     #endregion ToXml
